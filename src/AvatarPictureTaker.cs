@@ -144,9 +144,9 @@ namespace rogue
 				}
 				avatar.UpdateManual(TimeSpan.Zero);
 				avatar.Update(new GameTime());
-				RenderTarget2D rt = new RenderTarget2D(graphicsDevice, ImageWidth, ImageHeight, 1, SurfaceFormat.Color);
-				graphicsDevice.SetRenderTarget(0, rt);
-				graphicsDevice.Clear(Color.TransparentBlack);
+				RenderTarget2D rt = new RenderTarget2D(graphicsDevice, ImageWidth, ImageHeight, false, SurfaceFormat.Color, DepthFormat.Depth24);
+				graphicsDevice.SetRenderTarget(rt);
+				graphicsDevice.Clear(Color.Transparent);
 				avatar.Draw(new GameTime());
 				// XNA multiplies row vectors, so the sword is turned -90° about X, then -25° about
 				// Z, then moved into the hand. It shares the avatar's view and projection so it
@@ -155,12 +155,11 @@ namespace rogue
 					Matrix.CreateRotationZ(MathHelper.ToRadians(-25f)) *
 					Matrix.CreateTranslation(0.0825f, 0.85f, -0.35f);
 				DrawModel(SwordModel, Color.White, avatar.View, avatar.Projection, swordMatrix);
-				// The target has to be unbound before GetTexture can read its contents.
-				graphicsDevice.SetRenderTarget(0, null);
+				// The target has to be unbound before it can be read as a texture.
+				graphicsDevice.SetRenderTarget(null);
 
-				AvatarPicture = rt.GetTexture();
+				AvatarPicture = rt;
 
-				rt.Dispose();
 				CreateMonochromePicture();
             }
         }

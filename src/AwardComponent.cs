@@ -97,7 +97,7 @@ namespace rogue
 
             // Loads only once, and only after storage connects; on failure HasLoaded is reset so
             // the next frame tries again.
-            if (!HasLoaded && StorageComponent.GetStorageState() == StorageState.Connected) {
+            if (!HasLoaded && StorageComponent.GetStorageState() == StorageDeviceState.IsReady) {
                 HasLoaded = true;
                 try {
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer(StorageContainerName)) {
@@ -182,7 +182,7 @@ namespace rogue
         /// session.
         /// </summary>
         private static void Save() {
-            if (StorageComponent.GetStorageState() == StorageState.Connected) {
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady) {
                 using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer(StorageContainerName)) {
                     string filename = Path.Combine(container.Path, StorageContainerName + ".xml");
                     using (FileStream fs = File.Create(filename)) {

@@ -105,7 +105,7 @@ namespace rogue
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
             ScreenManager.GraphicsDevice.Clear(Color.Black);
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             DrawRouges(spriteBatch);
 
             spriteBatch.End();

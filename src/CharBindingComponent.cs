@@ -53,7 +53,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageDeviceState.Success)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))
                     {
@@ -105,7 +105,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageDeviceState.Success)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))
                     {

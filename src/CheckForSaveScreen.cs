@@ -47,9 +47,6 @@ namespace rogue
 
         void SaveOperation()
         {
-            // Pins this worker to hardware thread 5.
-            savingThread.SetProcessorAffinity(new int[] { 5 });
-
             // Assumed true and cleared only if SaveGameExists throws. On failure saveGameExists
             // stays false.
             saveSucessful = true;

@@ -12,11 +12,11 @@ namespace rogue
     #region States
     internal enum ColorMode { Color, Monochrome };
     internal enum EnemyColorMode { On, Off };
-    internal enum CameraMoveType { Moving, Static};
+    internal enum CameraMoveType { Moving, Locked};
     internal enum MusicMode {On, Off };
     internal enum SoundFXMode { On, Off };
-    internal enum GraphicMode { Graphic, Text };
-    internal enum RumbleMode { Full, Half, Off }
+    internal enum GraphicMode { Graphic, Ascii };
+    internal enum RumbleMode { Full, Heartbeat, Damage, None }
     internal enum TutorialState { Uncompleted, Completed }
     internal enum UseAvatarPicture { Yes, No }
     #endregion
@@ -49,7 +49,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageDeviceState.Connected)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     // Determine the full path to the color.dat file.
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))
@@ -97,7 +97,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageDeviceState.Connected)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     // Determine the full path to the color.dat file.
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))

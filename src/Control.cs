@@ -144,7 +144,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageState.Loaded)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))
                     {
@@ -185,7 +185,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() == StorageState.Loaded)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer("Dungeon Adventure - Save Data"))
                     {

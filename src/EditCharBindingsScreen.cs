@@ -318,7 +318,7 @@ namespace rogue
                     {
                         Color texColor = new Color(Color.White, alpha);
 
-                        if (ColorPref.ColorMode == ColorMode.Colored)
+                        if (ColorPref.ColorMode == ColorMode.Color)
                         {
                             texColor = Tile.GetColorFromName(curCharBind.SelectedCharBind);
                         }

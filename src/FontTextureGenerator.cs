@@ -61,10 +61,10 @@ namespace rogue
         /// </summary>
         private static Texture2D TextureFromString(GraphicsDevice graphicsDevice, SpriteFont font, SpriteBatch spriteBatch, string s, bool invert)
         {
-            RenderTarget2D render_target = new RenderTarget2D(graphicsDevice, width, height, 0, SurfaceFormat.Color);
-            graphicsDevice.SetRenderTarget(0, render_target);
+            RenderTarget2D render_target = new RenderTarget2D(graphicsDevice, width, height, false, SurfaceFormat.Color, DepthFormat.None);
+            graphicsDevice.SetRenderTarget(render_target);
             if(!invert)
-                graphicsDevice.Clear(Color.TransparentBlack);
+                graphicsDevice.Clear(Color.Transparent);
             else
                 graphicsDevice.Clear(Color.White);
             spriteBatch.Begin();
@@ -73,8 +73,8 @@ namespace rogue
             else
                 spriteBatch.DrawString(font, s, Vector2.Zero, Color.Black);
             spriteBatch.End();
-            graphicsDevice.SetRenderTarget(0, null);
-            return render_target.GetTexture();
+            graphicsDevice.SetRenderTarget(null);
+            return render_target;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace rogue
             source.GetData<Color>(0, surface_source, source_color, 0, source_color.Length);
 
             Rectangle surface_dest = new Rectangle((int)dest_pos.X, (int)dest_pos.Y, (int)size.X, (int)size.Y);
-            dest.SetData<Color>(0, surface_dest, source_color, 0, source_color.Length, SetDataOptions.None);
+            dest.SetData<Color>(0, surface_dest, source_color, 0, source_color.Length);
         }
     }
 }

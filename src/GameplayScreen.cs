@@ -148,11 +148,11 @@ namespace rogue
             if (!AttractMode)
             {
                 SoundComponent.IsInGame = true;
-                // The first run is forced into the tutorial once. The state is saved as Finished
+                // The first run is forced into the tutorial once. The state is saved as Completed
                 // before play starts, so quitting the tutorial does not bring it back.
                 if (ColorPref.TutorialState == TutorialState.Uncompleted)
                 {
-                    ColorPref.TutorialState = TutorialState.Finished;
+                    ColorPref.TutorialState = TutorialState.Completed;
                     ColorPref.Save();
                     tutorialMode = true;
                 }

@@ -320,7 +320,7 @@ namespace rogue
             ScreenManager.buttonComponent.AddPrompt("y", "Brag", new Vector2(40, 40), ScreenManager.Font, ButtonPromptsComponent.ButtonPromptPosition.TopRight);
 
             //Need a storage device!
-            if(StorageComponent.GetStorageState() != StorageComponent.StorageState.Working)
+            if(StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
             {
                 StorageDeviceAvailable = false;
             }

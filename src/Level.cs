@@ -113,14 +113,14 @@ namespace rogue
 
         private void AddMasksToSpriteSheet(SpriteSheet sheet)
         {
+            // The sheet is read and written whole: a call per pixel is very slow off the
+            // game's own thread, where the demo builds its level.
+            Color[] pixels = new Color[sheet.Texture.Width * sheet.Texture.Height];
+            sheet.Texture.GetData<Color>(pixels);
             for (int x = 0; x < sheet.Texture.Width; x++)
                 for (int y = 0; y < sheet.Texture.Height; y++)
                 {
-                    Color[] c = new Color[] { Color.White };
-
-                    sheet.Texture.GetData<Color>(
-                        0, new Rectangle(x, y, 1, 1),
-                        c, 0, 1);
+                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
 
 
                     if (c[0].R == 0 && c[0].B == 0 && c[0].G == 0)
@@ -129,14 +129,15 @@ namespace rogue
                     if (c[0].R == 71 && c[0].G == 108 && c[0].B == 108)
                         c[0].A = 0;
 
-                    sheet.Texture.SetData<Color>(
-                        0, new Rectangle(x, y, 1, 1),
-                        c, 0, 1, SetDataOptions.None);
+                    pixels[y * sheet.Texture.Width + x] = c[0];
                 }
+            sheet.Texture.SetData<Color>(pixels);
         }
 
         private void RemoveColorFromSpriteSheet(SpriteSheet sheet)
         {
+            Color[] pixels = new Color[sheet.Texture.Width * sheet.Texture.Height];
+            sheet.Texture.GetData<Color>(pixels);
             for (int x = 0; x < sheet.Texture.Width; x++)
                 for (int y = 0; y < sheet.Texture.Height; y++)
                 {
@@ -146,11 +147,7 @@ namespace rogue
                         isStair = true;
                     }
 
-                    Color[] c = new Color[] { Color.White };
-
-                    sheet.Texture.GetData<Color>(
-                        0, new Rectangle(x, y, 1, 1),
-                        c, 0, 1);
+                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
 
                     if (c[0].A > 0)
                     {
@@ -177,11 +174,10 @@ namespace rogue
 
 
 
-                        sheet.Texture.SetData<Color>(
-                            0, new Rectangle(x, y, 1, 1),
-                            c, 0, 1, SetDataOptions.None);
+                        pixels[y * sheet.Texture.Width + x] = c[0];
                     }
                 }
+            sheet.Texture.SetData<Color>(pixels);
         }
 
         /// <summary>
@@ -619,7 +615,7 @@ namespace rogue
             doors.Clear();
 
             // Stored maps are every file in the "maps" folder under the content root.
-            ICollection<string> files = Directory.GetFiles(content.RootDirectory + "\\maps");
+            ICollection<string> files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "maps"));
             List<string> fileList = new List<string>();
 
             foreach (string s in files)

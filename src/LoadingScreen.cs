@@ -244,8 +244,7 @@ namespace rogue
 
             // The total times are loadStartTime plus only the latest interval. The animation still
             // advances because Draw accumulates ElapsedGameTime into loadAnimationTimer.
-            return new GameTime(loadStartTime.TotalRealTime + elapsedTime, elapsedTime,
-                                loadStartTime.TotalGameTime + elapsedTime, elapsedTime);
+            return new GameTime(loadStartTime.TotalGameTime + elapsedTime, elapsedTime);
         }
 
         /// <summary>

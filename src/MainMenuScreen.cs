@@ -524,9 +524,9 @@ namespace rogue
 
             // start a new game
 			GameplayScreen.Kill ();
-            // A player still at the first tutorial state goes through character creation before
-            // play.
-            if (ColorPref.TutorialState==TutorialState.First)
+            // A player who has been through the tutorial goes straight to character creation;
+            // otherwise the tutorial comes first and leads to character creation.
+            if (ColorPref.TutorialState==TutorialState.Completed)
             {
                 LoadingScreen.Load(ScreenManager, true, Control.ControllingPlayer, new CharacterCreationScreen());
             }

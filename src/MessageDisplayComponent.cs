@@ -172,12 +172,12 @@ namespace rogue
                         // top of it.
                         spriteBatch.DrawString(font,
                             message.Text, position + new Vector2(1f, 1f),
-                            new Color(0, 0, 0, alpha), 0.0f, origin, 0.75f,
+                            new Color(0, 0, 0, (int)alpha), 0.0f, origin, 0.75f,
                             SpriteEffects.None, 0.0f); // drop the shadow
 
                         spriteBatch.DrawString(font,
                             message.Text, position,
-                            new Color(255, 255, 255, alpha), 0.0f, origin, 0.75f,
+                            new Color(255, 255, 255, (int)alpha), 0.0f, origin, 0.75f,
                             SpriteEffects.None, 0.0f); // message is brighter
                     }
 

@@ -174,7 +174,7 @@ namespace rogue
         {
             XmlSerializer xml = new XmlSerializer(typeof(Monster));
             Console.WriteLine("loading");
-            var files = System.IO.Directory.GetFiles(content.RootDirectory + "\\Monsters");
+            var files = System.IO.Directory.GetFiles(System.IO.Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "Monsters"));
 
             foreach (string s in files)
             {

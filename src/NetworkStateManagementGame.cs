@@ -35,6 +35,7 @@ namespace rogue
             Content.RootDirectory = "Content";
             
             graphics = new GraphicsDeviceManager(this);
+            Components.Add(new VirtualGamePad(this));
 
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
@@ -121,7 +122,7 @@ namespace rogue
             Player.LoadPlayerSprites(Content);
         }
 
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             // Call the base class
             base.OnExiting(sender, args);

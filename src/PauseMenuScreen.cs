@@ -179,7 +179,7 @@ namespace rogue
             // We know it was successful since we check up top.
             if (waitingforstorage && !Guide.IsVisible)
             {
-                if (StorageComponent.GetStorageState() == StorageState.Ready)
+                if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {
                     SaveTehGame();
                 }
@@ -294,7 +294,7 @@ namespace rogue
         {
             // Saving needs both a storage device and a signed-in controlling player; either lack
             // gives a prompt instead of a save.
-            if (StorageComponent.GetStorageState() == StorageState.Ready)
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
             {
                 if(Control.ControllingPlayer.IsSignedIn())
                     SaveTehGame();

@@ -254,7 +254,7 @@ namespace rogue
             {
                 if (f.Index == description.IndexOfPlayerSprite)
                 {
-                    if (ColorPref.ColorMode == ColorMode.FullColor)
+                    if (ColorPref.ColorMode == ColorMode.Color)
                     {
                         return f.texture;
                     }
@@ -266,7 +266,7 @@ namespace rogue
             }
            // An unknown sprite index falls back to list slot 1, the "sprites\player" texture.
            // LoadPlayerSprites must have run first.
-           if(ColorPref.ColorMode != ColorMode.FullColor)
+           if(ColorPref.ColorMode != ColorMode.Color)
                return PlayerSprites[1].MonochromeTexture;
            else
             return PlayerSprites[1].texture;
@@ -277,7 +277,7 @@ namespace rogue
             {
                 if (f.Index == index)
                 {
-                    if (ColorPref.ColorMode == ColorMode.FullColor)
+                    if (ColorPref.ColorMode == ColorMode.Color)
                     {
                         return f.texture;
                     }
@@ -287,7 +287,7 @@ namespace rogue
                     }
                 }
             }
-            if (ColorPref.ColorMode != ColorMode.FullColor)
+            if (ColorPref.ColorMode != ColorMode.Color)
                 return PlayerSprites[1].MonochromeTexture;
             else
                 return PlayerSprites[1].texture;
@@ -1156,7 +1156,7 @@ namespace rogue
                     AwardManager.NumTimesHungry++;
                     HaveWarnedOfHunger = true;
                     messageDisplay.ShowMessage("hungry");
-                    if (ColorPref.RumbleMode == RumbleMode.Low || ColorPref.RumbleMode == RumbleMode.Heartbeat)
+                    if (ColorPref.RumbleMode == RumbleMode.Full || ColorPref.RumbleMode == RumbleMode.Heartbeat)
                         RumbleComponent.SetVibration(Control.ControllingPlayer, 1, TimeSpan.FromSeconds(.75));
                 }
                 this.Hungry = true;
@@ -1170,7 +1170,7 @@ namespace rogue
                         AwardManager.NumTimesWeak++;
                         HaveWarnedOfWeak = true;
                         messageDisplay.ShowMessage("weak");
-                        if (ColorPref.RumbleMode == RumbleMode.Low || ColorPref.RumbleMode == RumbleMode.Heartbeat)
+                        if (ColorPref.RumbleMode == RumbleMode.Full || ColorPref.RumbleMode == RumbleMode.Heartbeat)
                             RumbleComponent.SetVibration(Control.ControllingPlayer, 1, TimeSpan.FromSeconds(1.5));
                     }
                     this.Weak = true;
@@ -1279,9 +1279,9 @@ namespace rogue
                     Gold, "1" + main.level.CURRENT_LEVEL.ToString(), false, out dt);
                 // The gameplay screen is drawn once into an off-screen target, which gives the
                 // death screen a snapshot of the final frame.
-                RenderTarget2D tex = new RenderTarget2D(screenManager.GraphicsDevice, screenManager.GraphicsDevice.Viewport.Width, screenManager.GraphicsDevice.Viewport.Height, 0, SurfaceFormat.Color);
+                RenderTarget2D tex = new RenderTarget2D(screenManager.GraphicsDevice, screenManager.GraphicsDevice.Viewport.Width, screenManager.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Color, DepthFormat.None);
                 
-                screenManager.GraphicsDevice.SetRenderTarget(0, tex);
+                screenManager.GraphicsDevice.SetRenderTarget(tex);
                 foreach(GameScreen s1 in screenManager.GetScreens())
                 {
                     if(s1 is GameplayScreen)
@@ -1290,10 +1290,9 @@ namespace rogue
                         gp.Draw(new GameTime());
                     }
                 }
-                // In XNA 3.1 the render target has to be unset before GetTexture can read its
-                // contents.
-                screenManager.GraphicsDevice.SetRenderTarget(0, null);
-                Texture2D text = tex.GetTexture();
+                // The render target has to be unset before it can be read as a texture.
+                screenManager.GraphicsDevice.SetRenderTarget(null);
+                Texture2D text = tex;
                 screenManager.AddScreen(new DeathScreen(text), (PlayerIndex)this.main.ControllingPlayer);
             }
 
@@ -1895,12 +1894,12 @@ namespace rogue
             // selection matches no row.
             Item item = ItemsCarried[0];
 
-            Color BGColor = Microsoft.Xna.Framework.Graphics.Color.DarkBlue;
+            Color BGColor = Color.DarkBlue;
             if (ColorPref.ColorMode == ColorMode.Monochrome)
             {
-                BGColor = Microsoft.Xna.Framework.Graphics.Color.Black;
+                BGColor = Color.Black;
             }
-            Color ObColor = ColorPref.ColorMode == ColorMode.Monochrome ? Microsoft.Xna.Framework.Graphics.Color.Black : Microsoft.Xna.Framework.Graphics.Color.Blue;
+            Color ObColor = ColorPref.ColorMode == ColorMode.Monochrome ? Color.Black : Color.Blue;
             DrawOutlinedBox(spriteBatch, new Rectangle(smallXBorder + smallItemXPos - 40, smallYBorder - 20, 600, (sr.Bottom - smallYBorder) - 20 - Player.InventoryFont.LineSpacing), 1, 1, BGColor, ObColor, MenuAlpha);
             // SpiceUp increments these counters on every call, so they are reset before each
             // frame's list is drawn.

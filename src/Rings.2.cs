@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 namespace rogue
 {
-    public class Rings
+    public partial class Rings
     {
-        private Main main;
-        public Rings(Main m)
-        {
-            main = m;
-        }
 
         public void EquipRing(Item ring)
         {
@@ -93,7 +88,9 @@ namespace rogue
             main.player.MaxStrength += 3 * dir;
         }
         /// <summary>
-        /// Poison rings are always cursed, whatever gem name they receive.
+        /// called on new game. Poison rings are always cursed, whatever gem name they receive.
+        /// Besides being renamed, each ring is locked so its description stays hidden until it
+        /// is identified.
         /// </summary>
         public void RandomizeRings(List<Item> rings)
         {
@@ -102,6 +99,7 @@ namespace rogue
                 if (i.itemType == ItemType.Ring)
                 {
                     i.Name = RandomRingName(rings);
+                    i.DescriptionLocked = true;
                     if (i.CodeTag == "rpoison")
                         i.Cursed = true;
                 }

@@ -10,7 +10,7 @@ namespace rogue
     /// and assign them different levels
     /// one to two of these should be spawned each floor lvl
     /// </summary>
-    public class Rings
+    public partial class Rings
     {
         Main main;
 
@@ -28,24 +28,6 @@ namespace rogue
         }       
 
         #region Rings
-        /// <summary>
-        /// called on new game
-        /// </summary>
-        /// <param name="rings"></param>
-        public void RandomizeRings(List<Item> rings)
-        {
-            // Besides being renamed, each ring is locked so its description stays hidden until it
-            // is identified.
-            foreach (var item in rings)
-            {
-                if (item.itemType == ItemType.Ring)
-                {
-                    item.Name = GetRingName();
-                    item.DescriptionLocked = true;
-                }
-            }
-        }
-
         /// <summary>
         /// Same retry as the potion names. Each ring name is handed out once, and the recursion
         /// never returns if more rings are named than there are names to draw.

@@ -99,9 +99,9 @@ namespace rogue
         {
             if (!IsInAttractMode)
             {
-                // Fires only when the rumble preference is Damage or All: full strength for half a
+                // Fires only when the rumble preference is Damage or Full: full strength for half a
                 // second.
-                if (ColorPref.RumbleMode == RumbleMode.Damage || ColorPref.RumbleMode == RumbleMode.All)
+                if (ColorPref.RumbleMode == RumbleMode.Damage || ColorPref.RumbleMode == RumbleMode.Full)
                 {
                     SetVibration(Control.ControllingPlayer, 1, TimeSpan.FromSeconds(0.5));
                 }

@@ -58,7 +58,7 @@ namespace rogue
         {
             // Without an authorized device, SAVEGAME does nothing, so a missing device never
             // raises an error here.
-            if (StorageComponent.GetStorageState() != StorageState.ConnectedWithAuthorization)
+            if (StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
             {
                 return;
             }
@@ -271,7 +271,7 @@ namespace rogue
         /// </summary>
         public static void LOADGAME()
         {
-            if (StorageComponent.GetStorageState() != StorageState.ConnectedWithAuthorization)
+            if (StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
             {
                 return;
             }
@@ -398,7 +398,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() != StorageState.ConnectedWithAuthorization)
+                if (StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
                     return;
 
                 StorageDevice storageDevice = StorageComponent.GetStorageDevice();
@@ -449,7 +449,7 @@ namespace rogue
         {
             try
             {
-                if (StorageComponent.GetStorageState() != StorageState.ConnectedWithAuthorization)
+                if (StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
                 {
                     return false;
                 }

@@ -312,7 +312,7 @@ namespace rogue
             // fully transparent.
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color(0, 0, 0, (int)(byte)alpha));
 
             spriteBatch.End();
         }
@@ -335,7 +335,7 @@ namespace rogue
         {
             // Writes only when storage reports Ready; otherwise nothing is saved and no error is
             // raised.
-            if (StorageComponent.GetStorageState() == StorageComponent.StorageState.Ready)
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
             {
                 StorageDevice storageDevice = StorageComponent.GetStorageDevice();
 

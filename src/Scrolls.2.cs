@@ -233,7 +233,7 @@ namespace rogue
 						// get the tile
 						Tile t = main.level.tiles[(int)s.position.X, (int)s.position.Y];
 						// can we stand there (not a wall)
-						if (t.tileType != TileType.VertWall)
+						if (t.tileType != TileType.VerticalWall)
 						{
 							// now find the room the staircase is in
 							foreach (Room r in main.level.rooms)

@@ -169,7 +169,7 @@ namespace rogue
         public static void StartMusic(GameMusic musicToPlay)
         {
             // Music plays only in mode On1; other non-Off modes leave the current cue as is.
-            if (ColorPref.MusicMode != MusicMode.On1)
+            if (ColorPref.MusicMode != MusicMode.On)
                 return;
 
             Cue cueToPlay;

@@ -44,7 +44,7 @@ namespace rogue
         public static void LoadContent( ContentManager content)
         {
             var xs = new XmlSerializer(typeof (Item));
-            ICollection<string> files = Directory.GetFiles(content.RootDirectory + "\\Items");
+            ICollection<string> files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "Items"));
 
             staticStaticItmes = new List<Item>();
             // Resetting the counter restarts copy IDs from 1.

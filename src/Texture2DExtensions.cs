@@ -27,7 +27,7 @@ namespace rogue
         /// (128,128,128) gives black. Alpha is kept, and fully transparent pixels are left
         /// untouched.
         /// </summary>
-        public static Texture2D Invert(Texture2D source, bool invert)
+        public static Texture2D Invert(this Texture2D source, bool invert)
         {
             Texture2D output = Clone(source);
             for (int x = 0; x < output.Width; x++)
@@ -66,7 +66,7 @@ namespace rogue
                         pixel[0].G = (byte)(g * 255);
                         pixel[0].B = (byte)(g * 255);
                         output.SetData<Color>(0, new Rectangle(x, y, 1, 1),
-                        pixel, 0, 1, SetDataOptions.None);
+                        pixel, 0, 1);
                     }
                 }
             }
