@@ -155,6 +155,23 @@ namespace rogue.Tests
             WaitFor(() => Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu", 120);
         }
 
+        /// <summary>
+        /// Ends whatever is on screen and shows the main menu with a new demo, so a test starts
+        /// from a known place whatever ran before it.
+        /// </summary>
+        public void ResetToMainMenu()
+        {
+            ToMainMenu();
+            Do(() =>
+            {
+                foreach (GameScreen s in Screens.GetScreens())
+                    Screens.RemoveScreen(s);
+                GameplayScreen.Kill();
+                LoadingScreen.Load(Screens, false, PlayerIndex.One, new BackgroundScreen(), new MainMenuScreen());
+            });
+            WaitFor(() => Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu");
+        }
+
         public void Dispose()
         {
             if (thread.IsAlive)
