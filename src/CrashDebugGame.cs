@@ -23,6 +23,8 @@ namespace rogue
             this.exception = exception;
 
             GraphicsDeviceManager graphicsDeviceManager = new GraphicsDeviceManager(this);
+            // Back comes from a controller, or from the keyboard's stand-in for one (Tab).
+            Components.Add(new VirtualGamePad(this));
             
             graphicsDeviceManager.PreferredBackBufferWidth = 1280;
             graphicsDeviceManager.PreferredBackBufferHeight = 720;
@@ -44,8 +46,7 @@ namespace rogue
             {
                 Exit();
             }
-            Exit();
-            
+
             base.Update(gameTime);
         }
 

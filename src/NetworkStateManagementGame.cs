@@ -151,10 +151,9 @@ namespace rogue
         {
             try
             {
-                using (NetworkStateManagementGame game = new NetworkStateManagementGame())
-                {
-                    game.Run();
-                }
+                // Not disposed: MonoGame cannot start another Game in this process once one has
+                // been disposed, and the crash screen below is another Game.
+                new NetworkStateManagementGame().Run();
             }
             catch (Exception e)
             {

@@ -24,18 +24,23 @@ namespace rogue
             Keys.PageUp, Keys.PageDown, Keys.Up, Keys.Down, Keys.Left, Keys.Right
         };
 
-        IntPtr joystick;
-        delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> setButton;
-        delegate* unmanaged[Cdecl]<IntPtr, int, short, int> setAxis;
-        delegate* unmanaged[Cdecl]<void> joystickUpdate;
+        // Static: one virtual controller per process. The crash screen's game, started while the
+        // crashed game is still alive, drives the controller that game attached.
+        static IntPtr joystick;
+        static delegate* unmanaged[Cdecl]<IntPtr, int, byte, int> setButton;
+        static delegate* unmanaged[Cdecl]<IntPtr, int, short, int> setAxis;
+        static delegate* unmanaged[Cdecl]<void> joystickUpdate;
 
         /// <summary>
-        /// Attaches and opens the virtual controller; call after the Game base constructor has run.
+        /// Attaches and opens the virtual controller, unless one is attached already; call after the
+        /// Game base constructor has run.
         /// </summary>
         public VirtualGamePad(Game game)
             : base(game)
         {
             UpdateOrder = int.MinValue;
+            if (joystick != IntPtr.Zero)
+                return;
 
             // Use the SDL library MonoGame loaded, so the controller is seen by GamePad.
             FieldInfo field = typeof(Game).Assembly.GetType("Sdl")?.GetField("NativeLibrary",
