@@ -467,7 +467,7 @@ namespace rogue
                                     {
                                         hasGold = true;
                                     }
-                                    if (item.itemType == ItemType.Armor)
+                                    if (item.itemType == ItemType.Weapon)
                                     {
                                         hasWeapon = true;
                                     }
