@@ -59,7 +59,7 @@ namespace rogue
         {
             base.Draw(gameTime);
 
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             GameAdv game = GameAdv.Games[curScreen];
             // Fading by TransitionAlpha lets all text and art fade in and out with the screen

@@ -56,7 +56,7 @@ namespace rogue
         {
             base.Draw(gameTime);
 
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             Color color = new Color(Color.White, Alpha);
             string mess1 = "Purchase the full version to unlock:";
             SpriteBatch.DrawString(ScreenManager.Font, mess1, new Vector2(SafeRect.Center.X - ScreenManager.Font.MeasureString(mess1).X / 2, SafeRect.Top + 50), color);

@@ -326,7 +326,7 @@ namespace rogue
             Rectangle titleSafeArea = viewport.TitleSafeArea;
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             foreach (TextLine line in TextList)
             {

@@ -174,7 +174,7 @@ namespace rogue
             // point.
             float alpha2 = curAlpha + .3f;
             base.Draw(gameTime);
-             this.ScreenManager.SpriteBatch.Begin();
+             this.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             string numberText;
             switch (curScreen)
             {

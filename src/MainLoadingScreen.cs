@@ -159,7 +159,7 @@ namespace rogue
             // kept below 360.
             rot = (float)(loadAnimationTimer.TotalSeconds * 5) % 360;
 
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             sb.DrawString(font, Txt, new Vector2(textPosition.X, 550), color);
             // The image spins about its own centre, placed at the title-safe centre x and y 350.

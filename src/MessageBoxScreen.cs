@@ -92,7 +92,7 @@ namespace rogue  {
 
             Color color = new Color(255, 255, 255, TransitionAlpha);
 
-            spriteBatch.Begin();
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(gradientTexture, background, color);
             spriteBatch.DrawString(font, message, textPosition, color);
             if (useageText) {
