@@ -201,6 +201,20 @@ namespace rogue.Tests
                     a();
             }
         }
+
+        /// <summary>
+        /// Presses a key once: releases it as soon as the game sees it down, and waits until it
+        /// is up. Unlike Press, a slow machine can neither drop the press (down and up read in one
+        /// frame) nor repeat it (held past the half second after which held input repeats).
+        /// </summary>
+        public void Tap(int sdlKeycode)
+        {
+            PushKey(0x300, sdlKeycode);
+            WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() > 0, "the key down", 10);
+            PushKey(0x301, sdlKeycode);
+            WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() == 0, "the key up", 10);
+            Frames(2);
+        }
     }
 
     [CollectionDefinition("game")]
