@@ -421,7 +421,7 @@ namespace rogue
         public override void Draw(GameTime gameTime)
         {
             base.Draw(gameTime);
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             foreach (RetroMenu m in menus)
             {

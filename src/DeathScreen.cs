@@ -118,7 +118,7 @@ namespace rogue
         {
             base.Draw(gameTime);
 
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             Rectangle fullscreen = ScreenManager.GraphicsDevice.Viewport.TitleSafeArea;
 

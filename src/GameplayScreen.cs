@@ -348,15 +348,15 @@ namespace rogue
                             }
 
                         }
-                        // An open pause menu also blocks the world map. Only a pause menu is
-                        // checked here.
+                        // An open pause menu also blocks the world map, and so does the map
+                        // itself: the Back press that closes it reaches this screen too.
                         if (Control.Input.buttonhit_select)
                         {                            
                             bool gotpausemenu = false;
 
                             foreach (GameScreen gs in ScreenManager.GetScreens())
                             {
-                                if (gs is PauseMenuScreen)
+                                if (gs is PauseMenuScreen || gs is GlobalMapScreen)
                                 {
                                     gotpausemenu = true;
                                 }

@@ -99,8 +99,12 @@ namespace rogue
             main = m;
 
 
-            spriteSheet_Sprites = content.Load<SpriteSheet>("SpriteSheet_lowbitSprites");
-            spriteSheet_MonoSprites = content.Load<SpriteSheet>("SpriteSheet_monoSprites");
+            // The sheets are recoloured in place below, so each level loads fresh copies through a
+            // content manager of its own: the shared one would hand back the sheets an earlier
+            // game (or the demo) has already processed, and the stair would invert again.
+            ContentManager sheets = new ContentManager(content.ServiceProvider, content.RootDirectory);
+            spriteSheet_Sprites = sheets.Load<SpriteSheet>("SpriteSheet_lowbitSprites");
+            spriteSheet_MonoSprites = sheets.Load<SpriteSheet>("SpriteSheet_monoSprites");
 
             // Pure black and this one background colour become fully transparent. Every pixel is
             // read and written one at a time, so this runs once at load and not per frame.

@@ -899,7 +899,7 @@ namespace rogue
             {
                 SpriteBatch sb = screenManager.SpriteBatch;
 
-                sb.Begin();
+                sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                 level.Draw();
 

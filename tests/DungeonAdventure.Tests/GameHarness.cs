@@ -128,7 +128,7 @@ namespace rogue.Tests
         public const int Right = 0x4000004F, Left = 0x40000050, Down = 0x40000051, Up = 0x40000052;
         public const int PageUp = 0x4000004B, PageDown = 0x4000004E;
 
-        unsafe void PushKey(uint type, int keycode)
+        internal unsafe void PushKey(uint type, int keycode)
         {
             IntPtr sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl")
                 .GetField("NativeLibrary", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
@@ -153,7 +153,10 @@ namespace rogue.Tests
             for (int i = 0; i < 20 && Screen<ChooseControllerScreen>() != null; i++)
                 Press(Space);
             WaitFor(() => Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu", 120);
+            reachedMainMenu = true;
         }
+
+        bool reachedMainMenu;
 
         /// <summary>
         /// Ends whatever is on screen and shows the main menu with a new demo, so a test starts
@@ -161,7 +164,9 @@ namespace rogue.Tests
         /// </summary>
         public void ResetToMainMenu()
         {
-            ToMainMenu();
+            // Past the start screens once, a test may have left any screen up, a game included.
+            if (!reachedMainMenu)
+                ToMainMenu();
             Do(() =>
             {
                 foreach (GameScreen s in Screens.GetScreens())
@@ -206,5 +211,36 @@ namespace rogue.Tests
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<GameHarness>
     {
+    }
+
+    /// <summary>
+    /// Key presses that wait for the game to see each key go down and up: when frames run late,
+    /// several updates share one read of the keyboard, and a press counted in updates can be lost
+    /// or held long enough to repeat.
+    /// </summary>
+    public static class GameHarnessKeys
+    {
+        /// <summary>
+        /// Presses a key for one update, while holding another key if held is not 0 (X for a dash,
+        /// a direction for a sure move).
+        /// </summary>
+        public static void Tap(this GameHarness game, int sdlKeycode, int held = 0)
+        {
+            if (held != 0)
+                Push(game, held, true);
+            Push(game, sdlKeycode, true);
+            game.Frames(1);
+            Push(game, sdlKeycode, false);
+            if (held != 0)
+                Push(game, held, false);
+            game.Frames(1);
+        }
+
+        static void Push(GameHarness game, int sdlKeycode, bool down)
+        {
+            int before = game.Do(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount());
+            game.PushKey(down ? 0x300u : 0x301u, sdlKeycode);
+            game.WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() != before, "the key " + (down ? "down" : "up"));
+        }
     }
 }
