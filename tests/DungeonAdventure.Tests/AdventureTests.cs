@@ -21,6 +21,9 @@ namespace rogue.Tests
         readonly TutorialState tutorial;
         readonly bool shownTip;
         readonly GraphicMode graphicMode;
+        readonly MusicMode musicMode;
+        readonly RumbleMode rumbleMode;
+        readonly Vignette vignette;
 
         const int Home = 0x4000004A, End = 0x4000004D;
         const int NumPad4 = 0x4000005C, NumPad5 = 0x4000005D;
@@ -31,6 +34,9 @@ namespace rogue.Tests
             tutorial = ColorPref.TutorialState;
             shownTip = ColorPref.ShownOptionsPlugMenu;
             graphicMode = ColorPref.GraphicMode;
+            musicMode = ColorPref.MusicMode;
+            rumbleMode = ColorPref.RumbleMode;
+            vignette = ColorPref.Vignette;
         }
 
         public void Dispose()
@@ -40,6 +46,9 @@ namespace rogue.Tests
                 ColorPref.TutorialState = tutorial;
                 ColorPref.ShownOptionsPlugMenu = shownTip;
                 ColorPref.GraphicMode = graphicMode;
+                ColorPref.MusicMode = musicMode;
+                ColorPref.RumbleMode = rumbleMode;
+                ColorPref.Vignette = vignette;
                 Control.CurrentControllingDevice = ControllingDevice.GamePad;
                 Control.SetDefaultKeyBindings();
             });
@@ -128,6 +137,311 @@ namespace rogue.Tests
             Assert.Equal(4f, game.Do(() => main.Scale));
         }
 
+        [Fact]
+        public void ThePackEquipsUsesUnequipsAndMarksItemsToDrop()
+        {
+            Main main = NewAdventure();
+            Vector2 p = Corridor(main);
+            Item potion = null, scroll = null, ring = null, food = null, mace = null, armor = null;
+            game.Do(() =>
+            {
+                potion = Carry(main, "pheal");
+                scroll = Carry(main, "S003");
+                ring = Carry(main, "rpoison");
+                food = main.player.ItemsCarried.First(i => i.itemType == ItemType.Food);
+                mace = main.player.CurrentWeapon;
+                armor = main.player.CurrentArmor;
+                main.player.CurHealth = 1;
+            });
+
+            UseFromPack(main, potion, GameHarness.Enter);
+            UseFromPack(main, scroll, GameHarness.Enter);
+            UseFromPack(main, ring, GameHarness.Enter);
+            Assert.Equal(new object[] { 10, true, true, false },
+                         game.Do(() => new object[] { main.player.CurHealth, main.level.tiles[0, 0].Visible, main.player.IsCurrentRing(ring), main.player.DisplayMenu }));
+            Assert.DoesNotContain(potion, main.player.ItemsCarried);
+            Assert.DoesNotContain(scroll, main.player.ItemsCarried);
+
+            UseFromPack(main, ring, GameHarness.KeyX);              // cursed: stays on
+            Choose(main, armor);
+            game.Tap(GameHarness.KeyX);
+            Choose(main, mace);
+            game.Tap(GameHarness.KeyY);
+            Choose(main, food);
+            game.Tap(GameHarness.Enter);
+            Assert.Equal(new object[] { true, null, null, true, false },
+                         game.Do(() => new object[] { main.player.IsCurrentRing(ring), main.player.CurrentArmor, main.player.CurrentWeapon, mace.MarkedToDrop, main.player.DisplayMenu }));
+            Assert.DoesNotContain(food, main.player.ItemsCarried);
+
+            game.Tap(GameHarness.PageDown);
+            game.Tap(GameHarness.Escape);
+            game.Tap(GameHarness.Right);
+            Assert.Equal(new object[] { false, false, p },
+                         game.Do(() => new object[] { main.player.DisplayMenu, main.player.ItemsCarried.Contains(mace), mace.position }));
+            Assert.Contains(mace, main.staticItems.levelItems);
+        }
+
+        [Fact]
+        public void TheStairsLeadDownAndTheTrialStopsBelowTheSecondFloor()
+        {
+            Main main = NewAdventure();
+            game.Do(() => Place(main, main.level.staircases[0].position));
+            game.Tap(GameHarness.PageUp);
+            Assert.Equal(new object[] { 2, TileType.Floor, 1 },
+                         game.Do(() => new object[] { main.level.CURRENT_LEVEL, main.level.GetTileFromPosition(main.player.Position).tileType, main.level.staircases.Count }));
+            Assert.NotEmpty(game.Do(() => Path(main, main.player.Position, main.level.staircases[0].position)));
+
+            game.Do(() => Place(main, main.level.staircases[0].position));
+            game.Tap(Home);
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is BuyMeNagScreen), "the purchase nag");
+            Assert.Equal(2, game.Do(() => main.level.CURRENT_LEVEL));
+        }
+
+        [Fact]
+        public void HungerWeakensEatsAndStarves()
+        {
+            Main main = NewAdventure();
+            Corridor(main);
+            WaitFrom(main, main.player.TurnsToHunger);
+            Assert.Equal(new object[] { true, false }, game.Do(() => new object[] { main.player.Hungry, main.player.Weak }));
+            WaitFrom(main, main.player.TurnsToHunger + main.player.TurnsToWeakness);
+            Assert.True(game.Do(() => main.player.Weak));
+
+            WaitFrom(main, main.player.TurnsToHunger + main.player.TurnsToDeath);
+            Assert.Equal(new object[] { false, false, main.player.TotalTurns + 400, true },
+                         game.Do(() => new object[] { main.player.Hungry, main.player.ItemsCarried.Any(i => i.itemType == ItemType.Food), main.player.TurnsToHunger, main.player.Alive }));
+
+            WaitFrom(main, main.player.TurnsToHunger + main.player.TurnsToDeath);
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is DeathScreen), "the death screen");
+            Assert.Equal("starvation", PlayerDeathAttributes.killedByWhat);
+        }
+
+        [Fact]
+        public void BackShowsTheOverviewMapAndABOrBackClosesIt()
+        {
+            Main main = NewAdventure();
+            foreach (int close in new[] { GameHarness.Tab, GameHarness.Enter, GameHarness.Escape })
+            {
+                game.Tap(GameHarness.Tab);
+                Assert.True(game.Do(() => main.level.IsInGlobalMapMode && game.Screens.GetScreens().Any(s => s is GlobalMapScreen)));
+                game.Tap(close);
+                game.WaitFor(() => !game.Screens.GetScreens().Any(s => s is GlobalMapScreen), "the map to close");
+                game.Frames(10);
+                Assert.Equal(new object[] { false, false, true, false },
+                             game.Do(() => new object[] { game.Screens.GetScreens().Any(s => s is GlobalMapScreen), main.level.IsInGlobalMapMode, main.player.DoDrawStats, main.InRadial }));
+            }
+        }
+
+        [Fact]
+        public void DeathRecordsTheScoreAndShowsTheGraveThenTheScoresThenTheMenu()
+        {
+            Main main = NewAdventure();
+            Vector2 p = Corridor(main);
+            game.Do(() =>
+            {
+                Bat(main, p + Vector2.UnitX, 5, 50);
+                main.player.CurHealth = 1;
+                main.player.Gold = 4321;
+            });
+            game.Tap(GameHarness.Enter);
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is DeathScreen), "the death screen");
+            Assert.Equal(new object[] { "killed by a bat", 1, 1, 4321 },
+                         new object[] { PlayerDeathAttributes.killedByWhat, PlayerDeathAttributes.Floor, PlayerDeathAttributes.Level, PlayerDeathAttributes.Gold });
+            Highscore[] scores = new Highscore[100];
+            game.Do(() => HighscoreComponent.Global.GetHighscores(scores, "1"));
+            Assert.Contains(scores, h => h != null && h.Score == 4321 && h.Message == "11");
+
+            game.Frames(20);
+            game.Tap(GameHarness.Enter);
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is HighScoreScreen), "the scores");
+            game.WaitFor(() => game.Screens.GetScreens().OfType<HighScoreScreen>().All(s => s.TimeSinceStart + 600 < Environment.TickCount), "the scores to take input");
+            game.Tap(GameHarness.Enter);
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu");
+        }
+
+        [Fact]
+        public void AHitSoundsRumblesAndFlashesWhileTheGameMusicPlays()
+        {
+            game.Do(() =>
+            {
+                ColorPref.MusicMode = MusicMode.On;
+                ColorPref.RumbleMode = RumbleMode.Full;
+                ColorPref.Vignette = Vignette.On;
+            });
+            Main main = NewAdventure();
+            Vector2 p = Corridor(main);
+            game.Do(() => Bat(main, p + Vector2.UnitX, 5, 50));
+            int before = Environment.TickCount;
+            game.Tap(GameHarness.Enter);
+            object pad = game.Do(() => ((Array)Static(typeof(RumbleComponent), "controllers")).GetValue(0));
+            Assert.Equal(new object[] { 9, "Game", true, true },
+                         game.Do(() => new object[] { main.player.CurHealth, ((Microsoft.Xna.Framework.Audio.Cue)Static(typeof(SoundComponent), "cue")).Name,
+                                                      (int)Static(typeof(VignetteManager), "timeSinceActiveated") >= before,
+                                                      (int)pad.GetType().GetField("timeSinceStart").GetValue(pad) >= before }));
+        }
+
+        #endregion
+
+        #region Rules
+
+        [Fact]
+        public void AFightHitsOrMissesAndTheMonsterStrikesBackOnlyWhileAlive()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Stats.Initialize(main);
+                Combat_Player you = new Combat_Player { Accuracy = 80, Strength = 3, Health = 10, MaxHealth = 12 };
+                Combat_Monster it = new Combat_Monster { Accuracy = 50, Strength = 10, Defense = 1, Health = 5, Level = 1 };
+                main.random = new Rolls(80, 50, 0);                 // both hit; the cap of 12 / 6 holds
+                FightResults r = Stats.Fight(ref you, ref it);
+                Assert.Equal(new object[] { true, 2, true, 2, 3, 8 }, new object[] { r.p1Hit, r.p1Damage, r.p2Hit, r.p2Damage, it.Health, you.Health });
+
+                main.random = new Rolls(81, 51);                    // both miss
+                r = Stats.Fight(ref you, ref it);
+                Assert.Equal(new object[] { false, false, 3, 8 }, new object[] { r.p1Hit, r.p2Hit, it.Health, you.Health });
+
+                it.Defense = 9;
+                you.Health = 1;
+                main.random = new Rolls(0, 0, -2);                  // a hit does at least 1; the answer kills
+                r = Stats.Fight(ref you, ref it);
+                Assert.Equal(new object[] { 1, 2, false }, new object[] { r.p1Damage, it.Health, r.p1Alive });
+
+                it.Health = 1;
+                main.random = new Rolls(0, 0);                      // a monster killed does not strike back
+                r = Stats.Fight(ref you, ref it);
+                Assert.Equal(new object[] { false, false }, new object[] { r.p2Alive, r.p2Hit });
+            });
+        }
+
+        [Fact]
+        public void EveryScrollTakesEffectAndIsIdentified()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Player you = main.player;
+                Monster bat = Bat(main, you.Position + Vector2.UnitX, 5, 1);
+                Item ring = Carry(main, "rpoison");
+                int defense = you.CurrentArmor.Modifier_CurDefense;
+                Vector2 stair = main.level.staircases[0].position;
+                foreach (string tag in new[] { "S001", "S002", "S003", "S004", "S006", "S007", "S005" })
+                    main.scrolls.UseScroll(Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == tag)));
+
+                Assert.Equal(new object[] { true, defense + 1, true, true, 10, true, false },
+                             new object[] { bat.Frozen, you.CurrentArmor.Modifier_CurDefense, you.CurrentArmor.Enchanted, main.level.tiles.Cast<Tile>().All(t => t.Visible), you.SleepTime, you.Identify, ring.Cursed });
+                Assert.Contains(main.level.rooms, r => r.sizePosition.Contains((int)stair.X, (int)stair.Y) && r.sizePosition.Contains((int)you.Position.X, (int)you.Position.Y));
+                Assert.All(main.staticItems.staticItems.Where(i => i.itemType == ItemType.Scroll), i => Assert.False(i.DescriptionLocked));
+            });
+        }
+
+        [Fact]
+        public void EveryPotionTakesEffectAndIsIdentified()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Player you = main.player;
+                var effects = new Dictionary<string, Func<object>>
+                {
+                    { "pheal", () => you.CurHealth },
+                    { "pgreatheal", () => you.CurHealth },
+                    { "ppoison", () => you.CurHealth + " " + you.LastHurtyThing },
+                    { "pskill", () => you.Experience },
+                    { "ppstrength", () => you.MaxStrength + " " + you.CurStrength },
+                };
+                var seen = new List<object>();
+                foreach (var effect in effects)
+                {
+                    you.CurHealth = effect.Key == "ppoison" ? 10 : 1;
+                    main.random = new Rolls(3);
+                    main.potions.UsePotion(Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == effect.Key)));
+                    seen.Add(effect.Value());
+                }
+                Assert.Equal(new object[] { 10, 10, "7 poison", 11, "6 6" }, seen);
+                Assert.All(main.staticItems.staticItems.Where(i => i.itemType == ItemType.Potion), i => Assert.False(i.DescriptionLocked));
+            });
+        }
+
+        [Fact]
+        public void RingsChangeTheStatsWhileWornAtMostTwoAtATime()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Player you = main.player;
+                Func<int[]> stats = () => new[] { you.CurStrength, you.MaxStrength, you.CurDefense, you.MaxDefense, you.Agility };
+                int[] before = stats();
+                var deltas = new List<int[]>();
+                foreach (string tag in new[] { "rstr", "ragl", "rdef", "rpoison" })
+                {
+                    Item ring = Carry(main, tag);
+                    main.rings.EquipRing(ring);
+                    deltas.Add(stats().Zip(before, (a, b) => a - b).ToArray());
+                    main.rings.UnequipRing(ring);
+                    Assert.Equal(before, stats());
+                }
+                Assert.Equal(new[] { new[] { 3, 3, 0, 0, 0 }, new[] { 0, 0, 0, 0, 2 }, new[] { 0, 0, 3, 3, 0 }, new[] { -2, -2, -2, -2, 0 } }, deltas);
+
+                foreach (Item ring in you.ItemsCarried.Where(i => i.itemType == ItemType.Ring).ToList())
+                    you.AddRing(ring);
+                Assert.Equal(2, you.CurrentNumRings);
+            });
+        }
+
+        [Fact]
+        public void MarkedItemsDropOnePerMoveAndOnlyOntoAnEmptyTile()
+        {
+            Main main = NewAdventure();
+            Vector2 p = Corridor(main);
+            Item mace = null, armor = null, gold = null;
+            game.Do(() =>
+            {
+                mace = main.player.CurrentWeapon;
+                armor = main.player.CurrentArmor;
+                gold = main.staticItems.GetGold(1);
+                gold.position = p;
+                main.staticItems.AddLevelItem(gold);
+            });
+            game.Tap(GameHarness.PageDown);
+            foreach (Item item in new[] { mace, armor, armor, armor })
+            {
+                Choose(main, item);
+                game.Tap(GameHarness.KeyY);                         // armor: marked, unmarked, marked
+            }
+            game.Tap(GameHarness.Escape);
+
+            var carried = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                game.Tap(GameHarness.Right);
+                carried.Add(game.Do(() => main.player.ItemsCarried.Count));
+            }
+            Assert.Equal(new[] { 3, 2, 1 }, carried);
+            Assert.Equal(new[] { p + Vector2.UnitX, p + 2 * Vector2.UnitX }, new[] { mace.position, armor.position });
+        }
+
+        [Fact]
+        public void ANewGameLoadsTheSpriteSheetsAfreshSoTheStairKeepsItsLook()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                var stairs = new List<Color[]>();
+                for (int i = 0; i < 2; i++)
+                {
+                    Level level = new Level(game.Game, game.Screens);
+                    level.Initialize(game.Game.Content, main);
+                    SpriteSheet sheet = (SpriteSheet)typeof(Level).GetField("spriteSheet_MonoSprites", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(level);
+                    Color[] pixels = new Color[16 * 16];
+                    sheet.Texture.GetData(0, sheet.SourceRectangle("stair"), pixels, 0, pixels.Length);
+                    stairs.Add(pixels);
+                }
+                Assert.Equal(stairs[0], stairs[1]);
+                Assert.Contains(stairs[0], c => c.A > 0);
+            });
+        }
+
         #endregion
 
         #region Helpers
@@ -201,6 +515,53 @@ namespace rogue.Tests
                 main.level.SetTilesVisible(p);
             });
             return p;
+        }
+
+        /// <summary>
+        /// Opens the pack, moves the cursor to the item and presses the key.
+        /// </summary>
+        void UseFromPack(Main main, Item item, int key)
+        {
+            game.Tap(GameHarness.PageDown);
+            Choose(main, item);
+            game.Tap(key);
+        }
+
+        void Choose(Main main, Item item)
+        {
+            for (int i = 0; i < 20 && game.Do(() => main.player.ItemsCarried[main.player.CurrentMenuSelection] != item); i++)
+                game.Tap(GameHarness.Down);
+        }
+
+        /// <summary>
+        /// A copy of the item with that CodeTag, picked up by the player.
+        /// </summary>
+        static Item Carry(Main main, string codeTag)
+        {
+            Item item = Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == codeTag));
+            main.player.PickupItem(item);
+            return item;
+        }
+
+        static void Place(Main main, Vector2 position)
+        {
+            main.level.SetTileCovered(main.player.Position, CoveredBy.Nothing);
+            main.player.Position = position;
+            main.player.UpdatePlayerTileVisibility();
+        }
+
+        /// <summary>
+        /// Waits a turn (A) that ends on the given turn.
+        /// </summary>
+        void WaitFrom(Main main, int turn)
+        {
+            game.Do(() => main.player.TotalTurns = turn - 1);
+            game.Tap(GameHarness.Enter);
+        }
+
+        static object Static(Type type, string field)
+        {
+            return type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>

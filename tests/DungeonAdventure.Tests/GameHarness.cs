@@ -214,33 +214,68 @@ namespace rogue.Tests
     }
 
     /// <summary>
-    /// Key presses that wait for the game to see each key go down and up: when frames run late,
-    /// several updates share one read of the keyboard, and a press counted in updates can be lost
-    /// or held long enough to repeat.
+    /// Key presses that last one read of the keyboard whatever the frame rate: a key held over
+    /// frames that run late repeats (the game repeats a held input after half a second), and a
+    /// press and release read together are lost.
     /// </summary>
     public static class GameHarnessKeys
     {
         /// <summary>
-        /// Presses a key for one update, while holding another key if held is not 0 (X for a dash,
-        /// a direction for a sure move).
+        /// Presses a key, while holding another key if held is not 0 (X for a dash, a direction for
+        /// a sure move), and returns once the game has acted on it.
         /// </summary>
         public static void Tap(this GameHarness game, int sdlKeycode, int held = 0)
         {
             if (held != 0)
-                Push(game, held, true);
-            Push(game, sdlKeycode, true);
-            game.Frames(1);
-            Push(game, sdlKeycode, false);
+                Push(game, held, 0x300u);
+            KeyRelease release = game.Do(() => new KeyRelease(game, sdlKeycode));
+            game.PushKey(0x300, sdlKeycode);
+            game.WaitFor(() => release.Done && PressedKeys() == (held != 0 ? 1 : 0), "the key press");
+            game.Do(() => game.Game.Components.Remove(release));
             if (held != 0)
-                Push(game, held, false);
+                Push(game, held, 0x301u);
             game.Frames(1);
         }
 
-        static void Push(GameHarness game, int sdlKeycode, bool down)
+        static void Push(GameHarness game, int sdlKeycode, uint type)
         {
-            int before = game.Do(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount());
-            game.PushKey(down ? 0x300u : 0x301u, sdlKeycode);
-            game.WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() != before, "the key " + (down ? "down" : "up"));
+            int before = game.Do(PressedKeys);
+            game.PushKey(type, sdlKeycode);
+            game.WaitFor(() => PressedKeys() != before, "the key");
+        }
+
+        static int PressedKeys()
+        {
+            return Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount();
+        }
+
+        /// <summary>
+        /// Releases the key in the first update that reads it down; the release is read at the
+        /// next poll of the keyboard.
+        /// </summary>
+        class KeyRelease : GameComponent
+        {
+            readonly GameHarness game;
+            readonly int key, before;
+            public bool Done;
+
+            public KeyRelease(GameHarness game, int key) : base(game.Game)
+            {
+                this.game = game;
+                this.key = key;
+                before = PressedKeys();
+                UpdateOrder = int.MinValue;
+                game.Game.Components.Add(this);
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (!Done && PressedKeys() > before)
+                {
+                    game.PushKey(0x301, key);
+                    Done = true;
+                }
+            }
         }
     }
 }
