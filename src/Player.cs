@@ -1263,8 +1263,6 @@ namespace rogue
                 else
                     s = override_msg;
                 messageDisplay.ShowMessage(s);
-                //load death screen
-                main.EScreen();
                 // The save is deleted before the death screen, so a dead character cannot be
                 // resumed.
                 SaveGameComponent.DELETEGAME();
@@ -1278,7 +1276,8 @@ namespace rogue
                     PlayerIndexExtensions.NameFromPlayer((PlayerIndex)this.main.ControllingPlayer) + "#" + description.gender + " " + description.GetRaceIsh() + " " + description.occupation,
                     Gold, "1" + main.level.CURRENT_LEVEL.ToString(), false, out dt);
                 // The gameplay screen is drawn once into an off-screen target, which gives the
-                // death screen a snapshot of the final frame.
+                // death screen a snapshot of the final frame. It is drawn before it exits: an
+                // exiting gameplay screen draws nothing.
                 RenderTarget2D tex = new RenderTarget2D(screenManager.GraphicsDevice, screenManager.GraphicsDevice.Viewport.Width, screenManager.GraphicsDevice.Viewport.Height, false, SurfaceFormat.Color, DepthFormat.None);
                 
                 screenManager.GraphicsDevice.SetRenderTarget(tex);
@@ -1293,6 +1292,8 @@ namespace rogue
                 // The render target has to be unset before it can be read as a texture.
                 screenManager.GraphicsDevice.SetRenderTarget(null);
                 Texture2D text = tex;
+                //load death screen
+                main.EScreen();
                 screenManager.AddScreen(new DeathScreen(text), (PlayerIndex)this.main.ControllingPlayer);
             }
 

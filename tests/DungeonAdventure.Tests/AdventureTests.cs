@@ -26,7 +26,7 @@ namespace rogue.Tests
         readonly Vignette vignette;
 
         const int Home = 0x4000004A, End = 0x4000004D;
-        const int NumPad4 = 0x4000005C, NumPad5 = 0x4000005D;
+        const int NumPad4 = 0x4000005C, NumPad5 = 0x4000005D, NumPadPlus = 0x40000057;
 
         public AdventureTests(GameHarness harness)
         {
@@ -186,7 +186,8 @@ namespace rogue.Tests
         {
             Main main = NewAdventure();
             game.Do(() => Place(main, main.level.staircases[0].position));
-            game.Tap(GameHarness.PageUp);
+            UseKeyboard();
+            game.Tap(NumPadPlus);
             Assert.Equal(new object[] { 2, TileType.Floor, 1 },
                          game.Do(() => new object[] { main.level.CURRENT_LEVEL, main.level.GetTileFromPosition(main.player.Position).tileType, main.level.staircases.Count }));
             Assert.NotEmpty(game.Do(() => Path(main, main.player.Position, main.level.staircases[0].position)));
