@@ -177,7 +177,8 @@ namespace rogue
 
             // Wait until the storage device has been selected.
             // We know it was successful since we check up top.
-            if (waitingforstorage && !Guide.IsVisible)
+            // The selector may close before StorageComponent has taken its result (IsRequested).
+            if (waitingforstorage && !Guide.IsVisible && StorageComponent.GetStorageState() != StorageDeviceState.IsRequested)
             {
                 if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
                 {

@@ -490,6 +490,7 @@ namespace rogue
         //--------------------------------------------------------------//
         //                             A.I.                             //
         //--------------------------------------------------------------//
+        [System.Xml.Serialization.XmlIgnore]
         public Thread AI_GetDestinationThread { get; set; }
         public void AIUpdate()
         {
@@ -1660,6 +1661,7 @@ namespace rogue
             else
                 messageDisplay.ShowMessage("you can't, it's cursed");
         }
+        [System.Xml.Serialization.XmlIgnore]
         public int ItemsDropped{get;private set;}
         /// <summary>
         /// This drops at most one marked item per move, and only onto a tile holding no item. For

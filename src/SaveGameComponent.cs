@@ -171,9 +171,8 @@ namespace rogue
             catch { }
         }
         /// <summary>
-        /// Appends to the existing door, passage, room and staircase lists without clearing them
-        /// first. If the file is short or missing, the exception is swallowed and the level is left
-        /// partly loaded.
+        /// Replaces the door, passage, room and staircase lists of the level built at start. If the
+        /// file is short or missing, the exception is swallowed and the level is left partly loaded.
         /// </summary>
         static void LoadLevel(StorageContainer sc)
         {
@@ -184,6 +183,10 @@ namespace rogue
                 using (FileStream file = File.Open(path, FileMode.Open))
                 {
                     BinaryReader read = new BinaryReader(file);
+                    main.level.doors.Clear();
+                    main.level.passages.Clear();
+                    main.level.rooms.Clear();
+                    main.level.staircases.Clear();
 
                     int DoorCount = read.ReadInt32();
                     for (int i = 0; i < DoorCount; ++i)
@@ -404,14 +407,21 @@ namespace rogue
                 StorageDevice storageDevice = StorageComponent.GetStorageDevice();
                 using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
                 {
-                    // Only this list of files is removed. Saved data under other names, including
-                    // map.dat and the equipment files, is left on the device.
+                    // Every file SAVEGAME writes is removed.
                     DeleteData(FileNamePrefix + "player.xml", s);
                     DeleteData(FileNamePrefix + "monster.xml", s);
-                    DeleteData(FileNamePrefix + "map.xml", s);
+                    DeleteData(FileNamePrefix + "carried_items.xml", s);
+                    DeleteData(FileNamePrefix + "equipped_weapon.xml", s);
+                    DeleteData(FileNamePrefix + "equipped_armor.xml", s);
+                    DeleteData(FileNamePrefix + "equipped_rings.xml", s);
+                    DeleteData(FileNamePrefix + "current_level.xml", s);
+                    DeleteData(FileNamePrefix + "skeletons.xml", s);
+                    DeleteData(FileNamePrefix + "map.dat", s);
                     DeleteData(FileNamePrefix + "items.xml", s);
                     DeleteData(FileNamePrefix + "turns.xml", s);
                     DeleteData(FileNamePrefix + "cookie.dat", s);
+                    // Death deletes the save too, so the main menu must stop offering Continue.
+                    MainMenuScreen.IsSaveThere = false;
                 }
             }
             catch { }

@@ -128,7 +128,7 @@ namespace rogue.Tests
         public const int Right = 0x4000004F, Left = 0x40000050, Down = 0x40000051, Up = 0x40000052;
         public const int PageUp = 0x4000004B, PageDown = 0x4000004E;
 
-        unsafe void PushKey(uint type, int keycode)
+        internal unsafe void PushKey(uint type, int keycode)
         {
             IntPtr sdl = (IntPtr)typeof(Game).Assembly.GetType("Sdl")
                 .GetField("NativeLibrary", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
@@ -153,7 +153,10 @@ namespace rogue.Tests
             for (int i = 0; i < 20 && Screen<ChooseControllerScreen>() != null; i++)
                 Press(Space);
             WaitFor(() => Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu", 120);
+            reachedMainMenu = true;
         }
+
+        bool reachedMainMenu;
 
         /// <summary>
         /// Ends whatever is on screen and shows the main menu with a new demo, so a test starts
@@ -161,7 +164,9 @@ namespace rogue.Tests
         /// </summary>
         public void ResetToMainMenu()
         {
-            ToMainMenu();
+            // Past the start screens once, a test may have left any screen up, a game included.
+            if (!reachedMainMenu)
+                ToMainMenu();
             Do(() =>
             {
                 foreach (GameScreen s in Screens.GetScreens())
@@ -206,5 +211,71 @@ namespace rogue.Tests
     [CollectionDefinition("game")]
     public class GameCollection : ICollectionFixture<GameHarness>
     {
+    }
+
+    /// <summary>
+    /// Key presses that last one read of the keyboard whatever the frame rate: a key held over
+    /// frames that run late repeats (the game repeats a held input after half a second), and a
+    /// press and release read together are lost.
+    /// </summary>
+    public static class GameHarnessKeys
+    {
+        /// <summary>
+        /// Presses a key, while holding another key if held is not 0 (X for a dash, a direction for
+        /// a sure move), and returns once the game has acted on it.
+        /// </summary>
+        public static void Tap(this GameHarness game, int sdlKeycode, int held = 0)
+        {
+            if (held != 0)
+                Push(game, held, 0x300u);
+            KeyRelease release = game.Do(() => new KeyRelease(game, sdlKeycode));
+            game.PushKey(0x300, sdlKeycode);
+            game.WaitFor(() => release.Done && PressedKeys() == (held != 0 ? 1 : 0), "the key press");
+            game.Do(() => game.Game.Components.Remove(release));
+            if (held != 0)
+                Push(game, held, 0x301u);
+            game.Frames(1);
+        }
+
+        static void Push(GameHarness game, int sdlKeycode, uint type)
+        {
+            int before = game.Do(PressedKeys);
+            game.PushKey(type, sdlKeycode);
+            game.WaitFor(() => PressedKeys() != before, "the key");
+        }
+
+        static int PressedKeys()
+        {
+            return Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount();
+        }
+
+        /// <summary>
+        /// Releases the key in the first update that reads it down; the release is read at the
+        /// next poll of the keyboard.
+        /// </summary>
+        class KeyRelease : GameComponent
+        {
+            readonly GameHarness game;
+            readonly int key, before;
+            public bool Done;
+
+            public KeyRelease(GameHarness game, int key) : base(game.Game)
+            {
+                this.game = game;
+                this.key = key;
+                before = PressedKeys();
+                UpdateOrder = int.MinValue;
+                game.Game.Components.Add(this);
+            }
+
+            public override void Update(GameTime gameTime)
+            {
+                if (!Done && PressedKeys() > before)
+                {
+                    game.PushKey(0x301, key);
+                    Done = true;
+                }
+            }
+        }
     }
 }
