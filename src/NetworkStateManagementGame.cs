@@ -151,9 +151,11 @@ namespace rogue
         {
             try
             {
-                // Not disposed: MonoGame cannot start another Game in this process once one has
-                // been disposed, and the crash screen below is another Game.
-                new NetworkStateManagementGame().Run();
+                // Disposed only after a normal end: MonoGame cannot start another Game in this
+                // process once one has been disposed, and the crash screen below is another Game.
+                NetworkStateManagementGame game = new NetworkStateManagementGame();
+                game.Run();
+                game.Dispose();
             }
             catch (Exception e)
             {
