@@ -694,13 +694,10 @@ namespace rogue
                     }
                 }
 
-                if (Control.Input.buttonhit_B)
-                {
-                    Exit();
-                }
                 if (Control.Input.buttonhit_X)
                 {
                     Reset();
+                    changedOptions = true;
                 }
             }
         }
@@ -736,8 +733,17 @@ namespace rogue
             }
             else
             {
+                ScreenManager.buttonComponent.ReleasePrompts();
                 ExitScreen();
             }
+        }
+
+        /// <summary>
+        /// B leaves through Exit, so the options are saved once before the screen closes.
+        /// </summary>
+        protected override void OnCancel(PlayerIndex playerIndex)
+        {
+            Exit();
         }
 
 
