@@ -326,6 +326,9 @@ namespace rogue
         /// </summary>
         public static void SaveOptions()
         {
+            // The device is the one StorageComponent already holds, so no selector is shown and
+            // the callback runs at once.
+            SaveOptionsCallback(null);
         }
 
         /// <summary>
@@ -368,6 +371,7 @@ namespace rogue
         /// </summary>
         public static void LoadOptions()
         {
+            LoadOptionsCallback(null);
         }
 
         /// <summary>
@@ -375,6 +379,28 @@ namespace rogue
         /// </summary>
         public static void LoadOptionsCallback(IAsyncResult result)
         {
+            // Reads only when storage reports Ready and options.xml exists; otherwise Options
+            // keeps its values and no error is raised.
+            if (StorageComponent.GetStorageState() == StorageDeviceState.IsReady)
+            {
+                try
+                {
+                    using (StorageContainer container = StorageComponent.GetStorageDevice().OpenContainer(OptionsContainerPath))
+                    {
+                        string filename = Path.Combine(container.Path, "options.xml");
+
+                        if (File.Exists(filename))
+                        {
+                            using (FileStream filestream = File.OpenRead(filename))
+                            {
+                                XmlSerializer XMLCerial = new XmlSerializer(typeof(List<int>));
+                                Options = (List<int>)XMLCerial.Deserialize(filestream);
+                            }
+                        }
+                    }
+                }
+                catch { }
+            }
         }
 
         #endregion
