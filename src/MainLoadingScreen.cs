@@ -98,9 +98,11 @@ namespace rogue
                 waitingForStorageSelection = false;
 
                 // Runs on a pool thread. Control and ColorPref load here, after a storage device
-                // may have been chosen.
+                // may have been chosen. Player.Load comes first: ColorPref.Load refreshes the
+                // player's font, which needs the content Player.Load hands over.
                 ThreadPool.QueueUserWorkItem((a) =>
                 {
+                    Player.Load(Content);
                     Control.Load();
                     ColorPref.Load();
                     SoundComponent.StartMusic(GameMusic.Menu);
@@ -111,8 +113,6 @@ namespace rogue
                     HowToPlayScreen.LoadStaticContent(Content, this.ScreenManager.GraphicsDevice.Viewport, this.ScreenManager.GraphicsDevice);
                     MessageBoxScreen.Load(Content);
                     VignetteManager.Load(Content, this.ScreenManager.SpriteBatch);
-                    
-                    Player.Load(Content);
 
                     FinsihedStorage = true;
                     TimeSinceRequestedStorageDevice = Millisecs;
