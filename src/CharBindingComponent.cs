@@ -47,7 +47,7 @@ namespace rogue
 
         /// <summary>
         /// Returns true only when storage is ready, the file exists and it deserializes. A missing
-        /// file, a storage state other than Success, or any exception all return false.
+        /// file, a storage state other than IsReady, or any exception all return false.
         /// </summary>
         private static bool LoadUserSucessful()
         {

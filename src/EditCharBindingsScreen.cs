@@ -270,7 +270,8 @@ namespace rogue
             base.Draw(gameTime);
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            spriteBatch.Begin();
+            // Rows fade with new Color(c, alpha), which is not premultiplied.
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             int index = 0;
 

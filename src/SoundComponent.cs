@@ -54,8 +54,7 @@ namespace rogue
                 }
                 else
                 {
-                    // Any mode other than Off lands here, but StartMusic itself returns unless the
-                    // mode is On1.
+                    // Music was switched back on: start the track for where the player is.
                     if (IsInGame)
                         StartMusic(GameMusic.Game);
                     else
@@ -168,7 +167,7 @@ namespace rogue
 
         public static void StartMusic(GameMusic musicToPlay)
         {
-            // Music plays only in mode On1; other non-Off modes leave the current cue as is.
+            // Music plays only in mode On.
             if (ColorPref.MusicMode != MusicMode.On)
                 return;
 
