@@ -201,6 +201,20 @@ namespace rogue.Tests
                     a();
             }
         }
+
+        /// <summary>
+        /// A press the game sees on exactly one frame or a few: down until a frame has read it, then up.
+        /// Press holds for a count of test actions, and several can run in one frame, so a short Press
+        /// may go unseen and a long one may repeat.
+        /// </summary>
+        public void Tap(int sdlKeycode)
+        {
+            PushKey(0x300, sdlKeycode);
+            WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() > 0, "the key down");
+            PushKey(0x301, sdlKeycode);
+            WaitFor(() => Microsoft.Xna.Framework.Input.Keyboard.GetState().GetPressedKeyCount() == 0, "the key up");
+            Frames(2);
+        }
     }
 
     [CollectionDefinition("game")]
