@@ -298,7 +298,7 @@ namespace rogue
                 // content has loaded.
                 if (ContentHasLoaded && spriteBatch != null)
                 {
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                     spriteBatch.Draw(b.texture, rect, new Color(Color.White, b.Alpha));
                     // The 5-pixel offset here must stay equal to the gap counted in
                     // GetTotalLength, or right-aligned labels will not line up.

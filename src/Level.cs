@@ -107,7 +107,7 @@ namespace rogue
             spriteSheet_MonoSprites = sheets.Load<SpriteSheet>("SpriteSheet_monoSprites");
 
             // Pure black and this one background colour become fully transparent. Every pixel is
-            // read and written one at a time, so this runs once at load and not per frame.
+            // visited, so this runs once at load and not per frame.
             AddMasksToSpriteSheet(spriteSheet_Sprites);
             AddMasksToSpriteSheet(spriteSheet_MonoSprites);
             // This must run after the masks, because it recolours only pixels with alpha above

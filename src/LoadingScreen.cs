@@ -192,7 +192,7 @@ namespace rogue
                 //animation
                 rot = ((float)(loadAnimationTimer.TotalSeconds * 5.0d) % 360);
 
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 spriteBatch.DrawString(font, message, new Vector2(textPosition.X, 550), color);
                 spriteBatch.Draw(BackgroundASCIIFireworksScreen.backgroundTexture,
                                     new Vector2(viewport.TitleSafeArea.Center.X, 350),

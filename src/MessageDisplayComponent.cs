@@ -134,7 +134,7 @@ namespace rogue
                     var safe = SafeArea;
                     Vector2 position = new Vector2(safe.Left,SafeArea.Top);
 
-                    spriteBatch.Begin();
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     foreach (NotificationMessage message in messages)
                     {
