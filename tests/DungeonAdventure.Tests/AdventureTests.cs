@@ -246,6 +246,15 @@ namespace rogue.Tests
             });
             game.Tap(GameHarness.Enter);
             game.WaitFor(() => game.Screens.GetScreens().Any(s => s is DeathScreen), "the death screen");
+            Color[] lastFrame = game.Do(() =>
+            {
+                Texture2D shot = (Texture2D)typeof(DeathScreen).GetField("prevScreen", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(game.Screens.GetScreens().OfType<DeathScreen>().First());
+                Color[] pixels = new Color[shot.Width * shot.Height];
+                shot.GetData(pixels);
+                return pixels;
+            });
+            Assert.Contains(lastFrame, c => c.R > 0);
             Assert.Equal(new object[] { "killed by a bat", 1, 1, 4321 },
                          new object[] { PlayerDeathAttributes.killedByWhat, PlayerDeathAttributes.Floor, PlayerDeathAttributes.Level, PlayerDeathAttributes.Gold });
             Highscore[] scores = new Highscore[100];
@@ -313,6 +322,27 @@ namespace rogue.Tests
                 r = Stats.Fight(ref you, ref it);
                 Assert.Equal(new object[] { false, false }, new object[] { r.p2Alive, r.p2Hit });
             });
+        }
+
+        [Fact]
+        public void TheFullVersionGoesOnBelowTheSecondFloor()
+        {
+            Main main = NewAdventure();
+            try
+            {
+                game.Do(() =>
+                {
+                    Guide.SimulateTrialMode = false;
+                    main.level.CURRENT_LEVEL = 2;
+                    Place(main, main.level.staircases[0].position);
+                });
+                game.Tap(Home);
+                Assert.Equal(new object[] { 3, false }, game.Do(() => new object[] { main.level.CURRENT_LEVEL, game.Screens.GetScreens().Any(s => s is BuyMeNagScreen) }));
+            }
+            finally
+            {
+                game.Do(() => Guide.SimulateTrialMode = true);
+            }
         }
 
         [Fact]
