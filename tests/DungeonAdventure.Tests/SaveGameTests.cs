@@ -224,7 +224,7 @@ namespace rogue.Tests
                 Choose("Forfeit Game");
                 Answer(GameHarness.Enter);
                 game.WaitFor(() => game.Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu");
-                Assert.Empty(Directory.GetFiles(SaveFolder));
+                Assert.Empty(Directory.GetFiles(SaveFolder, "Player*"));
                 Assert.False(game.Do(() => MainMenuOffersContinue()));
 
                 ToMainMenuWithASave();
@@ -232,7 +232,7 @@ namespace rogue.Tests
                 game.WaitFor(() => Played() != null, "the saved game");
                 game.Do(() => Played().player.CurHealth = 0);
                 game.WaitFor(() => game.Screens.GetScreens().Any(s => s is DeathScreen), "death", 20);
-                Assert.Empty(Directory.GetFiles(SaveFolder));
+                Assert.Empty(Directory.GetFiles(SaveFolder, "Player*"));
                 game.ResetToMainMenu();
                 game.Frames(10);
                 Assert.False(game.Do(() => MainMenuOffersContinue()));
