@@ -282,7 +282,7 @@ namespace rogue
             foreach (AwardPopUp _awardPopUp in awardPopUps) {
                 // One Begin/End pair per pop-up; several pop-ups are drawn at the same place, on
                 // top of each other.
-                spriteBatch.Begin();
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 spriteBatch.Draw(_awardPopUp.image, new Rectangle((int)Position.X, (int)Position.Y, (int)(_awardPopUp.image.Width * _awardPopUp.scale), (int)(_awardPopUp.image.Height * _awardPopUp.scale)), null, new Color(Color.White, _awardPopUp.Alpha), 0f, new Vector2(_awardPopUp.image.Width / 2, _awardPopUp.image.Height / 2), SpriteEffects.None, 0f);
                 Vector2 c = new Vector2((Font.MeasureString(_awardPopUp.curTitle).X / 2f), Font.MeasureString(_awardPopUp.curTitle).Y / 2f);
                 spriteBatch.DrawString(Font, _awardPopUp.curTitle, Position, new Color(Color.White, _awardPopUp.TextAlpha), 0f, c, _awardPopUp.scale, SpriteEffects.None, 0f);
@@ -414,7 +414,7 @@ namespace rogue
                 public override void Draw(GameTime gameTime) {
                     base.Draw(gameTime);
                     SpriteBatch sb = ScreenManager.SpriteBatch;
-                    sb.Begin();
+                    sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
                     int loaded = 0;
                     // Vertical offset that centres one line of text on the award image.

@@ -50,6 +50,7 @@ namespace rogue {
             if (player.CurHealth == player.MaxHealth && HealthHitOne) {
                 HealthIsFull = true;
             }
+            if (HealthIsFull) Award("Nothing's Going to Keep You Down");
             bool youareWearingACursedItem = false;
             foreach (Item item in player.ItemsCarried) {
                 if (item.Cursed && player.IsWearing(item)) {

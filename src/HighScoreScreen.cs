@@ -726,7 +726,7 @@ namespace rogue
             Rectangle saferect = SafeRect;
 
 			SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-			spriteBatch.Begin();
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             DrawArrows(spriteBatch);
 

@@ -310,10 +310,12 @@ namespace rogue
 
         /// <summary>
         /// Reads the file if a read is pending, then writes the table if it changed. Does nothing
-        /// unless storage is ready. The caller holds the lock.
+        /// unless storage is ready and there is something to do. The caller holds the lock.
         /// </summary>
         private void SyncWithStorage()
         {
+            if (!loadPending && !dirty)
+                return;
             if (StorageComponent.GetStorageState() != StorageDeviceState.IsReady)
                 return;
 
