@@ -201,6 +201,24 @@ namespace rogue.Tests
                     a();
             }
         }
+
+        /// <summary>
+        /// Holds a key until the game shows it took the press, then lets go: a slow frame rate
+        /// can neither drop the press nor hold it into a button's repeat.
+        /// </summary>
+        public void PressUntil(int sdlKeycode, Func<bool> taken, string what)
+        {
+            PushKey(0x300, sdlKeycode);
+            try
+            {
+                WaitFor(taken, what);
+            }
+            finally
+            {
+                PushKey(0x301, sdlKeycode);
+                Frames(3);
+            }
+        }
     }
 
     [CollectionDefinition("game")]
