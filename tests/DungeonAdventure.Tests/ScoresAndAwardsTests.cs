@@ -25,11 +25,26 @@ namespace rogue.Tests
         }
 
         /// <summary>
+        /// As the harness's ResetToMainMenu, also from a game a test left running or from the
+        /// full-screen demo the menu idles into: a menu put on top lets the harness find one.
+        /// </summary>
+        void ResetToMainMenu()
+        {
+            game.Do(() =>
+            {
+                if (!game.Screens.GetScreens().Any(s => s is MainMenuScreen || s is ChooseControllerScreen) &&
+                    game.Screens.GetScreens().OfType<GameplayScreen>().Any(g => g.IsFullScreen || (g.main != null && !g.main.AttractMode)))
+                    game.Screens.AddScreen(new MainMenuScreen(), PlayerIndex.One);
+            });
+            game.ResetToMainMenu();
+        }
+
+        /// <summary>
         /// Starts a new adventure on floor 1, as Begin your Adventure does once the tutorial is done.
         /// </summary>
         Main NewGame()
         {
-            game.ResetToMainMenu();
+            ResetToMainMenu();
             game.Do(() =>
             {
                 ColorPref.TutorialState = TutorialState.Completed;
@@ -101,7 +116,7 @@ namespace rogue.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                game.ResetToMainMenu();
+                ResetToMainMenu();
                 Choose(entry, () => game.Screens.GetScreens().Any(isScreen), entry);
                 GameScreen screen = game.Do(() => game.Screens.GetScreens().Last(isScreen));
                 use(screen);
@@ -112,7 +127,7 @@ namespace rogue.Tests
             {
                 Guide.SimulateTrialMode = true;
             }
-            game.ResetToMainMenu();
+            ResetToMainMenu();
             Choose(entry, () => Showing<BuyMeNagScreen>(), "the nag screen");
         }
 
@@ -182,12 +197,14 @@ namespace rogue.Tests
                 return titles.Select(t => award(t).HasGotten ? award(t).gotWhen : DateTime.MinValue).ToArray();
             });
             Assert.Equal(got, readBack);
+            // Leaves the game for the next test, which may expect the main menu.
+            ResetToMainMenu();
         }
 
         [Fact]
         public void TopAdventurersListsScoresAndTakesItsButtons()
         {
-            game.ToMainMenu();
+            ResetToMainMenu();
             game.Do(() =>
             {
                 DateTime when;
@@ -220,7 +237,7 @@ namespace rogue.Tests
         public void ScoresAreKeptBestFirstFilteredByModeAndByPlayerWithoutRepeats()
         {
             const string container = "Dungeon Adventure - Highscores rules";
-            game.ResetToMainMenu();
+            ResetToMainMenu();
             string file = WithNewHighscoreComponent(container, h =>
             {
                 DateTime when;
