@@ -184,6 +184,7 @@ namespace rogue.Tests
             game.PressUntil(GameHarness.PageUp, () => main.level.CURRENT_LEVEL == 2, "LB down the stairs");
             // Down to 1 hp, then healed to full.
             game.Do(() => main.player.CurHealth = 1);
+            game.Frames(10);
             game.Do(() => main.player.CurHealth = main.player.MaxHealth);
             game.WaitFor(() => titles.All(t => award(t).HasGotten), "both awards");
             DateTime[] got = game.Do(() => titles.Select(t => award(t).gotWhen).ToArray());
