@@ -10,7 +10,7 @@ using Xunit;
 namespace rogue.Tests
 {
     /// <summary>
-    /// Issue 7: the high score table and the awards, through the running game.
+    /// The high score table and the awards, through the running game.
     /// </summary>
     [Collection("game")]
     public class ScoresAndAwardsTests
@@ -25,26 +25,11 @@ namespace rogue.Tests
         }
 
         /// <summary>
-        /// As the harness's ResetToMainMenu, also from a game a test left running or from the
-        /// full-screen demo the menu idles into: a menu put on top lets the harness find one.
-        /// </summary>
-        void ResetToMainMenu()
-        {
-            game.Do(() =>
-            {
-                if (!game.Screens.GetScreens().Any(s => s is MainMenuScreen || s is ChooseControllerScreen) &&
-                    game.Screens.GetScreens().OfType<GameplayScreen>().Any(g => g.IsFullScreen || (g.main != null && !g.main.AttractMode)))
-                    game.Screens.AddScreen(new MainMenuScreen(), PlayerIndex.One);
-            });
-            game.ResetToMainMenu();
-        }
-
-        /// <summary>
         /// Starts a new adventure on floor 1, as Begin your Adventure does once the tutorial is done.
         /// </summary>
         Main NewGame()
         {
-            ResetToMainMenu();
+            game.ResetToMainMenu();
             game.Do(() =>
             {
                 ColorPref.TutorialState = TutorialState.Completed;
@@ -116,7 +101,7 @@ namespace rogue.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                ResetToMainMenu();
+                game.ResetToMainMenu();
                 Choose(entry, () => game.Screens.GetScreens().Any(isScreen), entry);
                 GameScreen screen = game.Do(() => game.Screens.GetScreens().Last(isScreen));
                 use(screen);
@@ -127,7 +112,7 @@ namespace rogue.Tests
             {
                 Guide.SimulateTrialMode = true;
             }
-            ResetToMainMenu();
+            game.ResetToMainMenu();
             Choose(entry, () => Showing<BuyMeNagScreen>(), "the nag screen");
         }
 
@@ -199,13 +184,13 @@ namespace rogue.Tests
             });
             Assert.Equal(got, readBack);
             // Leaves the game for the next test, which may expect the main menu.
-            ResetToMainMenu();
+            game.ResetToMainMenu();
         }
 
         [Fact]
         public void TopAdventurersListsScoresAndTakesItsButtons()
         {
-            ResetToMainMenu();
+            game.ResetToMainMenu();
             game.Do(() =>
             {
                 DateTime when;
@@ -238,7 +223,7 @@ namespace rogue.Tests
         public void ScoresAreKeptBestFirstFilteredByModeAndByPlayerWithoutRepeats()
         {
             const string container = "Dungeon Adventure - Highscores rules";
-            ResetToMainMenu();
+            game.ResetToMainMenu();
             string file = WithNewHighscoreComponent(container, h =>
             {
                 DateTime when;
