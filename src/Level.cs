@@ -1812,6 +1812,7 @@ namespace rogue
                 foreach (Staircase s in staircases)
                 {
                     bool contains = false;
+                    SetTileCovered(s.position, CoveredBy.Nothing);
 
                     foreach (Room r in rooms)
                     {

@@ -473,6 +473,26 @@ namespace rogue.Tests
             });
         }
 
+        [Fact]
+        public void AnUnreachableStaircaseMovesToThePlayerAndLeavesNoStairBehind()
+        {
+            Main main = NewAdventure();
+            Corridor(main);
+            game.Do(() =>
+            {
+                for (int x = 0; x < 3; x++)
+                    for (int y = 0; y < 3; y++)
+                        main.level.SetTile(x, y, x == 1 && y == 1 ? TileType.Floor : TileType.VerticalWall);
+                main.level.staircases.Add(new Staircase { position = Vector2.One, direction = StaircaseDirection.Down });
+                main.level.SetTileCovered(Vector2.One, CoveredBy.Staircase);
+                main.level.CheckIfStaircaseIsReachable();
+
+                Vector2 stair = main.level.staircases[0].position;
+                Assert.NotEqual(Vector2.One, stair);
+                Assert.Equal(new[] { stair }, main.level.tiles.Cast<Tile>().Where(t => t.coveredBy == CoveredBy.Staircase).Select(t => t.position));
+            });
+        }
+
         #endregion
 
         #region Helpers
