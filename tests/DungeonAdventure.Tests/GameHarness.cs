@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -101,6 +102,24 @@ namespace rogue.Tests
         public ScreenManager Screens
         {
             get { return Game.Components.OfType<ScreenManager>().First(); }
+        }
+
+        /// <summary>
+        /// A menu's entries, which MenuScreen keeps to itself.
+        /// </summary>
+        internal static List<MenuEntry> Entries(MenuScreen menu)
+        {
+            return ((IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(menu)).ToList();
+        }
+
+        /// <summary>
+        /// Highlights the menu's entry of that text, as moving the cursor to it would.
+        /// </summary>
+        internal static void Select(MenuScreen menu, string text)
+        {
+            typeof(MenuScreen).GetProperty("SelectedEntry", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(menu, Entries(menu).FindIndex(e => e.Text == text));
         }
 
         public T Screen<T>() where T : GameScreen

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Xunit;
 
 namespace rogue.Tests
@@ -27,8 +26,7 @@ namespace rogue.Tests
         void MoveTo(string text)
         {
             MenuScreen menu = game.Screen<MenuScreen>();
-            int target = game.Do(() => ((IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries",
-                BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).ToList().FindIndex(e => e.Text.StartsWith(text)));
+            int target = game.Do(() => GameHarness.Entries(menu).FindIndex(e => e.Text.StartsWith(text)));
             Assert.True(target >= 0, text);
             for (int i = 0; i < target; i++)
                 game.Tap(GameHarness.Down);

@@ -35,15 +35,9 @@ namespace rogue.Tests
                 .Where(g => g.FinishedLoading && g.main != null && !g.main.AttractMode).Select(g => g.main).FirstOrDefault();
         }
 
-        static List<MenuEntry> Entries(MenuScreen menu)
-        {
-            return ((IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(menu)).ToList();
-        }
-
         bool MainMenuOffersContinue()
         {
-            return game.Screens.GetScreens().OfType<MainMenuScreen>().Any(m => Entries(m).Any(e => e.Text == Continue));
+            return game.Screens.GetScreens().OfType<MainMenuScreen>().Any(m => GameHarness.Entries(m).Any(e => e.Text == Continue));
         }
 
         /// <summary>
@@ -53,9 +47,8 @@ namespace rogue.Tests
         {
             MenuScreen menu = null;
             game.WaitFor(() => (menu = game.Screens.GetScreens().LastOrDefault() as MenuScreen) != null
-                && menu.ScreenState == ScreenState.Active && Entries(menu).Any(e => e.Text == text), "a menu with " + text);
-            game.Do(() => typeof(MenuScreen).GetProperty("SelectedEntry", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(menu, Entries(menu).FindIndex(e => e.Text == text)));
+                && menu.ScreenState == ScreenState.Active && GameHarness.Entries(menu).Any(e => e.Text == text), "a menu with " + text);
+            game.Do(() => GameHarness.Select(menu, text));
             for (int i = 0; i < 10 && game.Do(() => game.Screens.GetScreens().Last() == menu && !menu.IsExiting); i++)
                 game.Tap(GameHarness.Enter);
         }

@@ -85,9 +85,7 @@ namespace rogue.Tests
             }, "the main menu to take input");
             game.Do(() =>
             {
-                MainMenuScreen menu = game.Screens.GetScreens().OfType<MainMenuScreen>().Last();
-                var entries = (System.Collections.Generic.IList<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", hidden).GetValue(menu);
-                typeof(MenuScreen).GetProperty("SelectedEntry", hidden).SetValue(menu, entries.ToList().FindIndex(e => e.Text == text));
+                GameHarness.Select(game.Screens.GetScreens().OfType<MainMenuScreen>().Last(), text);
             });
             game.PressUntil(GameHarness.Enter, opened, what);
         }
