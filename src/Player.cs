@@ -1215,7 +1215,8 @@ namespace rogue
         }
         public void UpdateInput(bool buttonAhit, bool buttonXhit, bool buttonYhit)
         {
-            if (this.DisplayMenu)
+            // An empty pack has nothing for A, X or Y to act on.
+            if (this.DisplayMenu && ItemsCarried.Count > 0)
             {
                 if (buttonAhit)
                     this.EquipItem();
@@ -1893,9 +1894,9 @@ namespace rogue
 
             int ItemsOnThisScreen = 0;
 
-            // This needs at least one carried item. It is also the fallback shown when the
-            // selection matches no row.
-            Item item = ItemsCarried[0];
+            // The first item is the fallback shown when the selection matches no row. An empty
+            // pack has none, and no item panel is drawn.
+            Item item = ItemsCarried.Count > 0 ? ItemsCarried[0] : null;
 
             Color BGColor = Color.DarkBlue;
             if (ColorPref.ColorMode == ColorMode.Monochrome)
@@ -1934,6 +1935,12 @@ namespace rogue
                 new Vector2(smallItemYPos + 10, smallItemYPos2 - 70),
                 new Color(Color.White, (float)MenuAlpha));
 
+            int bX = sr.Right - 120;
+            int bY = sr.Bottom - 160;
+            spriteBatch.Draw(ButtonPromptsComponent.xboxButtonB, new Rectangle(bX, bY, 40, 40), new Color(Color.White, MenuAlpha));
+            spriteBatch.DrawString(screenManager.Font, "Back", new Vector2(bX + 40, bY + 5), new Color(Color.White, MenuAlpha));
+            if (item == null)
+                return;
             DrawOutlinedBox(spriteBatch, new Rectangle(smallItemYPos, smallItemYPos2, smallDescriptionWidth, smallDescriptionHeight), 1, 1, BGColor, ObColor, MenuAlpha);
             bool do_items = true;
             string itemDescription = "????";
@@ -1969,10 +1976,6 @@ namespace rogue
                     DrawStat(spriteBatch, "Dexterity", item.Modifier_Dexterity);
                 }
             }
-            int bX = sr.Right - 120;
-            int bY = sr.Bottom - 160;
-            spriteBatch.Draw(ButtonPromptsComponent.xboxButtonB, new Rectangle(bX, bY, 40, 40), new Color(Color.White, MenuAlpha));
-            spriteBatch.DrawString(screenManager.Font, "Back", new Vector2(bX + 40, bY + 5), new Color(Color.White, MenuAlpha));
         }
 
         private string ChopUp2(string s)

@@ -453,6 +453,31 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void AnEmptyPackStillOpensAndClosesAndTheGameGoesOn()
+        {
+            Main main = NewAdventure();
+            Corridor(main);
+            Item food = game.Do(() => main.player.ItemsCarried.First(i => i.itemType == ItemType.Food));
+            UseFromPack(main, food, GameHarness.Enter);
+            game.Tap(GameHarness.PageDown);
+            foreach (Item item in game.Do(() => main.player.ItemsCarried.ToArray()))
+            {
+                Choose(main, item);
+                game.Tap(GameHarness.KeyY);
+            }
+            game.Tap(GameHarness.Escape);
+            for (int i = 0; i < 3; i++)
+                game.Tap(GameHarness.Right);
+            Assert.Empty(main.player.ItemsCarried);
+
+            foreach (int key in new[] { GameHarness.PageDown, GameHarness.Enter, GameHarness.KeyX, GameHarness.KeyY, GameHarness.Escape, GameHarness.Right })
+                game.Tap(key);
+            game.Frames(30);
+            Assert.Equal(new object[] { false, true, new Vector2(24, 20) },
+                         game.Do(() => new object[] { main.player.DisplayMenu, main.gameplayScreen.IsActive, main.player.Position }));
+        }
+
+        [Fact]
         public void ANewGameLoadsTheSpriteSheetsAfreshSoTheStairKeepsItsLook()
         {
             Main main = NewAdventure();
