@@ -116,10 +116,9 @@ namespace rogue
                     foreach (Door d in main.level.doors)
                     {
                         writer.Write(d.Connected);
-                        // Each direction component is cast to a byte, so a negative direction such
-                        // as -1 is stored as 255 and read back as 255, not -1.
-                        writer.Write((byte)d.dir.X);
-                        writer.Write((byte)d.dir.Y);
+                        // Each direction component is a signed byte, so a direction of -1 is kept.
+                        writer.Write((sbyte)d.dir.X);
+                        writer.Write((sbyte)d.dir.Y);
                         writer.Write((int)d.position.X);
                         writer.Write((int)d.position.Y);
                         writer.Write(d.room.X); writer.Write(d.room.Y); writer.Write(d.room.Width); writer.Write(d.room.Height);
@@ -193,7 +192,7 @@ namespace rogue
                     {
                         Door d = new Door();
                         d.Connected = read.ReadBoolean();
-                        d.dir = new Vector2(read.ReadByte(), read.ReadByte());
+                        d.dir = new Vector2(read.ReadSByte(), read.ReadSByte());
                         d.position = new Vector2(read.ReadInt32(), read.ReadInt32());
                         d.room = new Rectangle(read.ReadInt32(), read.ReadInt32(), read.ReadInt32(), read.ReadInt32());
                         main.level.doors.Add(d);

@@ -124,7 +124,7 @@ namespace rogue.Tests
             }
         }
 
-        /// <summary>What the player sees of a game: floor, player, items, monsters and the map.</summary>
+        /// <summary>What the player sees of a game: floor, player, items, monsters and the map, with its doors' facings.</summary>
         static string Seen(Main m)
         {
             Player p = m.player;
@@ -136,6 +136,7 @@ namespace rogue.Tests
                 "items " + string.Join(",", m.staticItems.levelItems.Select(i => i.Name + i.position)),
                 "stairs " + string.Join(",", m.level.staircases.Select(s => s.direction + "" + s.position)),
                 "rooms " + m.level.rooms.Count + " doors " + m.level.doors.Count + " passages " + m.level.passages.Count,
+                "door facings " + string.Join(",", m.level.doors.Select(d => d.dir)),
                 "skeletons " + string.Join(",", m.level.skeletons.Select(s => s.MapPosition)),
                 "tiles " + string.Concat(m.level.tiles.Cast<Tile>().Select(t => (int)t.tileType + (t.Visible ? "v" : "-") + (int)t.coveredBy)));
         }
