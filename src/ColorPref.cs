@@ -58,7 +58,7 @@ namespace rogue
 
                         // FileMode.Create truncates an existing file, so each save fully replaces
                         // the previous one.
-                        FileStream stream = System.IO.File.Open(path, FileMode.Create);
+                        using FileStream stream = System.IO.File.Open(path, FileMode.Create);
                         // The file stores enum numbers, so existing enum members must keep their
                         // values and each enum must fit in a byte.
                         BinaryWriter bwr = new BinaryWriter(stream);
@@ -77,6 +77,7 @@ namespace rogue
                         bwr.Write((byte)TutorialState);
                         bwr.Write((byte)Vignette);
                         bwr.Write((byte)MessageDisplayFont);
+                        bwr.Write((byte)UseAvatarPicture);
 
                         bwr.Close();
 
@@ -106,7 +107,7 @@ namespace rogue
 
                         if (System.IO.File.Exists(path) == true)
                         {
-                            FileStream stream = System.IO.File.Open(path, FileMode.Open);
+                            using FileStream stream = System.IO.File.Open(path, FileMode.Open);
                             BinaryReader brr = new BinaryReader(stream);
 
                             // Every field is read before any is assigned, so a short file throws
@@ -122,6 +123,8 @@ namespace rogue
                             byte _TutorialState = brr.ReadByte();
                             byte _Vignette = brr.ReadByte();
                             byte _MessageDisplayFont = brr.ReadByte();
+                            // Files saved before this preference was stored end here and keep it.
+                            byte _UseAvatarPicture = stream.Position < stream.Length ? brr.ReadByte() : (byte)UseAvatarPicture;
 
                             // Bytes are cast without a range check, so a number outside an enum's
                             // members is kept as it is.
@@ -136,6 +139,7 @@ namespace rogue
                             TutorialState = (TutorialState)_TutorialState;
                             Vignette = (Vignette)_Vignette;
                             MessageDisplayFont = (MessageDisplayFont)_MessageDisplayFont;
+                            UseAvatarPicture = (UseAvatarPicture)_UseAvatarPicture;
 
                             brr.Close();
 

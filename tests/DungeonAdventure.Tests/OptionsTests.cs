@@ -110,6 +110,16 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void AvatarPictureChoiceSurvivesSaveAndLoad()
+        {
+            game.ResetToMainMenu();
+            game.Do(() => { ColorPref.UseAvatarPicture = UseAvatarPicture.No; ColorPref.Save(); });
+            game.Do(() => { ColorPref.UseAvatarPicture = UseAvatarPicture.Yes; ColorPref.Load(); });
+            Assert.Equal(UseAvatarPicture.No, game.Do(() => ColorPref.UseAvatarPicture));
+            game.Do(() => { ColorPref.UseAvatarPicture = UseAvatarPicture.Yes; ColorPref.Save(); });
+        }
+
+        [Fact]
         public void ChangeStorageDeviceMakesTheMainMenuCheckAgainForASave()
         {
             OpenOptions();
