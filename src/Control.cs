@@ -152,7 +152,7 @@ namespace rogue
 
                         if (System.IO.File.Exists(filepath) == true)
                         {
-                            System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Open);
+                            using System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Open);
                             System.IO.BinaryReader reader = new System.IO.BinaryReader(file);
 
                             byte b_curControllingDevice = reader.ReadByte();
@@ -191,7 +191,7 @@ namespace rogue
                     {
                         string filepath = System.IO.Path.Combine(container.Path, "controls.dat");
 
-                        System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Create);
+                        using System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Create);
                         System.IO.BinaryWriter writer = new System.IO.BinaryWriter(file);
 
                         writer.Write((byte)(int)CurrentControllingDevice);
