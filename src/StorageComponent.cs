@@ -62,7 +62,7 @@ namespace rogue{
                 try {
                     // If this throws, StorageDeviceRequested stays true with a null result, and
                     // the next Update's result.IsCompleted lands in the outer catch, which records
-                    // a cancel.
+                    // a cancel and raises OnCancel.
                     result = Guide.BeginShowStorageDeviceSelector(null, null);
                 } catch { // device selection prevented by app (ie: storage device access prevented while YN pending)
                     // do nothing
@@ -123,6 +123,7 @@ namespace rogue{
                 StorageDeviceRequested = false;
                 UserCancelledSelection = true;
                 WaitingForGuideToClose = false;
+                HasInitialized = true;
             }
             
             // Events fire only after a selection has completed at least once.
