@@ -20,7 +20,7 @@ namespace rogue
         Texture2D backTex;
         Thread savingThread = null;
         volatile bool saveGameExists = false;
-        bool saveCompleted = false;
+        volatile bool saveCompleted = false;
         bool saveSucessful = false;
         TimeSpan checkInterval = TimeSpan.FromSeconds(1);
         int timeSinceCheck = 0;
