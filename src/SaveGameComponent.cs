@@ -167,11 +167,12 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            // A map that can't be written fails the save, so the player is told to try again.
+            catch { throw; }
         }
         /// <summary>
         /// Replaces the door, passage, room and staircase lists of the level built at start. If the
-        /// file is short or missing, the exception is swallowed and the level is left partly loaded.
+        /// file is short or missing, the exception is passed on and the load fails.
         /// </summary>
         static void LoadLevel(StorageContainer sc)
         {
@@ -243,7 +244,7 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
 
@@ -280,8 +281,9 @@ namespace rogue
 
             StorageDevice storageDevice = StorageComponent.GetStorageDevice();
 
-            // ReadObject returns null on any failure. The casts to int below then throw
-            // NullReferenceException, and the List casts leave null fields.
+            // ReadObject returns null when a single object can't be read, as for an empty equipment
+            // slot. The casts to int below then throw NullReferenceException; a list that can't be
+            // read throws in ReadObject. Either fails the load.
             using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
             {
                 // first load the player
@@ -392,7 +394,11 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            catch
+            {
+                // A list is never null in play, so one that can't be read fails the load.
+                if (o is System.Collections.IList) throw;
+            }
             return obj;
         }
 
