@@ -95,8 +95,8 @@ namespace rogue
             safeRect = Game.GraphicsDevice.Viewport.TitleSafeArea;
             Position = new Vector2(safeRect.X + safeRect.Width / 2, safeRect.Y + safeRect.Height - (awardImg_P1.Height * 1f));
 
-            // Loads only once, and only after storage connects; on failure HasLoaded is reset so
-            // the next frame tries again.
+            // Loads only once, and only after storage connects; if the file can't be opened,
+            // HasLoaded is reset so the next frame tries again, but a damaged file is not reread.
             if (!HasLoaded && StorageComponent.GetStorageState() == StorageDeviceState.IsReady) {
                 HasLoaded = true;
                 try {
@@ -117,6 +117,8 @@ namespace rogue
                         }
                         container.Dispose();
                     }
+                } catch (InvalidOperationException) {
+                    // The file could not be parsed, and won't be on a later frame either.
                 } catch {
                     HasLoaded = false;
                 }
