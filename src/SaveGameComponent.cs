@@ -116,10 +116,9 @@ namespace rogue
                     foreach (Door d in main.level.doors)
                     {
                         writer.Write(d.Connected);
-                        // Each direction component is cast to a byte, so a negative direction such
-                        // as -1 is stored as 255 and read back as 255, not -1.
-                        writer.Write((byte)d.dir.X);
-                        writer.Write((byte)d.dir.Y);
+                        // Each direction component is a signed byte, so a direction of -1 is kept.
+                        writer.Write((sbyte)d.dir.X);
+                        writer.Write((sbyte)d.dir.Y);
                         writer.Write((int)d.position.X);
                         writer.Write((int)d.position.Y);
                         writer.Write(d.room.X); writer.Write(d.room.Y); writer.Write(d.room.Width); writer.Write(d.room.Height);
@@ -168,11 +167,12 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            // A map that can't be written fails the save, so the player is told to try again.
+            catch { throw; }
         }
         /// <summary>
         /// Replaces the door, passage, room and staircase lists of the level built at start. If the
-        /// file is short or missing, the exception is swallowed and the level is left partly loaded.
+        /// file is short or missing, the exception is passed on and the load fails.
         /// </summary>
         static void LoadLevel(StorageContainer sc)
         {
@@ -193,7 +193,7 @@ namespace rogue
                     {
                         Door d = new Door();
                         d.Connected = read.ReadBoolean();
-                        d.dir = new Vector2(read.ReadByte(), read.ReadByte());
+                        d.dir = new Vector2(read.ReadSByte(), read.ReadSByte());
                         d.position = new Vector2(read.ReadInt32(), read.ReadInt32());
                         d.room = new Rectangle(read.ReadInt32(), read.ReadInt32(), read.ReadInt32(), read.ReadInt32());
                         main.level.doors.Add(d);
@@ -244,7 +244,7 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
 
@@ -281,8 +281,9 @@ namespace rogue
 
             StorageDevice storageDevice = StorageComponent.GetStorageDevice();
 
-            // ReadObject returns null on any failure. The casts to int below then throw
-            // NullReferenceException, and the List casts leave null fields.
+            // ReadObject returns null when a single object can't be read, as for an empty equipment
+            // slot. The casts to int below then throw NullReferenceException; a list that can't be
+            // read throws in ReadObject. Either fails the load.
             using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
             {
                 // first load the player
@@ -393,7 +394,11 @@ namespace rogue
                     file.Close();
                 }
             }
-            catch { }
+            catch
+            {
+                // A list is never null in play, so one that can't be read fails the load.
+                if (o is System.Collections.IList) throw;
+            }
             return obj;
         }
 
