@@ -148,7 +148,7 @@ namespace rogue
             DrawOutlinedBox(SpriteBatch, Blank, rect, 2, 4, Color.Black, Color.White);
 
             SpriteBatch.DrawString(ScreenManager.Font, curMes, new Vector2(rect.Left + 10, rect.Top + 10), txtCol);
-            SpriteBatch.DrawString(ScreenManager.Font, cText, new Vector2(rect.Right - 10 - ScreenManager.Font.MeasureString(cText).X), txtCol);
+            SpriteBatch.DrawString(ScreenManager.Font, cText, new Vector2(rect.Right - 10 - ScreenManager.Font.MeasureString(cText).X, rect.Bottom - 50 - ScreenManager.Font.LineSpacing), txtCol);
             SpriteBatch.Draw(buttonA, new Rectangle(rect.Right - 50, rect.Bottom - 50, 40, 40), txtCol);
 
             SpriteBatch.End();

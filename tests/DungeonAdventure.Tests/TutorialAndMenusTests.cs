@@ -5,7 +5,9 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace rogue.Tests
@@ -95,6 +97,46 @@ namespace rogue.Tests
             }
             finally
             {
+                LoadMainMenu();
+            }
+        }
+
+        [Fact]
+        public void ATutorialMessageShowsItsContinuePromptInsideTheBox()
+        {
+            ToMenu();
+            Choose(8);
+            game.WaitFor(() => Showing<TutorialMessageScreen>(), "the welcome");
+            try
+            {
+                // Draws the message alone and counts lit pixels in the right half of the box,
+                // between its first lines and the A button.
+                int lit = game.Do(() =>
+                {
+                    TutorialMessageScreen message = game.Screens.GetScreens().OfType<TutorialMessageScreen>().Last();
+                    GraphicsDevice device = game.Game.GraphicsDevice;
+                    Rectangle safe = message.SafeRect;
+                    using (var target = new RenderTarget2D(device, safe.Right, safe.Bottom))
+                    {
+                        device.SetRenderTarget(target);
+                        device.Clear(Color.Black);
+                        message.Draw(new GameTime());
+                        device.SetRenderTarget(null);
+                        Color[] pixels = new Color[safe.Right * safe.Bottom];
+                        target.GetData(pixels);
+                        int count = 0;
+                        for (int y = safe.Center.Y + 100 + 3 * game.Screens.Font.LineSpacing; y < safe.Bottom - 50; y++)
+                            for (int x = safe.Center.X; x < safe.Right - 10; x++)
+                                if (pixels[y * safe.Right + x].R > 128)
+                                    count++;
+                        return count;
+                    }
+                });
+                Assert.True(lit > 0, "no continue prompt in the box");
+            }
+            finally
+            {
+                CloseTutorialMessages();
                 LoadMainMenu();
             }
         }
