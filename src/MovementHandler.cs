@@ -19,7 +19,7 @@ namespace rogue
 
         int firstTime;
         bool setFirstTime;
-        int secondTime;
+        long secondTime;
 
         public MovementHandler_Buttons(Buttons ButtonToHandle, TimeSpan FirstDelay, TimeSpan SecondDelay)
         {
@@ -74,9 +74,9 @@ namespace rogue
                 }
                 else if (Environment.TickCount >= firstTime + firstDelay.TotalMilliseconds)
                 {
-                    if (Environment.TickCount >= secondTime + secondDelay.TotalMilliseconds)
+                    if (Environment.TickCount64 >= secondTime + secondDelay.TotalMilliseconds)
                     {
-                        secondTime = Environment.TickCount;
+                        secondTime = Environment.TickCount64;
                         activeThisFrame = true;
                     }
                 }
@@ -107,7 +107,7 @@ namespace rogue
 
         int firstTime;
         bool setFirstTime;
-        int secondTime;
+        long secondTime;
 
         public MovementHandler_Keys(Keys KeyToHandle, TimeSpan FirstDelay, TimeSpan SecondDelay)
         {
@@ -155,9 +155,9 @@ namespace rogue
                 }
                 else if (Environment.TickCount >= firstTime + firstDelay.TotalMilliseconds)
                 {
-                    if (Environment.TickCount >= secondTime + secondDelay.TotalMilliseconds)
+                    if (Environment.TickCount64 >= secondTime + secondDelay.TotalMilliseconds)
                     {
-                        secondTime = Environment.TickCount;
+                        secondTime = Environment.TickCount64;
                         activeThisFrame = true;
                     }
                 }
@@ -188,7 +188,7 @@ namespace rogue
 
         int firstTime;
         bool setFirstTime;
-        int secondTime;
+        long secondTime;
 
         bool activeThisFrame;
 
@@ -234,6 +234,7 @@ namespace rogue
 
             mh1.Update(gamePad);
             mh2.Update(gamePad);
+            activeAtAll = gamePad.IsButtonDown(Button1, 0.5f) && gamePad.IsButtonDown(Button2, 0.5f);
 
             if (mh1.IsActive && mh2.IsActive)
             {
@@ -255,9 +256,9 @@ namespace rogue
                 }
                 else if (Environment.TickCount >= firstTime + firstDelay.TotalMilliseconds)
                 {
-                    if (Environment.TickCount >= secondTime + secondDelay.TotalMilliseconds)
+                    if (Environment.TickCount64 >= secondTime + secondDelay.TotalMilliseconds)
                     {
-                        secondTime = Environment.TickCount;
+                        secondTime = Environment.TickCount64;
                         activeThisFrame = true;
                     }
                 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 using SpriteSheetRuntime;
 using Xunit;
 
@@ -135,6 +136,30 @@ namespace rogue.Tests
             Assert.Equal(new object[] { p + new Vector2(6, 0), 7f }, game.Do(() => new object[] { main.player.Position, main.Scale }));
             game.Tap(End);
             Assert.Equal(4f, game.Do(() => main.Scale));
+        }
+
+        [Fact]
+        public void HoldingXAndTwoDirectionsDashesDiagonally()
+        {
+            Main main = NewAdventure();
+            Vector2 p = Corridor(main);
+            game.Do(() =>
+            {
+                for (int x = 10; x < 30; x++)
+                    main.level.SetTile(x, 17, TileType.HorizontalWall);
+            });
+            // X is held first, then both directions go down in the same frame.
+            Hold(GameHarness.KeyX);
+            Hold(GameHarness.Up, GameHarness.Right);
+            game.Frames(3);
+            game.Do(() =>
+            {
+                foreach (int key in new[] { GameHarness.Up, GameHarness.Right, GameHarness.KeyX })
+                    game.PushKey(0x301, key);
+            });
+            game.WaitFor(() => Keyboard.GetState().GetPressedKeyCount() == 0, "the keys to be released");
+            game.Frames(3);
+            Assert.Equal(p + new Vector2(2, -2), game.Do(() => main.player.Position));
         }
 
         [Fact]
@@ -617,6 +642,20 @@ namespace rogue.Tests
             Item item = Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == codeTag));
             main.player.PickupItem(item);
             return item;
+        }
+
+        /// <summary>
+        /// Presses the keys together and waits until the game reads them all down.
+        /// </summary>
+        void Hold(params int[] keys)
+        {
+            int before = game.Do(() => Keyboard.GetState().GetPressedKeyCount());
+            game.Do(() =>
+            {
+                foreach (int key in keys)
+                    game.PushKey(0x300, key);
+            });
+            game.WaitFor(() => Keyboard.GetState().GetPressedKeyCount() == before + keys.Length, "the keys");
         }
 
         static void Place(Main main, Vector2 position)
