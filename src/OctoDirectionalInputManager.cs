@@ -19,7 +19,7 @@ namespace rogue
 
 	    }
 
-        private int TimeSinceFirstMove = 0;
+        private long TimeSinceFirstMove = 0;
         private bool HasStartedTimer = false;
         private PlayerIndex IndexToWatch = PlayerIndex.One;
         private TimeSpan TimeToWaitForConfirmMove = TimeSpan.FromSeconds(0.1);
@@ -55,16 +55,16 @@ namespace rogue
 
             if (newInput != Vector2.Zero)
             {
-                // Environment.TickCount is in milliseconds; nothing is taken until 100 ms have
+                // Environment.TickCount64 is in milliseconds; nothing is taken until 100 ms have
                 // passed since the first press.
-                if (Environment.TickCount > TimeSinceFirstMove + TimeToWaitForConfirmMove.TotalMilliseconds)
+                if (Environment.TickCount64 > TimeSinceFirstMove + TimeToWaitForConfirmMove.TotalMilliseconds)
                 {
                     if (!HasStartedTimer)
                     {
                         // Marks a pending move so consumers don't act on the old direction.
                         OctoDirectionalInput.NewInput = false;
                         HasStartedTimer = true;                        
-                        TimeSinceFirstMove = Environment.TickCount;
+                        TimeSinceFirstMove = Environment.TickCount64;
                         curDirection += newInput;
                     }
                     else
@@ -94,7 +94,7 @@ namespace rogue
             // does not later count as a move.
             if (HasStartedTimer)  // Fixes an error where you just wiggle your stick and it keeps going left
             {
-                if (Environment.TickCount > TimeSinceFirstMove + TimeToWaitForConfirmMove.TotalMilliseconds * 2)
+                if (Environment.TickCount64 > TimeSinceFirstMove + TimeToWaitForConfirmMove.TotalMilliseconds * 2)
                 {
                     curDirection = Vector2.Zero;
                     HasStartedTimer = false;
