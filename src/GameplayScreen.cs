@@ -240,7 +240,7 @@ namespace rogue
         {
             int gamerIndex = networkSession.AllGamers.IndexOf(e.Gamer);
             // A tank's index is the gamer's position in AllGamers at the moment of joining.
-            e.Gamer.Tag = new Tank(gamerIndex, content, screenWidth, screenHeight);
+            e.Gamer.Tag = new Tank(gamerIndex, Content, screenWidth, screenHeight);
         }
 
         void LoadContentThreadMethod()
@@ -266,6 +266,11 @@ namespace rogue
         public override void UnloadContent()
         {
             MessageDisplayComponent.EnableDraw = true;
+            if (networkSession != null)
+            {
+                networkSession.GamerJoined -= GamerJoinedEventHandler;
+                networkSession.SessionEnded -= SessionEndedEventHandler;
+            }
         }
 
         /// <summary>
@@ -481,6 +486,8 @@ namespace rogue
 
             KeyboardState keyboardState = input.CurrentKeyboardStates[(int)playerIndex];
             GamePadState gamePadState = input.CurrentGamePadStates[(int)playerIndex];
+            currentKeyboardState = keyboardState;
+            currentGamePadState = gamePadState;
 
             // Detect when players are signed out or disconnected.
             bool signedOut = !gamePadState.IsConnected && input.GamePadWasConnected[(int)playerIndex];
@@ -675,6 +682,18 @@ namespace rogue
                 networkSession.SessionProperties[1] = (int)framesBetweenPackets;
                 networkSession.SessionProperties[2] = (int)(enablePrediction ? 1 : 0);
                 networkSession.SessionProperties[3] = (int)(enableSmoothing ? 1 : 0);
+
+                // Each press counts once, on the first options check after it.
+                previousKeyboardState = currentKeyboardState;
+                previousGamePadState = currentGamePadState;
+            }
+            else if (networkSession.SessionProperties[0] != null)
+            {
+                // Clients take the options the host stored, once the host has stored them.
+                networkQuality = (NetworkQuality)networkSession.SessionProperties[0];
+                framesBetweenPackets = (int)networkSession.SessionProperties[1];
+                enablePrediction = networkSession.SessionProperties[2] != 0;
+                enableSmoothing = networkSession.SessionProperties[3] != 0;
             }
 
             // Check the current network quality settings, and adjust the
