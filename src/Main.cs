@@ -791,6 +791,11 @@ namespace rogue
 
                 level.Update();
 
+                // The hit tests below compare with these on the next frame.
+                for (int i = 0; i < 4; i++)
+                    prevGamePadState[i] = GamePad.GetState((PlayerIndex)i);
+                controllingPlayer_LastValue = GamePad.GetState(ControllingPlayer.Value);
+
                 dc.EndCounter("update");
             }
             else
