@@ -10,6 +10,8 @@ namespace NetworkStateManagement
 {
     class Helpers
     {
+        static Random rand = new Random();
+
         /// <summary>
         /// randomly returns an int between the 2 passed in ints, inclusive
         /// </summary>
@@ -18,10 +20,7 @@ namespace NetworkStateManagement
         /// <returns></returns>
         public static int RandomNumber(int min, int max)
         {
-            // A new Random is seeded from the clock on every call. Calls in the same millisecond
-            // and minute return the same value, and the seed is 0 whenever either part is 0.
-            Random rand = new Random(DateTime.Now.Millisecond * DateTime.Now.Minute);
-
+            // One Random serves every call, so calls close together still differ.
             // Next excludes its upper bound, so max + 1 makes max itself reachable. For example,
             // (1, 6) yields 1 to 6.
             return rand.Next(min, max + 1);
@@ -110,19 +109,19 @@ namespace NetworkStateManagement
             float offset = 1.0f;
 
             // draw borders
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (0.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (0.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (-1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
 
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (0.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (0.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (2.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
 
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (0.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
-            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (0.0f * offset)), Color.Black, rotation, origin, scale, SpriteEffects.None, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (0.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (1.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
+            spriteBatch.DrawString(font, text, new Vector2(position.X + (-2.0f), position.Y + (0.0f * offset)), Color.Black, rotation, origin, scale, spriteEffects, layerDepth);
 
             // draw fill
-            spriteBatch.DrawString(font, text, position, color, rotation, origin, scale, SpriteEffects.None, layerDepth);
+            spriteBatch.DrawString(font, text, position, color, rotation, origin, scale, spriteEffects, layerDepth);
         }
 
         /// <summary>
