@@ -151,7 +151,8 @@ namespace rogue
                 if (Control.Input.buttonhit_B || Control.Input.buttonhit_select)
                 {
                     SoundComponent.PlaySound(GameSound.MenuSelection);
-
+                    // Cancel drops the edits: the saved (or default) bindings come back.
+                    CharBindingComponent.Load();
                     ScreenManager.buttonComponent.ReleasePrompts();
                     ExitScreen();
                 }

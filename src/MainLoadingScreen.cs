@@ -72,9 +72,11 @@ namespace rogue
                 // The Guide must be closed, because storage selection opens it.
                 if (Time > 3500 && !Guide.IsVisible)
                 {
-                    // Set before trying selection so this block runs only once, even if selection
-                    // throws.
+                    // Set before trying selection so this block runs only once, and the content
+                    // loads whether selection is needed, done already or throws.
                     loadedGameStuff = true;
+                    waitingForStorageSelection = true;
+                    TimeSinceRequestedStorageDevice = Millisecs;
 
                     StorageDeviceState storageState = StorageComponent.GetStorageState();
 
@@ -83,8 +85,6 @@ namespace rogue
                         try
                         {
                             StorageComponent.BeginStorageDeviceSelection();
-                            waitingForStorageSelection = true;
-                            TimeSinceRequestedStorageDevice = Millisecs;
                         }
                         catch { }
                     }

@@ -101,6 +101,22 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void EditedCharBindingIsDroppedWithB()
+        {
+            OpenOptions();
+            MoveTo("Edit Char Bindings");
+            game.Tap(GameHarness.Enter);
+            game.WaitFor(() => Active<EditCharBindingsScreen>(), "the bindings");
+            game.Tap(GameHarness.Down);
+            game.Tap(GameHarness.Right);
+            Assert.Equal("door", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
+            System.Threading.Thread.Sleep(500);
+            game.Tap(GameHarness.Escape);
+            game.WaitFor(() => !game.Screens.GetScreens().Any(s => s is EditCharBindingsScreen), "the bindings to close");
+            Assert.Equal("vertical_wall", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
+        }
+
+        [Fact]
         public void OptionsListSurvivesSaveAndLoad()
         {
             game.ResetToMainMenu();

@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace rogue.Tests
@@ -20,6 +21,16 @@ namespace rogue.Tests
 
             game.WaitFor(() => game.Screens.GetScreens().OfType<GameplayScreen>().Any(g => g.FinishedLoading),
                          "the attract demo");
+        }
+
+        [Fact]
+        public void TheLoadingScreenOpensTheMenuWhenAStorageDeviceIsAlreadyChosen()
+        {
+            game.ResetToMainMenu();
+            Assert.Equal(StorageDeviceState.IsReady, game.Do(() => StorageComponent.GetStorageState()));
+            game.Do(() => LoadingScreen.Load(game.Screens, false, PlayerIndex.One, new MainLoadingScreen()));
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is MainLoadingScreen), "the loading screen");
+            game.WaitFor(() => game.Screens.GetScreens().Any(s => s is MainMenuScreen), "the main menu", 20);
         }
     }
 }
