@@ -256,7 +256,8 @@ namespace rogue
                 // Draws 1 to 11, so 0, 12 and -1 are never chosen here.
                 curState.IndexOfSprite = rand.Next(1, 12);
                 
-                menuSprite.selected = curState.IndexOfSprite;
+                // The avatar entry "-1" listed first moves each sprite's entry down by one.
+                menuSprite.selected = curState.IndexOfSprite + (AvatarPictureTaker.HaveAvatarPicture ? 1 : 0);
 
                 // This pins curMenu to the last menu on two Update passes. If the queued increment
                 // runs after the first pin and moves past the end, the second pin brings it back.

@@ -95,6 +95,30 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void ARandomCharacterShowsTheSpriteItUsesWhenTheAvatarIsListed()
+        {
+            FieldInfo have = typeof(AvatarPictureTaker).GetField("haveAvatarPicture", BindingFlags.NonPublic | BindingFlags.Static);
+            game.Do(() => have.SetValue(null, true));
+            try
+            {
+                ToCharacterCreation();
+                game.Tap(GameHarness.Enter);                      // let the game choose
+                game.Do(() =>
+                {
+                    CharacterCreationScreen screen = game.Screens.GetScreens().OfType<CharacterCreationScreen>().Last();
+                    BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                    RetroMenu sprites = (RetroMenu)typeof(CharacterCreationScreen).GetField("menuSprite", flags).GetValue(screen);
+                    var state = (CharacterCreationScreen.Stats)typeof(CharacterCreationScreen).GetField("curState", flags).GetValue(screen);
+                    Assert.Equal(state.IndexOfSprite.ToString(), sprites.Answers[sprites.selected]);
+                });
+            }
+            finally
+            {
+                game.Do(() => have.SetValue(null, false));
+            }
+        }
+
+        [Fact]
         public void WalkingStepsPicksUpFightsWaitsDashesSureMovesAndZooms()
         {
             Main main = NewAdventure();
