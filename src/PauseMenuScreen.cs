@@ -248,16 +248,15 @@ namespace rogue
             MessageBoxScreen confirmQuitMessageBox =
                     new MessageBoxScreen("Are you sure you want to quit?\n(Adventure will be forfeited!)", true);
 
-            // These flags are cleared when the confirm box opens, before the player accepts, so
-            // they change even if the forfeit is cancelled.
-            MainMenuScreen.CheckForSaveOurself = false;
-            MainMenuScreen.IsSaveThere = false;
-
             confirmQuitMessageBox.Accepted += ConfirmQuitWithoutSave;
             ScreenManager.AddScreen(confirmQuitMessageBox, ControllingPlayer);
         }
         void ConfirmQuitWithoutSave(object sender, PlayerIndexEventArgs e)
         {
+            // These flags are cleared only once the player accepts, so a cancelled forfeit keeps
+            // them.
+            MainMenuScreen.CheckForSaveOurself = false;
+            MainMenuScreen.IsSaveThere = false;
             SaveGameComponent.DELETEGAME();
             
 
