@@ -187,15 +187,21 @@ namespace rogue
                         if (cueToPlay.Name != cue.Name)
                         {
                             cue.Stop(AudioStopOptions.Immediate);
+                            cue.Dispose();
                             cue = cueToPlay;
                             cue.Play();
                         }
                         // Also restarts the same track if it had finished or been stopped.
                         if (!cue.IsPlaying)
                         {
+                            if (cue != cueToPlay)
+                                cue.Dispose();
                             cue = cueToPlay;
                             cue.Play();
                         }
+                        // The same track still playing leaves the fresh cue unused.
+                        if (cue != cueToPlay)
+                            cueToPlay.Dispose();
                     }
                     else
                     {
