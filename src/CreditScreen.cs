@@ -338,7 +338,7 @@ namespace rogue
                 {
                     if (lineY < (ScreenManager.GraphicsDevice.Viewport.Height + MaxCharsInLine))
                     {
-                        spriteBatch.DrawString(font, line.text, new Vector2(line.X, lineY), new Color(Color.Black, TextAlpha));
+                        spriteBatch.DrawString(font, line.text, new Vector2(line.X + 1, lineY + 1), new Color(Color.Black, TextAlpha));
                         spriteBatch.DrawString(font, line.text, new Vector2(line.X, lineY), new Color(Color.White, TextAlpha));
                     }
                 }
