@@ -67,12 +67,12 @@ namespace rogue
             {
                 ticks++;
                 bool go = false;
-                // Polls only PlayerIndex One through Three.
-                for (PlayerIndex x = PlayerIndex.One; x <= PlayerIndex.Three; ++x)
+                // Polls all four controllers.
+                for (PlayerIndex x = PlayerIndex.One; x <= PlayerIndex.Four; ++x)
                 {
                     GamePadState state = GamePad.GetState(x);
                     if (state.IsButtonDown(Buttons.A) ||
-                          state.IsButtonDown(Buttons.A) ||
+                          state.IsButtonDown(Buttons.B) ||
                           state.IsButtonDown(Buttons.Y) ||
                           state.IsButtonDown(Buttons.X) ||
                           state.IsButtonDown(Buttons.Start)
