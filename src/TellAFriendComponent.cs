@@ -51,7 +51,8 @@ namespace rogue
                 {
                     ShowMessage(idx);
                 }
-                catch { }
+                // A message that could not be shown is retried by Update, as a deferred one is.
+                catch { showFriendPrompt = true; }
             }
             else
             {
