@@ -768,9 +768,9 @@ namespace rogue
 
                         currentIn++;
 
-                        // currentIn is 1-based, so this draws rows yOffSet+1 through yOffSet+13.
-                        // With yOffSet 0 that is rows 1 to 13, three more than disp_range reports.
-                        if (currentIn > yOffSet && currentIn < yOffSet + 14)
+                        // currentIn is 1-based, so this draws rows yOffSet+1 through yOffSet+10,
+                        // the ten rows disp_range reports.
+                        if (currentIn > yOffSet && currentIn < yOffSet + 11)
                         {
                             Highscore h = toShow[i];
                             if (h != null)
