@@ -155,9 +155,9 @@ namespace rogue
 
             loadAnimationTimer += gameTime.ElapsedGameTime;
 
-            // Radians passed to Draw, growing 5 per second. After 2 s the value is 10, and it is
-            // kept below 360.
-            rot = (float)(loadAnimationTimer.TotalSeconds * 5) % 360;
+            // Radians passed to Draw, growing 5 per second. It is kept below a full turn, so the
+            // wrap does not jump.
+            rot = (float)(loadAnimationTimer.TotalSeconds * 5 % MathHelper.TwoPi);
 
             sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
