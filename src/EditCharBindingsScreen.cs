@@ -79,6 +79,7 @@ namespace rogue
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
         }
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
