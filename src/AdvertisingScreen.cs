@@ -37,8 +37,8 @@ namespace rogue
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-            // The stick is read on every Update, so holding it steps one entry per frame rather
-            // than once per push.
+            // Velocity is set on the frame of a push and then at the menu repeat rate while the
+            // stick is held, so each push steps one entry.
             if (Control.Input.Velocity.X > 0) curScreen++;
             if (Control.Input.Velocity.X < 0) curScreen--;
             // Stepping past the last entry wraps to the first, and stepping before the first wraps
