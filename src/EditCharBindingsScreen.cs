@@ -79,6 +79,7 @@ namespace rogue
         public override void UnloadContent()
         {
             base.UnloadContent();
+            content.Unload();
         }
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
@@ -151,7 +152,8 @@ namespace rogue
                 if (Control.Input.buttonhit_B || Control.Input.buttonhit_select)
                 {
                     SoundComponent.PlaySound(GameSound.MenuSelection);
-
+                    // Cancel drops the edits: the saved (or default) bindings come back.
+                    CharBindingComponent.Load();
                     ScreenManager.buttonComponent.ReleasePrompts();
                     ExitScreen();
                 }

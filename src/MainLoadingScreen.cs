@@ -72,9 +72,11 @@ namespace rogue
                 // The Guide must be closed, because storage selection opens it.
                 if (Time > 3500 && !Guide.IsVisible)
                 {
-                    // Set before trying selection so this block runs only once, even if selection
-                    // throws.
+                    // Set before trying selection so this block runs only once, and the content
+                    // loads whether selection is needed, done already or throws.
                     loadedGameStuff = true;
+                    waitingForStorageSelection = true;
+                    TimeSinceRequestedStorageDevice = Millisecs;
 
                     StorageDeviceState storageState = StorageComponent.GetStorageState();
 
@@ -83,8 +85,6 @@ namespace rogue
                         try
                         {
                             StorageComponent.BeginStorageDeviceSelection();
-                            waitingForStorageSelection = true;
-                            TimeSinceRequestedStorageDevice = Millisecs;
                         }
                         catch { }
                     }
@@ -155,9 +155,9 @@ namespace rogue
 
             loadAnimationTimer += gameTime.ElapsedGameTime;
 
-            // Radians passed to Draw, growing 5 per second. After 2 s the value is 10, and it is
-            // kept below 360.
-            rot = (float)(loadAnimationTimer.TotalSeconds * 5) % 360;
+            // Radians passed to Draw, growing 5 per second. It is kept below a full turn, so the
+            // wrap does not jump.
+            rot = (float)(loadAnimationTimer.TotalSeconds * 5 % MathHelper.TwoPi);
 
             sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
