@@ -320,9 +320,9 @@ namespace rogue
             }
             set
             {
-                // Only Health is copied back. It came from GetCurHealth, so the value stored in
-                // CurHealth includes the health modifiers of the current weapon and armor.
-                this.CurHealth = value.Health;
+                // Only Health is copied back. It came from GetCurHealth, so only the change is
+                // added to CurHealth, which leaves out the health modifiers of the weapon and armor.
+                this.CurHealth += value.Health - GetCurHealth();
             }
         }
         public static bool LoadedPlayerSprites = false;

@@ -321,6 +321,14 @@ namespace rogue.Tests
                 main.random = new Rolls(0, 0);                      // a monster killed does not strike back
                 r = Stats.Fight(ref you, ref it);
                 Assert.Equal(new object[] { false, false }, new object[] { r.p2Alive, r.p2Hit });
+
+                Player player = main.player;
+                player.CurrentArmor.Modifier_CurHealth = 3;
+                int health = player.CurHealth;
+                Bat(main, player.Position + Vector2.UnitX, 5, 1).combat.Accuracy = 0;
+                main.random = new Rolls(81, 51);                    // both miss: the armor's health stays out of the player's own
+                player.FightMonster(player.Position, Vector2.UnitX);
+                Assert.Equal(health, player.CurHealth);
             });
         }
 
