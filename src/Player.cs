@@ -1612,10 +1612,10 @@ namespace rogue
                 switch (i.itemType)
                 {
                     case ItemType.Armor:
-                        CurrentArmor = null;
+                        if (i == CurrentArmor) CurrentArmor = null;
                         break;
                     case ItemType.Weapon:
-                        CurrentWeapon = null;
+                        if (i == CurrentWeapon) CurrentWeapon = null;
                         break;
                     case ItemType.Ring:
                         this.RemoveRing(i);

@@ -142,10 +142,11 @@ namespace rogue.Tests
         {
             Main main = NewAdventure();
             Vector2 p = Corridor(main);
-            Item potion = null, scroll = null, ring = null, food = null, mace = null, armor = null;
+            Item potion = null, scroll = null, ring = null, food = null, mace = null, armor = null, spare = null;
             game.Do(() =>
             {
                 potion = Carry(main, "pheal");
+                spare = Carry(main, "APLATE");
                 scroll = Carry(main, "S003");
                 ring = Carry(main, "rpoison");
                 food = main.player.ItemsCarried.First(i => i.itemType == ItemType.Food);
@@ -163,6 +164,9 @@ namespace rogue.Tests
             Assert.DoesNotContain(scroll, main.player.ItemsCarried);
 
             UseFromPack(main, ring, GameHarness.KeyX);              // cursed: stays on
+            Choose(main, spare);
+            game.Tap(GameHarness.KeyX);                             // not worn: the armor worn stays on
+            Assert.Equal(armor, game.Do(() => main.player.CurrentArmor));
             Choose(main, armor);
             game.Tap(GameHarness.KeyX);
             Choose(main, mace);
