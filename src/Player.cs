@@ -502,7 +502,8 @@ namespace rogue
                 {
                     // This flag keeps a second search from being queued while one is pending.
                     AI_gettingTarget = true;
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(AIDesisionThread));
+                    AI_GetDestinationThread = new Thread(AIDesisionThread);
+                    AI_GetDestinationThread.Start();
                 }
 
                 else if (AI_GetDestinationThread == null)
@@ -570,6 +571,7 @@ namespace rogue
                         main.level.SetTilesVisible(this.Position);
                         canGoDownStairs = true;
                         AI_has_target = false;
+                        AI_HaveCalcedStairwayPath = false;
                         break;
                     }
                 }
@@ -687,8 +689,8 @@ namespace rogue
 
         /// <summary>
         /// Priority: the nearest monster within 11 tiles, then the nearest item within 11 tiles
-        /// that is not underfoot, then the first staircase. The staircase path is computed once and
-        /// reused.
+        /// that is not underfoot, then the first staircase. The staircase path is computed once a
+        /// floor and reused.
         /// </summary>
         private Vector2 AI_GetDestination_Threaded()
         {

@@ -433,6 +433,24 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void TheDemoPlayerTakesNoTargetWhileItsSearchGoesOn()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Player you = main.player;
+                BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+                // The search ends by taking this lock, so it cannot finish while the test holds it.
+                lock (typeof(Player).GetField("AI_currentPath", own).GetValue(you))
+                {
+                    you.AIUpdate();
+                    you.AIUpdate();
+                    Assert.False((bool)typeof(Player).GetField("AI_has_target", own).GetValue(you));
+                }
+            });
+        }
+
+        [Fact]
         public void MarkedItemsDropOnePerMoveAndOnlyOntoAnEmptyTile()
         {
             Main main = NewAdventure();
