@@ -181,7 +181,7 @@ namespace rogue
             }
             var n2 = main.random.Next( 0, 10);
 
-            if (n2 > 9)
+            if (n2 > 8)
             {
                 if (ItemCanBeCursed(ret))
                 {

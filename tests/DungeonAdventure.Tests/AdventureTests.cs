@@ -433,6 +433,18 @@ namespace rogue.Tests
         }
 
         [Fact]
+        public void GearFoundOnTheHighestRollsIsCursed()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                main.random = new Highest();
+                List<Item> found = Enumerable.Range(0, 100).Select(n => main.staticItems.GetRandomItem(1)).ToList();
+                Assert.All(found.Where(i => main.staticItems.ItemCanBeCursed(i)), i => Assert.True(i.Cursed));
+            });
+        }
+
+        [Fact]
         public void TheDemoPlayerTakesNoTargetWhileItsSearchGoesOn()
         {
             Main main = NewAdventure();
@@ -715,6 +727,17 @@ namespace rogue.Tests
             public override int Next(int minValue, int maxValue)
             {
                 return rolls.Count > 0 ? rolls.Dequeue() : minValue;
+            }
+        }
+
+        /// <summary>
+        /// Answers each Next with the highest value allowed.
+        /// </summary>
+        class Highest : Random
+        {
+            public override int Next(int minValue, int maxValue)
+            {
+                return maxValue - 1;
             }
         }
 
