@@ -131,7 +131,7 @@ namespace rogue
         // returns a float random number R 0 <= R < 1.0
         public float frand()
         {
-            return ((float)rand() / (float)0xffffffff);
+            return ((float)(rand() >> 8) / (float)0x1000000);
         }
 
         #endregion

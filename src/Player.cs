@@ -632,7 +632,7 @@ namespace rogue
                 if (this.TotalTurns >= this.TurnsToIncreaseHealth)
                 {
                     this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
                 }
 
 
@@ -1060,7 +1060,7 @@ namespace rogue
                 if (this.TotalTurns >= this.TurnsToIncreaseHealth)
                 {
                     this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
                 }
 
         }
@@ -1144,7 +1144,7 @@ namespace rogue
             if (this.TotalTurns >= this.TurnsToIncreaseHealth)
             {
                 this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
             }
                 
             // Clearing the warned flags once the state ends lets each new bout of hunger or

@@ -42,7 +42,7 @@ namespace rogue
         /// </summary>
         string GetPotionName()
         {
-            var i = main.random.Next(0, potion_name.Length - 1);
+            var i = main.random.Next(0, potion_name.Length);
 
             if (this.potion_name_used[i])
             {

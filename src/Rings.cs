@@ -34,7 +34,7 @@ namespace rogue
         /// </summary>
         string GetRingName()
         {
-            int i = main.random.Next( 0, Ring_name.Length  -1);
+            int i = main.random.Next( 0, Ring_name.Length);
             if (Ring_name_used[i])
             {
                 return GetRingName();

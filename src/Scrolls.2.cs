@@ -91,7 +91,7 @@ namespace rogue
 
 			while (length < 15)
 			{
-				int rnd = main.random.Next(0, 15);
+				int rnd = main.random.Next(0, 16);
 				string word = "";
 
 				switch (rnd)
@@ -166,7 +166,7 @@ namespace rogue
 		{
 			if (main.player.CurrentArmor != null)
 			{
-				int randomAmountEnchanted = (int)main.random.Next(1, 2); 
+				int randomAmountEnchanted = (int)main.random.Next(1, 3); 
 				AwardManager.NumItemsEnhanced++;
 				main.player.CurrentArmor.Enchanted = true;
 				// Current and maximum defense rise by the same amount so they stay in step.

@@ -41,7 +41,7 @@ namespace rogue
         /// </summary>
         string GetScrollName()
         {
-            var i = main.random.Next(0, scroll_name.Length - 1);
+            var i = main.random.Next(0, scroll_name.Length);
 
             if (scroll_name_used[i])
             {

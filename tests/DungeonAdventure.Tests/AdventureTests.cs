@@ -368,6 +368,7 @@ namespace rogue.Tests
                 Item ring = Carry(main, "rpoison");
                 int defense = you.CurrentArmor.Modifier_CurDefense;
                 Vector2 stair = main.level.staircases[0].position;
+                main.random = new Rolls();
                 foreach (string tag in new[] { "S001", "S002", "S003", "S004", "S006", "S007", "S005" })
                     main.scrolls.UseScroll(Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == tag)));
 
