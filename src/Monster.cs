@@ -178,7 +178,7 @@ namespace rogue
 
             foreach (string s in files)
             {
-                System.IO.FileStream f = System.IO.File.OpenRead(s);
+                using System.IO.FileStream f = System.IO.File.OpenRead(s);
                 Monster mon = (Monster)xml.Deserialize(f);
                 Console.WriteLine("X: " + mon.position.X.ToString() + "  Y: " + mon.position.Y.ToString());
                 staticMonsters.Add(mon);

@@ -91,8 +91,8 @@ namespace rogue
         }
 
         /// <summary>
-        /// Effects are chosen by CodeTag, not by the randomized Name. After the effect, one
-        /// matching scroll is consumed, even if the effect found no target.
+        /// Effects are chosen by CodeTag, not by the randomized Name. After the effect, the scroll
+        /// read is consumed, even if the effect found no target.
         /// </summary>
         public void ReadScroll(Item i)
         {
@@ -137,10 +137,11 @@ namespace rogue
                         main.player.weaponWielded.Cursed = true;
                         main.player.weaponWielded.Enchanted = true;
                     }
-                    // Reading either kind of weapon scroll clears Cursed on every carried weapon.
+                    // Reading either kind of weapon scroll clears Cursed on every other carried
+                    // weapon; the wielded one keeps what the scroll just set.
                     foreach (var item in main.player.ItemsCarried)
                     {
-                        if (item.itemType == ItemType.Weapon)
+                        if (item.itemType == ItemType.Weapon && item != main.player.weaponWielded)
                             item.Cursed = false;
                     }
                 }
@@ -184,10 +185,10 @@ namespace rogue
                         main.player.ArmorWorn.Cursed = true;
                         main.player.ArmorWorn.Enchanted = true;
                     }
-                    // Likewise clears Cursed on every carried armor.
+                    // Likewise clears Cursed on every other carried armor.
                     foreach (var item in main.player.ItemsCarried)
                     {
-                        if (item.itemType == ItemType.Armor)
+                        if (item.itemType == ItemType.Armor && item != main.player.ArmorWorn)
                             item.Cursed = false;
                     }
                 }
@@ -281,23 +282,23 @@ namespace rogue
             //get rid off the scroll
             foreach (var item in main.player.ItemsCarried)
             {
-                // Only the first match is consumed before the method returns, so a stack of
+                // Only the scroll read is consumed before the method returns, so a stack of
                 // identical scrolls loses one. Every carried item needs a non-null CodeTag; empty
                 // ones are skipped.
                 if (item.CodeTag.Length == 0) continue;
-                if (item.CodeTag == i.CodeTag)
+                if (item == i)
                 {
                     item.MarkedToDrop = true;
                     return;
                 }
             }
 
-            // Reached only when no carried copy matched, i.e. the scroll was read from the floor.
-            // The first matching level item is removed.
+            // Reached only when the scroll is not carried, i.e. it was read from the floor. That
+            // level item is removed.
             foreach (var item in main.staticItems.levelItems)
             {
                 if (item.CodeTag.Length == 0) continue;
-                if (item.CodeTag == i.CodeTag)
+                if (item == i)
                 {
                     item.NeedToBeRemoved = true;
                     return;
