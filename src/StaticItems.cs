@@ -53,7 +53,7 @@ namespace rogue
             Item temp;
             foreach (string str in files)
             {
-                FileStream stream = File.OpenRead(str);
+                using FileStream stream = File.OpenRead(str);
                 temp = (Item)xs.Deserialize(stream);
                 staticStaticItmes.Add(temp);
                 stream.Close();
