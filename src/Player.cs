@@ -320,9 +320,9 @@ namespace rogue
             }
             set
             {
-                // Only Health is copied back. It came from GetCurHealth, so the value stored in
-                // CurHealth includes the health modifiers of the current weapon and armor.
-                this.CurHealth = value.Health;
+                // Only Health is copied back. It came from GetCurHealth, so only the change is
+                // added to CurHealth, which leaves out the health modifiers of the weapon and armor.
+                this.CurHealth += value.Health - GetCurHealth();
             }
         }
         public static bool LoadedPlayerSprites = false;
@@ -502,7 +502,8 @@ namespace rogue
                 {
                     // This flag keeps a second search from being queued while one is pending.
                     AI_gettingTarget = true;
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(AIDesisionThread));
+                    AI_GetDestinationThread = new Thread(AIDesisionThread);
+                    AI_GetDestinationThread.Start();
                 }
 
                 else if (AI_GetDestinationThread == null)
@@ -570,6 +571,7 @@ namespace rogue
                         main.level.SetTilesVisible(this.Position);
                         canGoDownStairs = true;
                         AI_has_target = false;
+                        AI_HaveCalcedStairwayPath = false;
                         break;
                     }
                 }
@@ -630,7 +632,7 @@ namespace rogue
                 if (this.TotalTurns >= this.TurnsToIncreaseHealth)
                 {
                     this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
                 }
 
 
@@ -687,8 +689,8 @@ namespace rogue
 
         /// <summary>
         /// Priority: the nearest monster within 11 tiles, then the nearest item within 11 tiles
-        /// that is not underfoot, then the first staircase. The staircase path is computed once and
-        /// reused.
+        /// that is not underfoot, then the first staircase. The staircase path is computed once a
+        /// floor and reused.
         /// </summary>
         private Vector2 AI_GetDestination_Threaded()
         {
@@ -1058,7 +1060,7 @@ namespace rogue
                 if (this.TotalTurns >= this.TurnsToIncreaseHealth)
                 {
                     this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                    this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
                 }
 
         }
@@ -1142,7 +1144,7 @@ namespace rogue
             if (this.TotalTurns >= this.TurnsToIncreaseHealth)
             {
                 this.TurnsToIncreaseHealth = this.TotalTurns + this.IncreaseHealthRate;
-                this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease);
+                this.CurHealth += main.random.Next(MinHealthIncrease, MaxHealthIncrease + 1);
             }
                 
             // Clearing the warned flags once the state ends lets each new bout of hunger or
@@ -1612,10 +1614,10 @@ namespace rogue
                 switch (i.itemType)
                 {
                     case ItemType.Armor:
-                        CurrentArmor = null;
+                        if (i == CurrentArmor) CurrentArmor = null;
                         break;
                     case ItemType.Weapon:
-                        CurrentWeapon = null;
+                        if (i == CurrentWeapon) CurrentWeapon = null;
                         break;
                     case ItemType.Ring:
                         this.RemoveRing(i);

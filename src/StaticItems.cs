@@ -53,7 +53,7 @@ namespace rogue
             Item temp;
             foreach (string str in files)
             {
-                FileStream stream = File.OpenRead(str);
+                using FileStream stream = File.OpenRead(str);
                 temp = (Item)xs.Deserialize(stream);
                 staticStaticItmes.Add(temp);
                 stream.Close();
@@ -181,7 +181,7 @@ namespace rogue
             }
             var n2 = main.random.Next( 0, 10);
 
-            if (n2 > 9)
+            if (n2 > 8)
             {
                 if (ItemCanBeCursed(ret))
                 {

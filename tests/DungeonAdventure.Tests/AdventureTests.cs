@@ -191,10 +191,11 @@ namespace rogue.Tests
         {
             Main main = NewAdventure();
             Vector2 p = Corridor(main);
-            Item potion = null, scroll = null, ring = null, food = null, mace = null, armor = null;
+            Item potion = null, scroll = null, ring = null, food = null, mace = null, armor = null, spare = null;
             game.Do(() =>
             {
                 potion = Carry(main, "pheal");
+                spare = Carry(main, "APLATE");
                 scroll = Carry(main, "S003");
                 ring = Carry(main, "rpoison");
                 food = main.player.ItemsCarried.First(i => i.itemType == ItemType.Food);
@@ -212,6 +213,9 @@ namespace rogue.Tests
             Assert.DoesNotContain(scroll, main.player.ItemsCarried);
 
             UseFromPack(main, ring, GameHarness.KeyX);              // cursed: stays on
+            Choose(main, spare);
+            game.Tap(GameHarness.KeyX);                             // not worn: the armor worn stays on
+            Assert.Equal(armor, game.Do(() => main.player.CurrentArmor));
             Choose(main, armor);
             game.Tap(GameHarness.KeyX);
             Choose(main, mace);
@@ -370,6 +374,14 @@ namespace rogue.Tests
                 main.random = new Rolls(0, 0);                      // a monster killed does not strike back
                 r = Stats.Fight(ref you, ref it);
                 Assert.Equal(new object[] { false, false }, new object[] { r.p2Alive, r.p2Hit });
+
+                Player player = main.player;
+                player.CurrentArmor.Modifier_CurHealth = 3;
+                int health = player.CurHealth;
+                Bat(main, player.Position + Vector2.UnitX, 5, 1).combat.Accuracy = 0;
+                main.random = new Rolls(81, 51);                    // both miss: the armor's health stays out of the player's own
+                player.FightMonster(player.Position, Vector2.UnitX);
+                Assert.Equal(health, player.CurHealth);
             });
         }
 
@@ -405,6 +417,7 @@ namespace rogue.Tests
                 Item ring = Carry(main, "rpoison");
                 int defense = you.CurrentArmor.Modifier_CurDefense;
                 Vector2 stair = main.level.staircases[0].position;
+                main.random = new Rolls();
                 foreach (string tag in new[] { "S001", "S002", "S003", "S004", "S006", "S007", "S005" })
                     main.scrolls.UseScroll(Item.CopyOf(main.staticItems.staticItems.Single(i => i.CodeTag == tag)));
 
@@ -466,6 +479,36 @@ namespace rogue.Tests
                 foreach (Item ring in you.ItemsCarried.Where(i => i.itemType == ItemType.Ring).ToList())
                     you.AddRing(ring);
                 Assert.Equal(2, you.CurrentNumRings);
+            });
+        }
+
+        [Fact]
+        public void GearFoundOnTheHighestRollsIsCursed()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                main.random = new Highest();
+                List<Item> found = Enumerable.Range(0, 100).Select(n => main.staticItems.GetRandomItem(1)).ToList();
+                Assert.All(found.Where(i => main.staticItems.ItemCanBeCursed(i)), i => Assert.True(i.Cursed));
+            });
+        }
+
+        [Fact]
+        public void TheDemoPlayerTakesNoTargetWhileItsSearchGoesOn()
+        {
+            Main main = NewAdventure();
+            game.Do(() =>
+            {
+                Player you = main.player;
+                BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+                // The search ends by taking this lock, so it cannot finish while the test holds it.
+                lock (typeof(Player).GetField("AI_currentPath", own).GetValue(you))
+                {
+                    you.AIUpdate();
+                    you.AIUpdate();
+                    Assert.False((bool)typeof(Player).GetField("AI_has_target", own).GetValue(you));
+                }
             });
         }
 
@@ -748,6 +791,17 @@ namespace rogue.Tests
             public override int Next(int minValue, int maxValue)
             {
                 return rolls.Count > 0 ? rolls.Dequeue() : minValue;
+            }
+        }
+
+        /// <summary>
+        /// Answers each Next with the highest value allowed.
+        /// </summary>
+        class Highest : Random
+        {
+            public override int Next(int minValue, int maxValue)
+            {
+                return maxValue - 1;
             }
         }
 
