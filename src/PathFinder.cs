@@ -59,6 +59,10 @@ namespace rogue
             List<Point> neighbourTiles; //List of neighbour tiles (using "var" on these isn't possible because of the for loops)
 
             Point lastTile = new Point(sX, sY); //Sets the start node gets the coordinates passed in
+            // An earlier search on the same grid may have scored and parented the start cell, so
+            // it is reset here: the walk back must end at the start.
+            Nodes[sX, sY].Parent = new Point(-1, -1);
+            Nodes[sX, sY].GScore = 0;
             openList.Add(lastTile); //Adds the lastNode to the openList
 
             //Loop until the end node is found
@@ -87,10 +91,16 @@ namespace rogue
                 {
                     int tmp = 10;   //Sets the G score to 10
                     if (lastTile.X != neighbourTiles[i].X && lastTile.Y != neighbourTiles[i].Y)    //If the tile isn't in the same column or row as the current tile...
+                    {
                         tmp = 14;   //Sets the G Score to 14 (diagnal)
+                        // The same corner rule as SetScore, so the step is judged at what it costs.
+                        if (Nodes[lastTile.X, neighbourTiles[i].Y].CanCutCorners == false || Nodes[neighbourTiles[i].X, lastTile.Y].CanCutCorners == false)
+                            tmp = 10000;
+                    }
 
-                    // Example: current G is 20 and a diagonal neighbour has G 50. Since 20+14=34
-                    // is less than 50, the neighbour is re-parented to the current cell.
+                    // Example: current G is 20 and a diagonal neighbour, with its corners free to
+                    // cut, has G 50. Since 20+14=34 is less than 50, the neighbour is re-parented
+                    // to the current cell.
                     if (Nodes[neighbourTiles[i].X, neighbourTiles[i].Y].GScore > Nodes[lastTile.X, lastTile.Y].GScore + tmp)   //If the neighbour tile's G score is higher then the proposed G score then...
                     {
                         Nodes[neighbourTiles[i].X, neighbourTiles[i].Y].Parent = lastTile;  //Sets the neighbour tile's parent to current tile
