@@ -94,16 +94,17 @@ namespace rogue{
 
         /// <summary>
         /// Places at most 2 or 3 doors on a room's wall tiles, with a 10% chance per tile, skipping
-        /// corners. Bounds are inclusive, so the column at Right and the row at Bottom are scanned
-        /// too.
+        /// corners. A room's walls are drawn up to Right - 1 and Bottom - 1, so the scan stops
+        /// there.
         /// </summary>
         public void AddDoors(Rectangle sizePosition)
         {
             int maxDoorAddition = random.Next(2, 4);
             int didBuild = 0;// will recurse if it doesnt build
-            for (int x = sizePosition.Left; x <= sizePosition.Right; x++)
+            bool canBuild = false;
+            for (int x = sizePosition.Left; x < sizePosition.Right; x++)
             {
-                for (int y = sizePosition.Top; y <= sizePosition.Bottom; y++)
+                for (int y = sizePosition.Top; y < sizePosition.Bottom; y++)
                 {
                     if (TileIsSafe(x, y))
                     {
@@ -113,7 +114,6 @@ namespace rogue{
                             || temp.tileType == TileType.VerticalWall)
                         {
                             if (maxDoorAddition > 0 
-                                && random.NextDouble() > 0.9f
                                 && !IsCorner(temp.position, sizePosition))
                             {
                                 //how far is this door from other doors?
@@ -128,6 +128,8 @@ namespace rogue{
                                 // A door must be more than 2 tiles from every door already on the
                                 // map, in any room.
                                 if (doorToDoorDistance > 2)
+                                    canBuild = true;
+                                if (doorToDoorDistance > 2 && random.NextDouble() > 0.9f)
                                 {
                                     temp.tileType = TileType.Door;
                                     maxDoorAddition--;
@@ -141,12 +143,12 @@ namespace rogue{
                                     // match.
                                     if (temp.position.X == sizePosition.Left)
                                         d.dir = new Vector2(-1, 0);
-                                    if (temp.position.X == sizePosition.Right)
+                                    if (temp.position.X == sizePosition.Right - 1)
                                         d.dir = new Vector2(1, 0);
                                     if (temp.position.Y == sizePosition.Top)
-                                        d.dir = new Vector2(0, 1);
-                                    if (temp.position.Y == sizePosition.Bottom)
                                         d.dir = new Vector2(0, -1);
+                                    if (temp.position.Y == sizePosition.Bottom - 1)
+                                        d.dir = new Vector2(0, 1);
                                     doors.Add(d);
                                 }
                             }
@@ -156,16 +158,17 @@ namespace rogue{
                 }
             }
 
-            // Retries the whole scan until at least one door is placed. A room with no eligible
-            // wall tile would recurse forever.
-            if (didBuild < 1)
+            // Retries the whole scan until at least one door is placed, as long as some wall tile
+            // could take one.
+            if (didBuild < 1 && canBuild)
             {
                 AddDoors(sizePosition);
             }
         }
 
         /// <summary>
-        /// A corner is any of the four combinations of the inclusive edges.
+        /// A corner is any of the four combinations of the room's outer tiles: Left or Right - 1,
+        /// and Top or Bottom - 1.
         /// </summary>
         bool IsCorner(Vector2 position, Rectangle size)
         {
@@ -174,11 +177,11 @@ namespace rogue{
 
                  if (position.X == size.Left    && position.Y == size.Top)
                 return true;
-            else if (position.X == size.Right   && position.Y == size.Top)
+            else if (position.X == size.Right - 1 && position.Y == size.Top)
                 return true;
-            else if (position.X == size.Left    && position.Y == size.Bottom)
+            else if (position.X == size.Left    && position.Y == size.Bottom - 1)
                 return true;
-            else if (position.X == size.Right   && position.Y == size.Bottom)
+            else if (position.X == size.Right - 1 && position.Y == size.Bottom - 1)
                 return true;
             return false;
         }
