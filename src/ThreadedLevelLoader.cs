@@ -307,7 +307,7 @@ namespace rogue
                         p.position = new Vector2((float)node.Parent.X, (float)node.Parent.Y);
                         double jchance = mappage.random.NextDouble();
 
-                        bool junction = true;
+                        bool junction = false;
                         // NextDouble is in [0,1), so a cell becomes a junction about 40% of the
                         // time.
                         if (jchance > 0.6)
@@ -468,12 +468,11 @@ namespace rogue
             for (int d = 0; d < toDelete.Count; d++)
             {
                 Room r = mappage.rooms[toDelete[d]];
-                // XNA Right and Bottom are X+Width and Y+Height, so this inclusive loop also
-                // clears one column and one row past the rectangle. A room at X=5 with Width=4
-                // clears columns 5 to 9.
-                for (int j1 = r.sizePosition.Left; j1 <= r.sizePosition.Right; j1++)
+                // XNA Right and Bottom are X+Width and Y+Height, one past the room's last column
+                // and row. A room at X=5 with Width=4 clears columns 5 to 8.
+                for (int j1 = r.sizePosition.Left; j1 < r.sizePosition.Right; j1++)
                 {
-                    for (int k1 = r.sizePosition.Top; k1 <= r.sizePosition.Bottom; k1++)
+                    for (int k1 = r.sizePosition.Top; k1 < r.sizePosition.Bottom; k1++)
                     {
                         KillGrid[j1, k1] = true;
                         mappage.SetTile(j1, k1, TileType.Empty);
