@@ -190,10 +190,11 @@ namespace rogue
         /// </summary>
         private Vector4 GetRandomPassageStartPosition(Rectangle room)
         {
-            // Random.Next excludes its upper bound, so X runs from room.X to room.X + Width - 1.
-            Vector2 v = new Vector2(main.random.Next(room.X, room.X + room.Width), (main.random.Next(room.Y, room.Y + room.Height)));
+            // Random.Next excludes its upper bound, so X runs from room.X to room.X + Width, the
+            // right side that ComputePassageDirection and the corner tests below use.
+            Vector2 v = new Vector2(main.random.Next(room.X, room.X + room.Width + 1), (main.random.Next(room.Y, room.Y + room.Height + 1)));
 
-            if (v.X == room.X || v.Y == room.X + room.Width || v.Y == room.Y || v.Y == room.Y + room.Height)
+            if (v.X == room.X || v.X == room.X + room.Width || v.Y == room.Y || v.Y == room.Y + room.Height)
             {
                 if (v.X != room.X || v.Y != room.Y) //top left
                 {
@@ -337,7 +338,7 @@ namespace rogue
             {
                 Vector4 v = GetRandomPassageStartPosition(firstRoom);
                 Vector2 position = new Vector2(v.X, v.Y);
-                Vector2 velocity = new Vector2(v.W, v.Z);
+                Vector2 velocity = new Vector2(v.Z, v.W);
 
                 position += velocity;
                 CreatePassage(position);
@@ -427,6 +428,7 @@ namespace rogue
             InitTiles();
             rooms.Clear();
             doors.Clear();
+            passages.Clear();
 
             // The level gets a budget of 6..11 rooms for the recursive layout.
             NumberOfRooms = main.random.Next(6, 12);
@@ -493,6 +495,7 @@ namespace rogue
                     InitTiles();
                     rooms.Clear();
                     doors.Clear();
+                    passages.Clear();
 
                     Tile[,] t;
                     // Only the references are taken inside the lock. The level then shares the
@@ -617,6 +620,7 @@ namespace rogue
             InitTiles();
             rooms.Clear();
             doors.Clear();
+            passages.Clear();
 
             // Stored maps are every file in the "maps" folder under the content root.
             ICollection<string> files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, content.RootDirectory, "maps"));
@@ -626,8 +630,8 @@ namespace rogue
             {
                 fileList.Add(s);
             }
-            // With a single file, Next(0, 0) returns 0, so that file is used.
-            int randIndex = random.Next(0, fileList.Count - 1);
+            // Next excludes its upper bound, so any file, the last one too, can be picked.
+            int randIndex = random.Next(0, fileList.Count);
 
             LoadMap(fileList[randIndex]);
 
@@ -731,6 +735,7 @@ namespace rogue
             InitTiles();
             rooms.Clear();
             doors.Clear();
+            passages.Clear();
 
             int RoomsToMake = random.Next(10, 20);
 
@@ -861,8 +866,16 @@ namespace rogue
 
 
             InitTiles();
+            rooms.Clear();
+            doors.Clear();
+            passages.Clear();
 
-            GetRoomSizePosition();
+            // The room is laid on the empty grid, so GetEdge has walls to find.
+            Rectangle room = GetRoomSizePosition();
+            for (int x = room.Left; x < room.Right; x++)
+                for (int y = room.Top; y < room.Bottom; y++)
+                    SetTile(x, y, y == room.Top || y == room.Bottom - 1 ? TileType.HorizontalWall
+                        : x == room.Left || x == room.Right - 1 ? TileType.VerticalWall : TileType.Floor);
             GetEdge();
 
             int numberOfPasses = random.Next(1, 4);
@@ -893,15 +906,15 @@ namespace rogue
             {
                 Vector2 thisDir = Vector2FromDirections(d);
 
-                Vector2 checkTile = direction + thisDir;
+                Vector2 checkTile = new Vector2(x, y) + thisDir;
                 Tile t = GetTileFromPosition(checkTile);
 
-                if (t.tileType == TileType.Empty)
+                if (t != null && t.tileType == TileType.Empty)
                 {
                     return new PosDir()
                     {
                         dir = thisDir,
-                        pos = direction
+                        pos = new Vector2(x, y)
                     };
                 }
                 else
@@ -1099,6 +1112,8 @@ namespace rogue
                                 }
                                 else
                                 {
+                                    // A floor or door ends the passage, not only this tile scan.
+                                    i = length;
                                     break;
                                 }
                             }
@@ -1355,12 +1370,12 @@ namespace rogue
                     break;
 
                 case directions.north:
-                    if (PassageThere(x, y - 1))
+                    if (PassageThere(x, y + 1))
                         return true;
                     break;
 
                 case directions.south:
-                    if (PassageThere(x, y + 1))
+                    if (PassageThere(x, y - 1))
                         return true;
                     break;
 
@@ -1599,10 +1614,10 @@ namespace rogue
         private void AddDoors(Rectangle sizePosition)
         {
             // Each wall tile has a one in ten chance to become a door, with 2..3 doors wanted. If
-            // at most one was made, the wall is scanned again, so every room ends up with at least
-            // two.
+            // the room has at most one door after the scan, counting those of earlier scans, the
+            // wall is scanned again, so every room ends up with at least two.
             int nDoors = random.Next(2, 4);
-            int nDoorsMade = 0;
+            int nDoorsMade = doors.Count(d => d.room == sizePosition);
             foreach (Tile t in tiles)
             {
                 if (sizePosition.Contains((int)t.position.X, (int)t.position.Y))
@@ -1627,16 +1642,16 @@ namespace rogue
                                     if (t.position.X == sizePosition.Left)
                                         d.dir = new Vector2(-1, 0);
 
-                                    if (t.position.X == sizePosition.Right)
+                                    if (t.position.X == sizePosition.Right - 1)
                                         d.dir = new Vector2(1, 0);
 
-                                    // Doors on the top edge get a downward vector and doors on the
-                                    // bottom edge an upward one.
+                                    // Doors on the top edge get an upward vector and doors on the
+                                    // bottom edge a downward one, out of the room like the sides.
                                     if (t.position.Y == sizePosition.Top)
-                                        d.dir = new Vector2(0, 1);
-
-                                    if (t.position.Y == sizePosition.Bottom)
                                         d.dir = new Vector2(0, -1);
+
+                                    if (t.position.Y == sizePosition.Bottom - 1)
+                                        d.dir = new Vector2(0, 1);
 
                                     doors.Add(d);
                                 }
@@ -1657,15 +1672,15 @@ namespace rogue
             {
                 return true;
             }
-            if (position.X == size.Right && position.Y == size.Top)
+            if (position.X == size.Right - 1 && position.Y == size.Top)
             {
                 return true;
             }
-            if (position.X == size.Left && position.Y == size.Bottom)
+            if (position.X == size.Left && position.Y == size.Bottom - 1)
             {
                 return true;
             }
-            if (position.X == size.Right && position.Y == size.Bottom)
+            if (position.X == size.Right - 1 && position.Y == size.Bottom - 1)
             {
                 return true;
             }
