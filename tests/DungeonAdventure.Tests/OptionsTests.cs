@@ -81,17 +81,7 @@ namespace rogue.Tests
         [Fact]
         public void EditedCharBindingIsSavedWithAAndReadBack()
         {
-            OpenOptions();
-            MoveTo("Edit Char Bindings");
-            game.Tap(GameHarness.Enter);
-            game.WaitFor(() => Active<EditCharBindingsScreen>(), "the bindings");
-            game.Tap(GameHarness.Down);
-            game.Tap(GameHarness.Right);
-            Assert.Equal("door", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
-            // The screen takes A only after its first half second.
-            System.Threading.Thread.Sleep(500);
-            game.Tap(GameHarness.Enter);
-            game.WaitFor(() => !game.Screens.GetScreens().Any(s => s is EditCharBindingsScreen), "the bindings to close");
+            EditWallToDoorAndLeaveWith(GameHarness.Enter);
 
             game.Do(() => CharBindingComponent.CharBindings.Clear());
             game.Do(() => CharBindingComponent.Load());
@@ -103,6 +93,15 @@ namespace rogue.Tests
         [Fact]
         public void EditedCharBindingIsDroppedWithB()
         {
+            EditWallToDoorAndLeaveWith(GameHarness.Escape);
+            Assert.Equal("vertical_wall", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
+        }
+
+        /// <summary>
+        /// Opens the bindings from Options, shows the vertical wall as a door, and leaves with key.
+        /// </summary>
+        void EditWallToDoorAndLeaveWith(int key)
+        {
             OpenOptions();
             MoveTo("Edit Char Bindings");
             game.Tap(GameHarness.Enter);
@@ -110,10 +109,10 @@ namespace rogue.Tests
             game.Tap(GameHarness.Down);
             game.Tap(GameHarness.Right);
             Assert.Equal("door", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
+            // The screen takes A or B only after its first half second.
             System.Threading.Thread.Sleep(500);
-            game.Tap(GameHarness.Escape);
+            game.Tap(key);
             game.WaitFor(() => !game.Screens.GetScreens().Any(s => s is EditCharBindingsScreen), "the bindings to close");
-            Assert.Equal("vertical_wall", game.Do(() => CharBindingComponent.GetTileFromString("vertical_wall")));
         }
 
         [Fact]
