@@ -104,9 +104,9 @@ namespace rogue.Tests
             {
                 ToCharacterCreation();
                 game.Tap(GameHarness.Enter);                      // let the game choose
+                CharacterCreationScreen screen = game.Screen<CharacterCreationScreen>();
                 game.Do(() =>
                 {
-                    CharacterCreationScreen screen = game.Screens.GetScreens().OfType<CharacterCreationScreen>().Last();
                     BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
                     RetroMenu sprites = (RetroMenu)typeof(CharacterCreationScreen).GetField("menuSprite", flags).GetValue(screen);
                     var state = (CharacterCreationScreen.Stats)typeof(CharacterCreationScreen).GetField("curState", flags).GetValue(screen);

@@ -109,11 +109,11 @@ namespace rogue.Tests
             game.WaitFor(() => Showing<TutorialMessageScreen>(), "the welcome");
             try
             {
+                TutorialMessageScreen message = game.Screen<TutorialMessageScreen>();
                 // Draws the message alone and counts lit pixels in the right half of the box,
                 // between its first lines and the A button.
                 int lit = game.Do(() =>
                 {
-                    TutorialMessageScreen message = game.Screens.GetScreens().OfType<TutorialMessageScreen>().Last();
                     GraphicsDevice device = game.Game.GraphicsDevice;
                     Rectangle safe = message.SafeRect;
                     using (var target = new RenderTarget2D(device, safe.Right, safe.Bottom))
