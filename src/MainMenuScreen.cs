@@ -310,11 +310,11 @@ namespace rogue
             {
                 // While the menu has focus, every screen other than menus and games is exited,
                 // clearing leftovers such as closed popups.
-                foreach (GameScreen gs5 in this.ScreenManager.GetScreens())
+                foreach (GameScreen screen in this.ScreenManager.GetScreens())
                 {
-                    if (!(gs5 is MainMenuScreen) && !(gs5 is GameplayScreen))
+                    if (!(screen is MainMenuScreen) && !(screen is GameplayScreen))
                     {
-                        gs5.ExitScreen();
+                        screen.ExitScreen();
                     }
                 }
                 // TimeSinceStart + 5 delays the load-error box by a few ticks past startup, so
