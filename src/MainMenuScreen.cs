@@ -322,8 +322,8 @@ namespace rogue
                 if (ShowErrorLoadingMessage && this.Millisecs > TimeSinceStart + 5)
                 {
                     ShowErrorLoadingMessage = false;
-                    MessageBoxScreen confirmExitMessageBox = new MessageBoxScreen("There was an error loading the saved game.", "continue", "");
-                    this.ScreenManager.AddScreen(confirmExitMessageBox, Control.ControllingPlayer);
+                    MessageBoxScreen loadErrorMessageBox = new MessageBoxScreen("There was an error loading the saved game.", "continue", "");
+                    this.ScreenManager.AddScreen(loadErrorMessageBox, Control.ControllingPlayer);
                 }
 
                 // Start the demo if we've been idling.
@@ -485,12 +485,12 @@ namespace rogue
             }
             else
             {
-                MessageBoxScreen confirmExitMessageBox = new MessageBoxScreen("You have a previous adventure in progress!\nIf you start a new one, the old adventure will be lost!", "Start new adventure", "cancel");
-                confirmExitMessageBox.Accepted += delegate(object a, PlayerIndexEventArgs b)
+                MessageBoxScreen confirmNewGameMessageBox = new MessageBoxScreen("You have a previous adventure in progress!\nIf you start a new one, the old adventure will be lost!", "Start new adventure", "cancel");
+                confirmNewGameMessageBox.Accepted += delegate(object a, PlayerIndexEventArgs b)
                 {
                     StartGame(e.PlayerIndex);
                 };
-                this.ScreenManager.AddScreen(confirmExitMessageBox, ControllingPlayer);
+                this.ScreenManager.AddScreen(confirmNewGameMessageBox, ControllingPlayer);
             }
         }
 
@@ -500,14 +500,14 @@ namespace rogue
             // calls StartGame again, which then goes on.
             if (!ColorPref.ShownOptionsPlugMenu)
             {
-                MessageBoxScreen confirmExitMessageBox = new MessageBoxScreen("Check out the Options menu to change from \ngraphical to ASCII mode, along with many\nother cool options!", "continue", "");
-                confirmExitMessageBox.Accepted += delegate(object a, PlayerIndexEventArgs b)
+                MessageBoxScreen optionsTipMessageBox = new MessageBoxScreen("Check out the Options menu to change from \ngraphical to ASCII mode, along with many\nother cool options!", "continue", "");
+                optionsTipMessageBox.Accepted += delegate(object a, PlayerIndexEventArgs b)
                 {
                     ColorPref.ShownOptionsPlugMenu = true;
                     ColorPref.Save();
                     StartGame(idx);
                 };
-                this.ScreenManager.AddScreen(confirmExitMessageBox, idx);
+                this.ScreenManager.AddScreen(optionsTipMessageBox, idx);
                 return;
             }
             this.ScreenManager.buttonComponent.ReleasePrompts();
