@@ -47,12 +47,12 @@ namespace rogue
         /// </summary>
         public static List<Button> CopyList(List<Button> list)
         {
-            List<Button> list2 = new List<Button>();
+            List<Button> copies = new List<Button>();
             foreach (Button b in list)
             {
-                list2.Add(Copy(b));
+                copies.Add(Copy(b));
             }
-            return list2;
+            return copies;
         }
     }
 }
