@@ -171,7 +171,7 @@ namespace rogue
         void menuGender_OnSelect(object sender, RetroMenuEventArgs e)
         {
             // ignoreCase is needed because the random path passes "random" in lower case.
-            Gender itm = (Gender)Enum.Parse(typeof(Gender), (string)e.AnswerName, true);
+            Gender itm = (Gender)Enum.Parse(typeof(Gender), e.AnswerName, true);
 
             // Next's upper bound is exclusive, so with 4 names it draws 0 to 2. The loop repeats
             // only when the draw lands on Random.
@@ -199,7 +199,7 @@ namespace rogue
 
         void menuRace_OnSelect(object sender, RetroMenuEventArgs e)
         {
-            Race itm = (Race)Enum.Parse(typeof(Race), (string)e.AnswerName, true);
+            Race itm = (Race)Enum.Parse(typeof(Race), e.AnswerName, true);
 
             while (itm == Race.Random)
                 itm = (Race)rand.Next(0, GetValues<Race>().Length - 1);
@@ -221,7 +221,7 @@ namespace rogue
 
         void menuOccupation_OnSelect(object sender, RetroMenuEventArgs e)
         {
-            Occupation itm = (Occupation)Enum.Parse(typeof(Occupation), (string)e.AnswerName, true);
+            Occupation itm = (Occupation)Enum.Parse(typeof(Occupation), e.AnswerName, true);
 
             while (itm == Occupation.Random)
                 itm = (Occupation)rand.Next(0, GetValues<Occupation>().Length - 1);
