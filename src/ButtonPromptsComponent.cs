@@ -292,7 +292,7 @@ namespace rogue
                 Rectangle rect = new Rectangle((int)pos.X, (int)pos.Y, (int)b.size.X, (int)b.size.Y); //The whose button shape rectangle
 
                 //refresh the texture edge case
-                b.texture = GetTextureFromChar(b.kind);
+                b.texture = GetTextureFromKind(b.kind);
                                 
                 // Alpha still advances when nothing can be drawn, so fades keep going before
                 // content has loaded.
@@ -361,7 +361,7 @@ namespace rogue
         /// Any kind outside 1–14, including a prompt whose name was not recognised, falls back to
         /// the A texture.
         /// </summary>
-        Texture2D GetTextureFromChar(int kind)
+        Texture2D GetTextureFromKind(int kind)
         {
             Texture2D texture = xboxButtonA;
             switch (kind)
