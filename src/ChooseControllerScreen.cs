@@ -13,7 +13,7 @@ namespace rogue
         {
             SpriteFont splshfont;
             bool exit;
-            bool pic;
+            bool loadingStarted;
 
             public ChooseControllerScreen()
             {
@@ -38,12 +38,12 @@ namespace rogue
                     // Ignores input for the first quarter second after the screen starts.
                     if (Environment.TickCount >= TimeSinceStart + 250)
                     {
-                        // pic ensures the loading screen is started only once after a controller
-                        // is chosen.
-                        if (exit && !pic)
+                        // loadingStarted ensures the loading screen is started only once after a
+                        // controller is chosen.
+                        if (exit && !loadingStarted)
                         {
                             LoadingScreen.Load(ScreenManager, false, ControllingPlayer, new MainLoadingScreen());
-                            pic = true;
+                            loadingStarted = true;
                         }
                         if (!exit)
                         {
