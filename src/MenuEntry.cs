@@ -67,8 +67,6 @@ namespace rogue
                                     bool isSelected, GameTime gameTime)
         {
             var color = isSelected ? Color.White : Color.Gray;
-            var seconds = gameTime.TotalGameTime.TotalSeconds;
-            var sinSeconds = Math.Sin(seconds * 6f);
 
             float pulsate = 1f;
 
