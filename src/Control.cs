@@ -358,7 +358,7 @@ namespace rogue
                     input.buttonhit_zoomin = true;
 
                 if (movementHandler.IsActive(Buttons.RightThumbstickDown))
-                    input.buttonht_zoomout = true;
+                    input.buttonhit_zoomout = true;
 
                 if (movementHandler.IsActive(Buttons.RightStick))
                     input.buttonhit_zoomdefault = true;
@@ -399,7 +399,7 @@ namespace rogue
                             input.buttonhit_zoomin = true;
 
                         if (movementHandler.IsActive(Keys.PageDown))
-                            input.buttonht_zoomout = true;
+                            input.buttonhit_zoomout = true;
 
                         if (movementHandler.IsActive(Keys.End))
                             input.buttonhit_zoomdefault = true;

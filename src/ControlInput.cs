@@ -24,7 +24,7 @@ namespace rogue
         public bool buttonhit_leftshoulder;
         public bool buttonhit_rightshoulder;
         public bool buttonhit_zoomin;
-        public bool buttonht_zoomout;
+        public bool buttonhit_zoomout;
         public bool buttonhit_zoomdefault;
     }
 }

@@ -752,7 +752,7 @@ namespace rogue
                     Scale += 1;
                 }
 
-                if (c.buttonht_zoomout)
+                if (c.buttonhit_zoomout)
                 {
                     Scale -= 1;
                 }
