@@ -155,10 +155,9 @@ namespace rogue
                             using System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Open);
                             System.IO.BinaryReader reader = new System.IO.BinaryReader(file);
 
-                            byte b_curControllingDevice = reader.ReadByte();
                             // The byte is cast without a range check, so an unknown value becomes
                             // an undefined ControllingDevice and no keyboard bindings get added.
-                            CurrentControllingDevice = (ControllingDevice)b_curControllingDevice;
+                            CurrentControllingDevice = (ControllingDevice)reader.ReadByte();
 
                             // Rebuilds the bindings because they were made for the device in use
                             // before the load.
@@ -194,7 +193,7 @@ namespace rogue
                         using System.IO.FileStream file = System.IO.File.Open(filepath, System.IO.FileMode.Create);
                         System.IO.BinaryWriter writer = new System.IO.BinaryWriter(file);
 
-                        writer.Write((byte)(int)CurrentControllingDevice);
+                        writer.Write((byte)CurrentControllingDevice);
 
                         writer.Close();
                         file.Close();
