@@ -72,7 +72,7 @@ namespace rogue
                         bwr.Write((byte)GraphicMode);
                         // A bool is written as a single byte, which keeps every field one byte
                         // wide.
-                        bwr.Write((bool)ShownOptionsPlugMenu);
+                        bwr.Write(ShownOptionsPlugMenu);
                         bwr.Write((byte)RumbleMode);
                         bwr.Write((byte)TutorialState);
                         bwr.Write((byte)Vignette);
