@@ -369,7 +369,7 @@ namespace rogue
                 {
                     Type t = o.GetType();
                     XmlSerializer xs = new XmlSerializer(t);
-                    o = (object)xs.Deserialize(file);
+                    o = xs.Deserialize(file);
                     file.Close();
                 }
             }
@@ -390,7 +390,7 @@ namespace rogue
                 {
                     Type t = o.GetType();
                     XmlSerializer xs = new XmlSerializer(t);
-                    obj = (object)xs.Deserialize(file);
+                    obj = xs.Deserialize(file);
                     file.Close();
                 }
             }
