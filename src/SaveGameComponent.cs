@@ -34,7 +34,7 @@ namespace rogue
             main = m;
         }
 
-        public static void SaveCookie(bool what)
+        public static void SaveCookie(bool upToDate)
         {
         }
 
