@@ -64,26 +64,26 @@ namespace rogue
             }
 
             StorageDevice storageDevice = StorageComponent.GetStorageDevice();
-            using (StorageContainer SC = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
+            using (StorageContainer container = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
             {
                 // Each SaveData call swallows its own exceptions. A failed file is skipped and the
                 // rest are still written, so a save can end up partial.
-                SaveData(main.player, FileNamePrefix + "player.xml", SC);
-                SaveData(main.staticMonsters.levelMonsters, FileNamePrefix + "monster.xml", SC);
-                SaveData(main.player.ItemsCarried, FileNamePrefix + "carried_items.xml", SC);
-                SaveData(main.player.CurrentWeapon, FileNamePrefix + "equipped_weapon.xml", SC);
-                SaveData(main.player.CurrentArmor, FileNamePrefix + "equipped_armor.xml", SC);
-                SaveData(main.player.CurrentRings, FileNamePrefix + "equipped_rings.xml", SC);
-                SaveData(main.level.CURRENT_LEVEL, FileNamePrefix + "current_level.xml", SC);
-                SaveData(main.level.skeletons, FileNamePrefix + "skeletons.xml", SC);
+                SaveData(main.player, FileNamePrefix + "player.xml", container);
+                SaveData(main.staticMonsters.levelMonsters, FileNamePrefix + "monster.xml", container);
+                SaveData(main.player.ItemsCarried, FileNamePrefix + "carried_items.xml", container);
+                SaveData(main.player.CurrentWeapon, FileNamePrefix + "equipped_weapon.xml", container);
+                SaveData(main.player.CurrentArmor, FileNamePrefix + "equipped_armor.xml", container);
+                SaveData(main.player.CurrentRings, FileNamePrefix + "equipped_rings.xml", container);
+                SaveData(main.level.CURRENT_LEVEL, FileNamePrefix + "current_level.xml", container);
+                SaveData(main.level.skeletons, FileNamePrefix + "skeletons.xml", container);
                 // The map goes to a binary file, and the rest goes to XML. SaveLevel and LoadLevel
                 // must keep the exact same field order.
-                SaveLevel(SC);
+                SaveLevel(container);
 
-                SaveData(main.staticItems.levelItems, FileNamePrefix + "items.xml", SC);
-                SaveData(main.player.TotalTurns, FileNamePrefix + "turns.xml", SC);
+                SaveData(main.staticItems.levelItems, FileNamePrefix + "items.xml", container);
+                SaveData(main.player.TotalTurns, FileNamePrefix + "turns.xml", container);
                 SaveCookie(true);
-                SC.Dispose();
+                container.Dispose();
             }
         }
 
@@ -284,39 +284,39 @@ namespace rogue
             // ReadObject returns null when a single object can't be read, as for an empty equipment
             // slot. The casts to int below then throw NullReferenceException; a list that can't be
             // read throws in ReadObject. Either fails the load.
-            using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
+            using (StorageContainer container = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
             {
                 // first load the player
-                main.player = (Player)ReadObject(main.player, FileNamePrefix + "player.xml", s);
+                main.player = (Player)ReadObject(main.player, FileNamePrefix + "player.xml", container);
                 // The player is initialized before its items and equipment are assigned, so those
                 // come from the file rather than from Initialize.
                 main.player.Initialize(main.screenManager, main, main.staticItems, false);
                 // now load the monsters from a file
-                main.staticMonsters.levelMonsters = (List<Monster>)ReadObject(main.staticMonsters.levelMonsters, FileNamePrefix + "monster.xml", s);
+                main.staticMonsters.levelMonsters = (List<Monster>)ReadObject(main.staticMonsters.levelMonsters, FileNamePrefix + "monster.xml", container);
                 // now the level
-                LoadLevel(s);
+                LoadLevel(container);
                 // now the items the player is carrying
-                main.player.ItemsCarried = (List<Item>)ReadObject(main.player.ItemsCarried, FileNamePrefix + "carried_items.xml", s);
+                main.player.ItemsCarried = (List<Item>)ReadObject(main.player.ItemsCarried, FileNamePrefix + "carried_items.xml", container);
                 // weapon
-                main.player.CurrentWeapon = (Item)ReadObject(main.player.CurrentWeapon, FileNamePrefix + "equipped_weapon.xml", s);
+                main.player.CurrentWeapon = (Item)ReadObject(main.player.CurrentWeapon, FileNamePrefix + "equipped_weapon.xml", container);
                 // armor
-                main.player.CurrentArmor = (Item)ReadObject(main.player.CurrentArmor, FileNamePrefix + "equipped_armor.xml", s);
+                main.player.CurrentArmor = (Item)ReadObject(main.player.CurrentArmor, FileNamePrefix + "equipped_armor.xml", container);
                 // rings
-                main.player.CurrentRings = (List<Item>)ReadObject(main.player.CurrentRings, FileNamePrefix + "equipped_rings.xml", s);
+                main.player.CurrentRings = (List<Item>)ReadObject(main.player.CurrentRings, FileNamePrefix + "equipped_rings.xml", container);
                 // current level
-                main.level.CURRENT_LEVEL = (int)ReadObject(main.level.CURRENT_LEVEL, FileNamePrefix + "current_level.xml", s);
+                main.level.CURRENT_LEVEL = (int)ReadObject(main.level.CURRENT_LEVEL, FileNamePrefix + "current_level.xml", container);
 
-                main.level.skeletons = (List<Skeleton>)ReadObject(main.level.skeletons, FileNamePrefix + "skeletons.xml", s);
+                main.level.skeletons = (List<Skeleton>)ReadObject(main.level.skeletons, FileNamePrefix + "skeletons.xml", container);
 
-                main.player.TotalTurns = (int)ReadObject(main.player.TotalTurns, FileNamePrefix + "turns.xml", s);
+                main.player.TotalTurns = (int)ReadObject(main.player.TotalTurns, FileNamePrefix + "turns.xml", container);
 
-                main.staticItems.levelItems = (List<Item>)ReadObject(main.staticItems.levelItems, FileNamePrefix + "items.xml", s);
+                main.staticItems.levelItems = (List<Item>)ReadObject(main.staticItems.levelItems, FileNamePrefix + "items.xml", container);
 
 
                 // Runs after the monsters, items and map are in place, so tile coverage is rebuilt
                 // from everything that was loaded.
                 main.level.ResetTileCoveredByStatus();
-                s.Dispose();
+                container.Dispose();
             }
         }
 
@@ -410,21 +410,21 @@ namespace rogue
                     return;
 
                 StorageDevice storageDevice = StorageComponent.GetStorageDevice();
-                using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
+                using (StorageContainer container = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
                 {
                     // Every file SAVEGAME writes is removed.
-                    DeleteData(FileNamePrefix + "player.xml", s);
-                    DeleteData(FileNamePrefix + "monster.xml", s);
-                    DeleteData(FileNamePrefix + "carried_items.xml", s);
-                    DeleteData(FileNamePrefix + "equipped_weapon.xml", s);
-                    DeleteData(FileNamePrefix + "equipped_armor.xml", s);
-                    DeleteData(FileNamePrefix + "equipped_rings.xml", s);
-                    DeleteData(FileNamePrefix + "current_level.xml", s);
-                    DeleteData(FileNamePrefix + "skeletons.xml", s);
-                    DeleteData(FileNamePrefix + "map.dat", s);
-                    DeleteData(FileNamePrefix + "items.xml", s);
-                    DeleteData(FileNamePrefix + "turns.xml", s);
-                    DeleteData(FileNamePrefix + "cookie.dat", s);
+                    DeleteData(FileNamePrefix + "player.xml", container);
+                    DeleteData(FileNamePrefix + "monster.xml", container);
+                    DeleteData(FileNamePrefix + "carried_items.xml", container);
+                    DeleteData(FileNamePrefix + "equipped_weapon.xml", container);
+                    DeleteData(FileNamePrefix + "equipped_armor.xml", container);
+                    DeleteData(FileNamePrefix + "equipped_rings.xml", container);
+                    DeleteData(FileNamePrefix + "current_level.xml", container);
+                    DeleteData(FileNamePrefix + "skeletons.xml", container);
+                    DeleteData(FileNamePrefix + "map.dat", container);
+                    DeleteData(FileNamePrefix + "items.xml", container);
+                    DeleteData(FileNamePrefix + "turns.xml", container);
+                    DeleteData(FileNamePrefix + "cookie.dat", container);
                     // Death deletes the save too, so the main menu must stop offering Continue.
                     MainMenuScreen.IsSaveThere = false;
                 }
@@ -470,9 +470,9 @@ namespace rogue
                 }
 
                 StorageDevice storageDevice = StorageComponent.GetStorageDevice();
-                using (StorageContainer s = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
+                using (StorageContainer container = storageDevice.OpenContainer("Dungeon Adventure - Save Data"))
                 {
-                    string path = Path.Combine(s.Path, FileNamePrefix + "player.xml");
+                    string path = Path.Combine(container.Path, FileNamePrefix + "player.xml");
                     if (File.Exists(path))
                     {
                         return true;
