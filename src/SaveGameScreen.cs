@@ -167,10 +167,8 @@ namespace rogue
             SpriteBatch.Begin();
             SpriteBatch.Draw(backTex, popup, Color.White);
             SpriteBatch.Draw(BackgroundASCIIFireworksScreen.backgroundTexture, new Vector2(SafeRect.Center.X,popup.Center.Y), null, Color.White, rot, new Vector2(BackgroundASCIIFireworksScreen.backgroundTexture.Width/2, BackgroundASCIIFireworksScreen.backgroundTexture.Height / 2), .5f, SpriteEffects.None, 0f);
-            string firstLine = TopMessageText;
-            string secondLine = MessageText;
-            SpriteBatch.DrawString(ScreenManager.Font, firstLine, new Vector2(popup.Center.X - ScreenManager.Font.MeasureString(firstLine).X / 2, popup.Top + 20), Color.White);
-            SpriteBatch.DrawString(ScreenManager.Font, secondLine, new Vector2(popup.Center.X - ScreenManager.Font.MeasureString(secondLine).X / 2, popup.Bottom - 60), Color.White);
+            SpriteBatch.DrawString(ScreenManager.Font, TopMessageText, new Vector2(popup.Center.X - ScreenManager.Font.MeasureString(TopMessageText).X / 2, popup.Top + 20), Color.White);
+            SpriteBatch.DrawString(ScreenManager.Font, MessageText, new Vector2(popup.Center.X - ScreenManager.Font.MeasureString(MessageText).X / 2, popup.Bottom - 60), Color.White);
 
             SpriteBatch.End();
         }
