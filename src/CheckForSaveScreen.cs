@@ -18,13 +18,13 @@ namespace rogue
     {
         MainMenuScreen mainMenuScreen;
         Texture2D backTex;
-        Thread savingThread = null;
+        Thread checkingThread = null;
         volatile bool saveGameExists = false;
-        volatile bool saveCompleted = false;
-        bool saveSucessful = false;
+        volatile bool checkCompleted = false;
+        bool checkSucceeded = false;
         TimeSpan checkInterval = TimeSpan.FromSeconds(1);
         int timeSinceCheck = 0;
-        bool checkSucessful = false;
+        bool resultHandled = false;
         float rot = 0;
         public CheckForSaveScreen(MainMenuScreen mms)
         {
@@ -39,37 +39,37 @@ namespace rogue
 
             backTex = BackgroundASCIIFireworksScreen.Gradient;
             // The thread is started on every LoadContent and is never joined. Update learns it has
-            // finished from saveCompleted and from savingThread being null.
-            savingThread = new Thread(new ThreadStart(SaveOperation));
-            savingThread.Start();
+            // finished from checkCompleted and from checkingThread being null.
+            checkingThread = new Thread(new ThreadStart(CheckOperation));
+            checkingThread.Start();
             
         }
 
-        void SaveOperation()
+        void CheckOperation()
         {
             // Assumed true and cleared only if SaveGameExists throws. On failure saveGameExists
             // stays false.
-            saveSucessful = true;
+            checkSucceeded = true;
 
-            bool b = false;
+            bool exists = false;
             try
             {
-                b = SaveGameComponent.SaveGameExists();
+                exists = SaveGameComponent.SaveGameExists();
             }
             catch
             {
-                saveSucessful = false;
+                checkSucceeded = false;
             }
 
 
-            saveGameExists = b;
+            saveGameExists = exists;
             
 
-            // saveCompleted is set before savingThread is cleared, and Update needs both before it
-            // reads the result.
-            saveCompleted = true;
+            // checkCompleted is set before checkingThread is cleared, and Update needs both before
+            // it reads the result.
+            checkCompleted = true;
 
-            savingThread = null;
+            checkingThread = null;
 
         }
 
@@ -78,16 +78,16 @@ namespace rogue
 
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-            if (!checkSucessful)
+            if (!resultHandled)
             {
                 if (Millisecs > timeSinceCheck + checkInterval.TotalMilliseconds)
                 {
                     timeSinceCheck = Millisecs;
-                    if (saveCompleted && savingThread == null)
+                    if (checkCompleted && checkingThread == null)
                     {
                         // Set once, so the result is handled only once, whatever happens later.
-                        checkSucessful = true;
-                        if (saveSucessful)
+                        resultHandled = true;
+                        if (checkSucceeded)
                         {
                             mainMenuScreen.UpdateSaveGame(saveGameExists);
                             ExitScreen();
