@@ -418,7 +418,7 @@ namespace rogue
                     SpriteBatch sb = ScreenManager.SpriteBatch;
                     sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
-                    int loaded = 0;
+                    int row = 0;
                     // Vertical offset that centres one line of text on the award image.
                     int SYLength = (int)(awardImg_P1.Height / 2 - Font.MeasureString("ABC123").Y / 2);
 
@@ -431,7 +431,7 @@ namespace rogue
                             TotalPoints += _award.Points;
                         }
 
-                        int YPos = safeRect.Y + YOffset + (loaded * Height);
+                        int YPos = safeRect.Y + YOffset + (row * Height);
                         // Unlocked rows always use the player-one image, whichever player earned
                         // the award.
                         Texture2D overlayTexture = awardImg_P1;
@@ -449,23 +449,23 @@ namespace rogue
                             TitleText = "????";
                             BodyText = "??????";
                         }
-                        string strA = "";
+                        string CompletedText = "";
                         if (_award.HasGotten) {
-                            strA = "Completed by " + _award.GamerWhoGotIt + " on " + _award.gotWhen.ToString();
+                            CompletedText = "Completed by " + _award.GamerWhoGotIt + " on " + _award.gotWhen.ToString();
                         }
 
                         sb.DrawString(Font, TitleText, new Vector2(safeRect.X + 100, YPos + SYLength / 2), doColor(Color.White));
                         sb.DrawString(Font, BodyText, new Vector2(safeRect.X + awardImg_P1.Width + 30, YPos + 20 - (SYLength / 1.5f)), doColor(Color.White));
-                        sb.DrawString(Font, strA, new Vector2(safeRect.X + awardImg_P1.Width + 30, YPos + 20 + (SYLength / 1.5f)), doColor(Color.White));
+                        sb.DrawString(Font, CompletedText, new Vector2(safeRect.X + awardImg_P1.Width + 30, YPos + 20 + (SYLength / 1.5f)), doColor(Color.White));
 
-                        loaded++;
+                        row++;
                     }
 
-                    string str2 = "Awardments Unlocked: " + AwardsCompleted.ToString() + " / " + AwardList.Count.ToString();
-                    sb.DrawString(Font, str2, new Vector2(safeRect.X + (safeRect.Width / 1) - (Font.MeasureString(str2).X / 1), safeRect.Top), doColor(Color.Yellow));
-                    string str3 = "Total a: " + TotalPoints.ToString() + "a";
-                    // Uses the width of str2 so that both summary lines start at the same x.
-                    sb.DrawString(Font, str3, new Vector2(safeRect.X + (safeRect.Width / 1) - (Font.MeasureString(str2).X / 1), safeRect.Top + 40), doColor(Color.Yellow));
+                    string UnlockedText = "Awardments Unlocked: " + AwardsCompleted.ToString() + " / " + AwardList.Count.ToString();
+                    sb.DrawString(Font, UnlockedText, new Vector2(safeRect.X + (safeRect.Width / 1) - (Font.MeasureString(UnlockedText).X / 1), safeRect.Top), doColor(Color.Yellow));
+                    string PointsText = "Total a: " + TotalPoints.ToString() + "a";
+                    // Uses UnlockedText's width so that both summary lines start at the same x.
+                    sb.DrawString(Font, PointsText, new Vector2(safeRect.X + (safeRect.Width / 1) - (Font.MeasureString(UnlockedText).X / 1), safeRect.Top + 40), doColor(Color.Yellow));
                     sb.End();
                 }
 
