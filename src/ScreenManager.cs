@@ -355,9 +355,9 @@ namespace rogue
                         // Open the file.
                         using (FileStream filestream = File.Create(filename))
                         {
-                            XmlSerializer XMLCerial = new XmlSerializer(typeof(List<int>));
+                            XmlSerializer serializer = new XmlSerializer(typeof(List<int>));
                             // Serialized as a List<int>; a reader must deserialize the same type.
-                            XMLCerial.Serialize(filestream, Options);
+                            serializer.Serialize(filestream, Options);
                         }
                         container.Dispose();
                     }
@@ -393,8 +393,8 @@ namespace rogue
                         {
                             using (FileStream filestream = File.OpenRead(filename))
                             {
-                                XmlSerializer XMLCerial = new XmlSerializer(typeof(List<int>));
-                                Options = (List<int>)XMLCerial.Deserialize(filestream);
+                                XmlSerializer serializer = new XmlSerializer(typeof(List<int>));
+                                Options = (List<int>)serializer.Deserialize(filestream);
                             }
                         }
                     }
