@@ -14,8 +14,7 @@ namespace rogue
         {
             Texture2D target = new Texture2D(source.GraphicsDevice, source.Width, source.Height);
             Color[] data = new Color[source.Width * source.Height];
-            Texture2D sc = source;
-            sc.GetData<Color>(
+            source.GetData<Color>(
             data);
             target.SetData(data);
             return target;
