@@ -110,7 +110,7 @@ namespace rogue
                                    Buttons.RightShoulder |
                                    Buttons.RightStick);
             // This holds the down test, the same as in IsButtonDown.
-            bool IsUp = gamePadState.IsButtonDown(extractedButton);
+            bool IsDown = gamePadState.IsButtonDown(extractedButton);
 
             int numInput = 0;
             int inputPresent = 0;
@@ -167,7 +167,7 @@ namespace rogue
             }
             // The result is exactly the negation of IsButtonDown for the same arguments, so up and
             // down never both hold.
-            return !(IsUp && numInput == inputPresent);
+            return !(IsDown && numInput == inputPresent);
         }
     }
 }
