@@ -7,15 +7,15 @@ namespace rogue
     /// </summary>
     public class IntegerEventArgs : EventArgs
     {
-        private int it;
+        private int value;
         public IntegerEventArgs(int integer)
         {
-            it = integer;
+            value = integer;
         }
 
         public int Value
         {
-            get { return it; }
+            get { return value; }
         }
     }
 }
