@@ -25,10 +25,10 @@ namespace rogue
         {
             if (ENABLED)
             {
-                Timer tme = new Timer();
-                tme.Title = title;
-                tme.StartTime = Environment.TickCount;
-                Timers.Add(tme);
+                Timer timer = new Timer();
+                timer.Title = title;
+                timer.StartTime = Environment.TickCount;
+                Timers.Add(timer);
             }
         }
 
