@@ -17,23 +17,23 @@ namespace rogue
         /// </summary>
         public static string NameFromPlayer(this PlayerIndex player)
         {
-            string s = "* Not Signed In *";
-            foreach (SignedInGamer guy in Gamer.SignedInGamers)
+            string name = "* Not Signed In *";
+            foreach (SignedInGamer gamer in Gamer.SignedInGamers)
             {
-                if (guy.PlayerIndex == player)
+                if (gamer.PlayerIndex == player)
                 {
-                    s = guy.Gamertag;
+                    name = gamer.Gamertag;
                     break;
                 }
             }
-            return s;
+            return name;
         }
         public static bool IsSignedIntoLive(this PlayerIndex player)
         {
-            SignedInGamer g = Gamer.SignedInGamers[player];
-            if (g != null)
+            SignedInGamer gamer = Gamer.SignedInGamers[player];
+            if (gamer != null)
             {
-                if (g.IsSignedInToLive)
+                if (gamer.IsSignedInToLive)
                 {
                     return true;
                 }
