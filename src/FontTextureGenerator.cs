@@ -43,15 +43,15 @@ namespace rogue
                 bool invert = false;
                 if (name == "stair")
                     invert = true;
-                Texture2D text = TextureFromString(graphicsDevice, font, spriteBatch, CharBindingComponent.GetCharFromTile(name), invert);
+                Texture2D glyph = TextureFromString(graphicsDevice, font, spriteBatch, CharBindingComponent.GetCharFromTile(name), invert);
                 // Add throws on a duplicate name, so tile names must differ from each other and
                 // from the capital letters.
-                char_textures.Add(name, text);
+                char_textures.Add(name, glyph);
             }
             foreach (string name in alphabet)
             {
-                Texture2D text = TextureFromString(graphicsDevice, font, spriteBatch, name, false);
-                char_textures.Add(name, text);
+                Texture2D glyph = TextureFromString(graphicsDevice, font, spriteBatch, name, false);
+                char_textures.Add(name, glyph);
             }
         }
 
