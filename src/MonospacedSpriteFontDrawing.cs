@@ -15,7 +15,7 @@ namespace rogue
     {
         //numbers all appear to be the same size
         //but the letters of the alphabet are not...
-        static List<char> CHARACTERS = new List<char>()
+        static List<char> DIGITS = new List<char>()
         {
             '0','1','2','3','4','5','6','7','8','9'
         };
@@ -56,7 +56,7 @@ namespace rogue
         private static int GetFontCharWidth(SpriteFont font)
         {
             int maxWidth = 0;
-            foreach (char chr in CHARACTERS)
+            foreach (char chr in DIGITS)
             {
                 int width = (int)(font.MeasureString(chr.ToString()).X);
                 if (width > maxWidth)
