@@ -55,8 +55,7 @@ namespace rogue
             Components.Add(buttonComponent);
 
             // Add the vignette manager.
-            VignetteManager vm = new VignetteManager(this);
-            Components.Add(vm);
+            Components.Add(new VignetteManager(this));
 
             // Add the highscores component.
             Components.Add(new HighscoreComponent(this, null, "Dungeon Adventure - Highscores"));
