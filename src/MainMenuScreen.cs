@@ -569,7 +569,7 @@ namespace rogue
         /// </summary>
         protected override void OnCancel(PlayerIndex playerIndex)
         {
-            MessageBoxScreen confirmExitMessageBox = new MessageBoxScreen(Resources.ConfirmExitSample);
+            MessageBoxScreen confirmExitMessageBox = new MessageBoxScreen(Resources.ConfirmExit);
             confirmExitMessageBox.Accepted += ConfirmExitMessageBoxAccepted;
 
             ScreenManager.AddScreen(confirmExitMessageBox, playerIndex);

@@ -10,7 +10,7 @@ namespace rogue
         /// <summary>
         /// Asked when the main menu is cancelled or its Exit entry is chosen.
         /// </summary>
-        public const string ConfirmExitSample = "Are you sure you want to exit?";
+        public const string ConfirmExit = "Are you sure you want to exit?";
 
         public const string Exit = "Exit";
 
