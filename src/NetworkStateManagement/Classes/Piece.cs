@@ -22,13 +22,13 @@ namespace NetworkStateManagement.Classes
         /// The sprite is chosen by puzzle number and index. Every piece starts at (640,360), the
         /// centre of the 1280x720 back buffer.
         /// </summary>
-        public Piece(int puzzleNum, int index, Random seed) //Grid spots are numbered left to right then down
+        public Piece(int puzzleNum, int index, Random random) //Grid spots are numbered left to right then down
         {
             sprite = GlobalVariables.content.Load<Texture2D>("Assets\\Puzzles\\" + puzzleNum + "\\" + index);
             position = new Vector2(640, 360);
             // rotVal 3 leaves rotation at 0, so about one piece in four starts upright. The rest
             // start at 90, 180 or 270 degrees.
-            int rotVal = seed.Next(4);
+            int rotVal = random.Next(4);
             rotation = 0f;
             if (rotVal == 0)
                 rotation = MathHelper.PiOver2;

@@ -31,9 +31,9 @@ namespace NetworkStateManagement.Classes
         {
             grid = new Grid();
             pieces = new Piece[28];
-            Random seed = new Random();
+            Random random = new Random();
             for(int i = 0; i < pieces.Length; i++){
-                pieces[i] = new Piece(puzzleNum, i, seed);
+                pieces[i] = new Piece(puzzleNum, i, random);
                 thumbnail = GlobalVariables.content.Load<Texture2D>("Assets\\Puzzles\\" + puzzleNum + "\\orig");
             }
         }
