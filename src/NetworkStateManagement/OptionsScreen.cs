@@ -176,9 +176,9 @@ namespace NetworkStateManagement
             {
                 // With pauseAlpha 0 the fade is 1 - TransitionAlpha. Fully covered with
                 // TransitionAlpha 1, it is halfway between 0 and 1, which is 0.5.
-                float Fadealpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
+                float fadeAlpha = MathHelper.Lerp(1f - TransitionAlpha, 1f, pauseAlpha / 2);
 
-                ScreenManager.FadeBackBufferToBlack(Fadealpha);
+                ScreenManager.FadeBackBufferToBlack(fadeAlpha);
             }
         }
 
