@@ -129,7 +129,7 @@ namespace rogue
                 // first row is row 1.
                 line = 0;
             
-            string s = paddedLine("R.I.P.");
+            string rip = paddedLine("R.I.P.");
             string playerName = paddedLine(HighscoreComponent.NameFromPlayer(this.ControllingPlayer.Value) + " the");
             string race = paddedLine(PlayerDeathAttributes.description.GetRaceIsh() + " " + PlayerDeathAttributes.description.occupation);
             string gender = "He";
@@ -139,22 +139,22 @@ namespace rogue
 
             string playerFloor = paddedLine(gender + " reached floor " + PlayerDeathAttributes.Floor.ToString());
 
-            string bbw = paddedLine("before being");
+            string beforeBeing = paddedLine("before being");
 
             string playerDeath = paddedLine(PlayerDeathAttributes.killedByWhat);
 
             // The check ignores case, so "Starvation" also reads "before dying of".
             if (PlayerDeathAttributes.killedByWhat.ToLower() == "starvation")
-                bbw = paddedLine("before dying of");
+                beforeBeing = paddedLine("before dying of");
 
-            string pl = paddedLine(gender + " was at level " + PlayerDeathAttributes.Level.ToString());
+            string playerLevel = paddedLine(gender + " was at level " + PlayerDeathAttributes.Level.ToString());
 
-            string plg = paddedLine("and held " + PlayerDeathAttributes.Gold.ToString() + " gold.");
+            string playerGold = paddedLine("and held " + PlayerDeathAttributes.Gold.ToString() + " gold.");
 
             draw("               --------------------");
             draw("              /                    \\ ");
             draw("             /                      \\ ");
-            draw("            /  " + s);
+            draw("            /  " + rip);
             // The second draw overload writes on the same row without advancing, laying the
             // closing border over the text row. "|".PadLeft(39) puts the bar at column 38, the
             // same column as the bar in the blank rows. Alignment depends on monospaced drawing.
@@ -166,14 +166,14 @@ namespace rogue
             draw("           |                          |");
             draw("           |   " + playerFloor);
             draw("|".PadLeft(39), true);
-            draw("           |   " + bbw);
+            draw("           |   " + beforeBeing);
             draw("|".PadLeft(39), true);
             draw("           |   " + playerDeath);
             draw("|".PadLeft(39), true);
             draw("           |                          |");
-            draw("           |   " + pl);
+            draw("           |   " + playerLevel);
             draw("|".PadLeft(39), true);
-            draw("           |   " + plg);
+            draw("           |   " + playerGold);
             draw("|".PadLeft(39), true);
             draw("           |                          |");
             draw("           |                          |");
@@ -201,19 +201,19 @@ namespace rogue
         {
             string res = s;
 
-            int paddTo = 20;
+            int padTo = 20;
 
             int length = s.Length;
 
-            if (length < paddTo)
+            if (length < padTo)
             {
-                int warstdanden = paddTo -length;
+                int padding = padTo -length;
 
-                for (int i = 0; i < warstdanden / 2; i++)
+                for (int i = 0; i < padding / 2; i++)
                 {
                     res = " " + res;
                 }
-                for (int i = 0; i < warstdanden / 2; i++)
+                for (int i = 0; i < padding / 2; i++)
                 {
                     res = res + " ";
                 }
