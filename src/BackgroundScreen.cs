@@ -106,7 +106,7 @@ namespace rogue
 
             ScreenManager.GraphicsDevice.Clear(Color.Black);
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
-            DrawRouges(spriteBatch);
+            DrawRogues(spriteBatch);
 
             spriteBatch.End();
 
@@ -116,18 +116,18 @@ namespace rogue
 
         void CreateProjectile()
         {
-            Projectile x = new Projectile();
+            Projectile projectile = new Projectile();
             // Spawns 100 pixels in from each side of the safe area and in its lower half.
             // Random.Next excludes the upper bound, and throws if the safe area is narrower than
             // 200 pixels.
-            x.position = new Vector2(random.Next(safeRect.Left + 100, safeRect.Right - 100), random.Next(safeRect.Center.Y, safeRect.Bottom));
-            x.velocity = new Vector2((float)random.NextDouble() - .5f, 1);
+            projectile.position = new Vector2(random.Next(safeRect.Left + 100, safeRect.Right - 100), random.Next(safeRect.Center.Y, safeRect.Bottom));
+            projectile.velocity = new Vector2((float)random.NextDouble() - .5f, 1);
             // The velocity is (rx - 0.5, 1) times -3.5, so the projectile rises 3.5 pixels per
             // frame and drifts up to 1.75 pixels sideways.
-            x.velocity *= -3.5f;
-            x.TimeSinceDrop = Environment.TickCount;
-            x.TimeSinceBirth = Environment.TickCount;
-            projectiles.Add(x);
+            projectile.velocity *= -3.5f;
+            projectile.TimeSinceDrop = Environment.TickCount;
+            projectile.TimeSinceBirth = Environment.TickCount;
+            projectiles.Add(projectile);
         }
 
         void UpdateProjectiles()
@@ -141,25 +141,25 @@ namespace rogue
             }
             for (int i = 0; i < projectiles.Count; ++i)
             {
-                Projectile x = projectiles[i];
-                if (x != null)
+                Projectile projectile = projectiles[i];
+                if (projectile != null)
                 {
-                    x.position += x.velocity;
+                    projectile.position += projectile.velocity;
                     // Drops a motionless trail sprite about every 30 ms.
-                    if (Environment.TickCount > x.TimeSinceDrop + 30)
+                    if (Environment.TickCount > projectile.TimeSinceDrop + 30)
                     {
-                        x.TimeSinceDrop = Environment.TickCount;
-                        AddRogue(x.position, false);
+                        projectile.TimeSinceDrop = Environment.TickCount;
+                        AddRogue(projectile.position, false);
                     }
-                    if (Environment.TickCount >= x.TimeSinceBirth + TimeProjectileLife.TotalMilliseconds)
+                    if (Environment.TickCount >= projectile.TimeSinceBirth + TimeProjectileLife.TotalMilliseconds)
                     {
                         // At the end of its life, the projectile bursts into 20 sprites. The index
                         // is stepped back after RemoveAt, so the next element is not skipped.
                         for (int j = 0; j < 20; ++j)
                         {
-                            AddRogue(x.position, true);
+                            AddRogue(projectile.position, true);
                         }
-                        x = null;
+                        projectile = null;
                         projectiles.RemoveAt(i);
                         --i;
                     }
@@ -231,7 +231,7 @@ namespace rogue
             }
         }
 
-        void DrawRouges(SpriteBatch spriteBatch)
+        void DrawRogues(SpriteBatch spriteBatch)
         {
             foreach (miniRogue m in miniRogues)
             {
