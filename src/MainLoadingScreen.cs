@@ -27,7 +27,7 @@ namespace rogue
         bool waitingForStorageSelection = false;
         int TimeSinceRequestedStorageDevice = 0;
         int TimeSinceFinishedStorage = 0;
-        bool FinsihedStorage = false;
+        bool FinishedStorage = false;
 
         float rot = 0;
 
@@ -114,17 +114,17 @@ namespace rogue
                     MessageBoxScreen.Load(Content);
                     VignetteManager.Load(Content, this.ScreenManager.SpriteBatch);
 
-                    FinsihedStorage = true;
+                    FinishedStorage = true;
                     TimeSinceRequestedStorageDevice = Millisecs;
                     TimeSinceFinishedStorage = Millisecs;
                 });
             }
 
             // Waits a further 50 ms after the worker reports completion.
-            if (FinsihedStorage && Millisecs > TimeSinceFinishedStorage + 50)
+            if (FinishedStorage && Millisecs > TimeSinceFinishedStorage + 50)
             {
                 loadingdone = true;
-                FinsihedStorage = false;
+                FinishedStorage = false;
             }
 
             if (loadingdone)
