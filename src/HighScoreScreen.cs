@@ -33,7 +33,7 @@ namespace rogue
 		private Highscore[] toShow;
 
         private int yOffSet;
-        private PlayerIndex PI;
+        private PlayerIndex playerIndex;
         private int TimeSinceDPadDown, TimeSinceDPadUp, TimeSinceThumbStickDown, TimeSinceThumbStickUp, TimeSinceThumbStickLeft, TimeSinceThumbStickRight,
                     TimeSinceDPadLeft, TimeSinceDPadRight;
         private int TimeSinceStart;
@@ -82,7 +82,7 @@ namespace rogue
 
         NameCycleState cycleState = NameCycleState.AutoCycle;
         float TextAlpha = 0f;
-        bool GoinUp = true;
+        bool GoingUp = true;
         float DestAlpha = 1f;
 
         NameState nameState = NameState.a_Date;
@@ -97,12 +97,12 @@ namespace rogue
 
 		#region Initialization
 
-		public HighScoreScreen(PlayerIndex Pi, bool fg)
+		public HighScoreScreen(PlayerIndex player, bool fromGame)
 		{
 			TransitionOnTime = TimeSpan.FromSeconds(0.0);
 			TransitionOffTime = TimeSpan.FromSeconds(0);
-            PI = Pi;
-            FromGame = fg;
+            playerIndex = player;
+            FromGame = fromGame;
 
 			// Room for ScoreList_Limit entries. GetHighscores fills from index 0, and the first
 			// null slot marks the end of the list.
@@ -125,16 +125,16 @@ namespace rogue
             }
 		}
 
-        public HighScoreScreen(PlayerIndex Pi, bool fg, NetworkSession netS)
+        public HighScoreScreen(PlayerIndex player, bool fromGame, NetworkSession session)
         {
             TransitionOnTime = TimeSpan.FromSeconds(0.0);
             TransitionOffTime = TimeSpan.FromSeconds(0);
 
-                networkSession = netS;
+                networkSession = session;
                 FromNetGame = true;
 
-            PI = Pi;
-            FromGame = fg;
+            playerIndex = player;
+            FromGame = fromGame;
 
             toShow = new Highscore[ScoreList_Limit];
             HighscoreComponent.Global.GetHighscores(toShow, curFILTER);
@@ -157,11 +157,11 @@ namespace rogue
         /// This overload is used after a run. It records when the run ended and who played it, so
         /// that score's row can be highlighted.
         /// </summary>
-        public HighScoreScreen(PlayerIndex Pi, DateTime when, PlayerIndex who)
+        public HighScoreScreen(PlayerIndex player, DateTime when, PlayerIndex who)
         {
             TransitionOnTime = TimeSpan.FromSeconds(0.0);
             TransitionOffTime = TimeSpan.FromSeconds(0);
-            PI = Pi;
+            playerIndex = player;
             ShowAll = false;
 
             toShow = new Highscore[ScoreList_Limit];
@@ -215,14 +215,14 @@ namespace rogue
         }
 
         /// <summary>
-        /// Reloads scores for player PI only, under the current filter, into a new array.
+        /// Reloads scores for playerIndex only, under the current filter, into a new array.
         /// </summary>
         private void ChangeScoreList_All()
         {
             toShow = null;
             toShow = new Highscore[ScoreList_Limit];
 
-            HighscoreComponent.Global.GetHighscores(toShow, PI, curFILTER);
+            HighscoreComponent.Global.GetHighscores(toShow, playerIndex, curFILTER);
 
             ShowAll = true;
         }
@@ -523,7 +523,7 @@ namespace rogue
                     // In manual mode, RB starts one fade-out. Auto cycle never restarts it,
                     // because the 2000 ms wait only runs in AutoCycle.
                     cycleState = NameCycleState.Manual;
-                    GoinUp = false;
+                    GoingUp = false;
                 }
                 if (Control.Input.buttonhit_leftshoulder)
                 {
@@ -663,7 +663,7 @@ namespace rogue
                 }
             }
 
-            if (GoinUp) TextAlpha += .05f;
+            if (GoingUp) TextAlpha += .05f;
             else TextAlpha -= .05f;
 
             // On the first frame the text is fully shown, the time is stamped once. Auto cycle
@@ -681,12 +681,12 @@ namespace rogue
 
             if (TextAlpha < 0) TextAlpha = 0;
 
-            if (GoinUp)
+            if (GoingUp)
             {
                 if (cycleState == NameCycleState.AutoCycle && settimeSinceFinishedStateSwitch && Millisecs > timeSinceFinishedStateSwitch + 2000)
                 {
                     settimeSinceFinishedStateSwitch = false;
-                    GoinUp = false;
+                    GoingUp = false;
                 }
             }
             else if (TextAlpha <= 0f) //<= makes sure we don't overload as it counts back down
@@ -698,7 +698,7 @@ namespace rogue
                 if (nameState > NameState.c_Class)
                     nameState = NameState.a_Date;
 
-                GoinUp = true;
+                GoingUp = true;
             }
         }
 
@@ -730,22 +730,22 @@ namespace rogue
 
             DrawArrows(spriteBatch);
 
-            string r = "";
+            string scoreTypeText = "";
             if (ScoreTypeIsLocal)
-                r = "Local Scores";
+                scoreTypeText = "Local Scores";
             else
-                r = "Global Scores";
+                scoreTypeText = "Global Scores";
 
-            spriteBatch.DrawString(ScreenManager.Font, r, new Vector2(saferect.Width / 2 + saferect.X - (ScreenManager.Font.MeasureString(r).X / 2), saferect.Y + 40), GetColor(Color.White));
+            spriteBatch.DrawString(ScreenManager.Font, scoreTypeText, new Vector2(saferect.Width / 2 + saferect.X - (ScreenManager.Font.MeasureString(scoreTypeText).X / 2), saferect.Y + 40), GetColor(Color.White));
 
-            string n = "";
+            string playModeText = "";
 
             if (curFILTER == "1")
-                n = "Single Player";
+                playModeText = "Single Player";
             else
-                n = "Multiplayer";
+                playModeText = "Multiplayer";
 
-            spriteBatch.DrawString(ScreenManager.Font, n, new Vector2(saferect.Width / 2 + saferect.X - (ScreenManager.Font.MeasureString(n).X / 2), saferect.Y), GetColor(Color.White));
+            spriteBatch.DrawString(ScreenManager.Font, playModeText, new Vector2(saferect.Width / 2 + saferect.X - (ScreenManager.Font.MeasureString(playModeText).X / 2), saferect.Y), GetColor(Color.White));
 
 
             if (FinishedLoading)
