@@ -197,10 +197,7 @@ namespace rogue
                     GamerName GN = new GamerName(toShow[i].Gamer);
                     GamerNameList.Add(GN);
 
-                    Highscore h = new Highscore();
-                    h = toShow[i];
-
-                    temp.Add(h);
+                    temp.Add(toShow[i]);
                 }
             }
 
