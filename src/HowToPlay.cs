@@ -84,12 +84,12 @@ namespace rogue
             // Top edge of the image stack, chosen so both images plus the 20-pixel gap are centred
             // vertically. Example: viewport 720 high, top image 200, front image 300 gives (720 -
             // 520) / 2 = 100.
-            int lMarginX = (mViewport.Height - (lHeightOfImagesWithSpacing + mControllerFront.Height + 20)) / 2;
+            int lMarginY = (mViewport.Height - (lHeightOfImagesWithSpacing + mControllerFront.Height + 20)) / 2;
 
 
             mControllerFrontPosition.X = (mViewport.Width - mControllerFront.Width) / 2;
             mControllerTopPosition.X = (mViewport.Width - mControllerTop.Width) / 2;
-            mControllerTopPosition.Y = lMarginX;
+            mControllerTopPosition.Y = lMarginY;
             // When the top view is hidden its height counts as 0, so the front image sits 20
             // pixels below the margin.
             mControllerFrontPosition.Y = lHeightOfImagesWithSpacing + mControllerTopPosition.Y + 20;
