@@ -69,10 +69,10 @@ namespace rogue
         /// </summary>
         public static void LoadStaticContent(
             Microsoft.Xna.Framework.Content.ContentManager Content,
-            Microsoft.Xna.Framework.Graphics.Viewport v,
-            Microsoft.Xna.Framework.Graphics.GraphicsDevice g)
+            Microsoft.Xna.Framework.Graphics.Viewport viewport,
+            Microsoft.Xna.Framework.Graphics.GraphicsDevice graphicsDevice)
         {
-            howToPlay = new HowToPlay(Content, v, g);
+            howToPlay = new HowToPlay(Content, viewport, graphicsDevice);
             howToPlay.AButtonText = "Wait / Confirm";
             howToPlay.LeftThumbStickText = "Move";
             howToPlay.DPadText = "Move";
@@ -172,7 +172,7 @@ namespace rogue
 
             // Raised by 0.3 so the overlay never fades out fully, for example 0.3 at the lowest
             // point.
-            float alpha2 = curAlpha + .3f;
+            float overlayAlpha = curAlpha + .3f;
             base.Draw(gameTime);
              this.ScreenManager.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             string numberText;
@@ -185,12 +185,12 @@ namespace rogue
                     // Both keyboard pages are centred on keyboard1's size, so every overlay image
                     // is placed as if it had that size.
                     SpriteBatch.Draw(keyboard1, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), GetColor(Color.White));
-                    SpriteBatch.Draw(keyboard1_1, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), new Color(Color.White, GetAlpha(alpha2)));
+                    SpriteBatch.Draw(keyboard1_1, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), new Color(Color.White, GetAlpha(overlayAlpha)));
                     break;
                     
                 case 2:
                     SpriteBatch.Draw(keyboard2, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), GetColor(Color.White));
-                    SpriteBatch.Draw(keyboard2_1, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), new Color(Color.White, GetAlpha(alpha2)));
+                    SpriteBatch.Draw(keyboard2_1, new Vector2(SafeRect.Center.X - keyboard1.Width / 2, SafeRect.Center.Y - keyboard1.Height / 2), new Color(Color.White, GetAlpha(overlayAlpha)));
                     break;
             }
             // Page label counts from 1, for example curScreen 2 shows "3/3".
