@@ -83,17 +83,17 @@ namespace rogue
                                 params GameScreen[] screensToLoad)
         {
             // Tell all the current screens to transition off.
-            foreach (GameScreen i in screenManager.GetScreens())
+            foreach (GameScreen screen in screenManager.GetScreens())
             {
                 // Existing screens only begin transitioning off here. The loading screen waits
                 // until it is the only screen left before loading.
-                i.ExitScreen();
+                screen.ExitScreen();
             }
             {
                 // Create and activate the loading screen.
-                LoadingScreen i = new LoadingScreen(screenManager, loadingIsSlow, screensToLoad);
+                LoadingScreen loadingScreen = new LoadingScreen(screenManager, loadingIsSlow, screensToLoad);
 
-                screenManager.AddScreen(i, controllingPlayer);
+                screenManager.AddScreen(loadingScreen, controllingPlayer);
             }
         }
 
