@@ -379,12 +379,12 @@ namespace rogue
 
                     spriteBatch.DrawString(ScreenManager.Font, "Move", Location + new Vector2(span + 90, 6), black);
 
-                    string string2 = "Thanks for playing!";
-                    string string3 = "Visit us at www.RenlaViaGames.com!";
-                    int alignX = (int)(SafeRect.Center.X - ScreenManager.Font.MeasureString(string2).X / 2);
-                    spriteBatch.DrawString(ScreenManager.Font, string2, new Vector2(alignX, Location.Y), black);
-                    alignX = (int)(SafeRect.Center.X - ScreenManager.Font.MeasureString(string3).X / 2);
-                    spriteBatch.DrawString(ScreenManager.Font, string3, new Vector2(alignX, Location.Y + MaxCharsInLine), black);
+                    string thanksText = "Thanks for playing!";
+                    string visitText = "Visit us at www.RenlaViaGames.com!";
+                    int alignX = (int)(SafeRect.Center.X - ScreenManager.Font.MeasureString(thanksText).X / 2);
+                    spriteBatch.DrawString(ScreenManager.Font, thanksText, new Vector2(alignX, Location.Y), black);
+                    alignX = (int)(SafeRect.Center.X - ScreenManager.Font.MeasureString(visitText).X / 2);
+                    spriteBatch.DrawString(ScreenManager.Font, visitText, new Vector2(alignX, Location.Y + MaxCharsInLine), black);
                 }
             }
 
