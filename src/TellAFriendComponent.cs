@@ -69,7 +69,6 @@ namespace rogue
             
             if (idx.HasValue)
             {
-                PlayerIndex i = idx.Value;
                 if (!idx.Value.IsSignedIntoLive())
                 {
                     showFriendPrompt = true;
@@ -91,7 +90,7 @@ namespace rogue
                 {
                     // showFriendPrompt is cleared only after ShowComposeMessage returns. If that
                     // call throws, the prompt is retried on the next frame.
-                    Guide.ShowComposeMessage(i, Message, null);
+                    Guide.ShowComposeMessage(idx.Value, Message, null);
                     showFriendPrompt = false;
                 }
             }
