@@ -79,9 +79,7 @@ namespace rogue
                 int element = 0;
                 foreach (string bp in game.bulletpoints)
                 {
-                    int lines = 0;
-                    string[] splits = bp.Split('\n');
-                    lines = splits.Length;
+                    int lines = bp.Split('\n').Length;
                     SpriteBatch.DrawString(bulletFont, bp, new Vector2(SafeRect.Left + game.boxart.Width + 50, ypos + (element * bulletFont.LineSpacing)), color);
                     // Each bullet advances by its own line count plus one blank line, so a
                     // two-line bullet pushes the next one three line spacings down.
