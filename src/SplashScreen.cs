@@ -68,9 +68,9 @@ namespace rogue
                 ticks++;
                 bool go = false;
                 // Polls all four controllers.
-                for (PlayerIndex x = PlayerIndex.One; x <= PlayerIndex.Four; ++x)
+                for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Four; ++player)
                 {
-                    GamePadState state = GamePad.GetState(x);
+                    GamePadState state = GamePad.GetState(player);
                     if (state.IsButtonDown(Buttons.A) ||
                           state.IsButtonDown(Buttons.B) ||
                           state.IsButtonDown(Buttons.Y) ||
