@@ -312,7 +312,7 @@ namespace rogue
                     }
 
                     // Recorded on a miss as well as a hit.
-                    main.player.LastHurtyThing = Player.GetPronoun(m.Name) + " " + m.Name;
+                    main.player.LastHurtyThing = Player.GetArticle(m.Name) + " " + m.Name;
                 }
             }
         }

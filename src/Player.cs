@@ -1454,7 +1454,7 @@ namespace rogue
                 {
                     PlayerDeathAttributes.Level = main.player.Level;
                     PlayerDeathAttributes.Floor = main.level.CURRENT_LEVEL;
-                    PlayerDeathAttributes.killedByWhat = "killed by " + GetPronoun(m.Name) + " " + m.Name;
+                    PlayerDeathAttributes.killedByWhat = "killed by " + GetArticle(m.Name) + " " + m.Name;
                     PlayerDeathAttributes.description = description;
                     PlayerDeathAttributes.Gold = Gold;
                     SoundComponent.PlaySound(GameSound.Die);
@@ -1676,7 +1676,7 @@ namespace rogue
             if (ItemsToDrop.Count > 0 && !main.level.ItemThere(this.Position))
             {
                 Item i = ItemsToDrop[0];
-                messageDisplay.ShowMessage("dropped " + GetPronoun(i.Name) + " " + i.Name);
+                messageDisplay.ShowMessage("dropped " + GetArticle(i.Name) + " " + i.Name);
                 i.position = Position;
                 this.staticItems.levelItems.Add(i);
                 i.MarkedToDrop = false;
@@ -2055,17 +2055,17 @@ namespace rogue
                     a = "";
                     break;
                 case ItemType.Potion:
-                    a = GetPronoun(i.Name) + " ";
+                    a = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Ring:
-                    a = GetPronoun(i.Name) + " ";
+                    a = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Scroll:
                     a = "a scroll entitled '";
                     b = "'";
                     break;
                 case ItemType.Weapon:
-                    a = GetPronoun(i.Name) + " ";
+                    a = GetArticle(i.Name) + " ";
                     break;
             }
             string OurAdjective = "";
@@ -2074,10 +2074,10 @@ namespace rogue
             if (i.Cursed && i.DescriptionLocked == false)
                 OurAdjective = " cursed ";
             // An adjective replaces the type's article. " blessed " starts with a space, so
-            // GetPronoun gives "a", and a blessed mace reads "a blessed mace".
+            // GetArticle gives "a", and a blessed mace reads "a blessed mace".
             if (OurAdjective.Length > 0)
             {
-                a = GetPronoun(OurAdjective);
+                a = GetArticle(OurAdjective);
                 a += OurAdjective;
             }
 
@@ -2111,7 +2111,7 @@ namespace rogue
             }
             return a + i.Name + b;
         }
-        public static string GetPronoun(string name)
+        public static string GetArticle(string name)
         {
             // Only the first letter is looked at. A vowel gives "an" and anything else gives "a".
             if (name[0].ToString().ToLower() == "a")
