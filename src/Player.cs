@@ -2136,7 +2136,7 @@ namespace rogue
             }
             return false;
         }
-        public bool IsMarkedToDrop(Item i)
+        public bool IsCarried(Item i)
         {
             foreach (Item ii in ItemsCarried)
             {
