@@ -1887,10 +1887,10 @@ namespace rogue
             int smallXBorder = sr.Left;//on left.
             int smallYBorder = sr.Top; ;//on top.
             int smallItemXPos = 100;
-            // Despite its name, this is a horizontal coordinate: the left edge of the right-hand
-            // panels, 350 pixels in from the safe area's right edge.
-            int smallItemYPos = sr.Right - 350;//on right.
-            int smallItemYPos2 = sr.Top + 65;
+            // The left edge of the right-hand panels, 350 pixels in from the safe area's right
+            // edge.
+            int smallPanelXPos = sr.Right - 350;//on right.
+            int smallPanelYPos = sr.Top + 65;
             int smallDescriptionWidth = 350;
             int smallDescriptionHeight = 320;
 
@@ -1929,13 +1929,13 @@ namespace rogue
             spriteBatch.DrawString(Player.InventoryFont, ">",
                     new Vector2(smallXBorder + smallItemXPos - 20, smallYBorder + selectionY * 30), new Color(Color.White, MenuAlpha));
 
-            int selectedx = smallItemYPos + 10;
-            int selectedy = smallItemYPos2 + 10;
+            int selectedx = smallPanelXPos + 10;
+            int selectedy = smallPanelYPos + 10;
 
-            DrawOutlinedBox(spriteBatch, new Rectangle(smallItemYPos, smallItemYPos2 - 80, smallDescriptionWidth, 70), 1, 1, BGColor, ObColor, MenuAlpha);
+            DrawOutlinedBox(spriteBatch, new Rectangle(smallPanelXPos, smallPanelYPos - 80, smallDescriptionWidth, 70), 1, 1, BGColor, ObColor, MenuAlpha);
             spriteBatch.DrawString(Player.InventoryFont, PlayerIndexExtensions.NameFromPlayer(Control.ControllingPlayer) + "\nthe " + description.GetRaceIsh() + " " + description.occupation,
-                new Vector2(smallItemYPos + 10, smallItemYPos2 - 70),
-                new Color(Color.White, (float)MenuAlpha));
+                new Vector2(smallPanelXPos + 10, smallPanelYPos - 70),
+                new Color(Color.White, MenuAlpha));
 
             int bX = sr.Right - 120;
             int bY = sr.Bottom - 160;
@@ -1943,23 +1943,23 @@ namespace rogue
             spriteBatch.DrawString(screenManager.Font, "Back", new Vector2(bX + 40, bY + 5), new Color(Color.White, MenuAlpha));
             if (item == null)
                 return;
-            DrawOutlinedBox(spriteBatch, new Rectangle(smallItemYPos, smallItemYPos2, smallDescriptionWidth, smallDescriptionHeight), 1, 1, BGColor, ObColor, MenuAlpha);
-            bool do_items = true;
+            DrawOutlinedBox(spriteBatch, new Rectangle(smallPanelXPos, smallPanelYPos, smallDescriptionWidth, smallDescriptionHeight), 1, 1, BGColor, ObColor, MenuAlpha);
+            bool chopUpByWidth = true;
             string itemDescription = "????";
             if (!item.DescriptionLocked)
             {
                 itemDescription = item.Description;
-                // Unlocked armor descriptions go through ChopUp2, which breaks lines at 'X'.
+                // Unlocked armor descriptions go through ChopUpAtX, which breaks lines at 'X'.
                 // Everything else, including the locked "????", goes through ChopUp.
-                do_items = item.itemType != ItemType.Armor;
+                chopUpByWidth = item.itemType != ItemType.Armor;
             }
 
-            if (do_items)
+            if (chopUpByWidth)
                 spriteBatch.DrawString(Player.InventoryFont, ChopUp(itemDescription),
                             new Vector2(selectedx, selectedy),
                             new Color(Color.White, MenuAlpha));
             else
-                spriteBatch.DrawString(Player.InventoryFont, ChopUp2(itemDescription),
+                spriteBatch.DrawString(Player.InventoryFont, ChopUpAtX(itemDescription),
                             new Vector2(selectedx, selectedy),
                             new Color(Color.White, MenuAlpha));
             
@@ -1980,7 +1980,7 @@ namespace rogue
             }
         }
 
-        private string ChopUp2(string s)
+        private string ChopUpAtX(string s)
         {
             // Every 'X' becomes a line break. For example, "AXBXC" becomes three lines: A, B and
             // C.
