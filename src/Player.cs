@@ -696,9 +696,9 @@ namespace rogue
         {
             Vector2 originalPosition = Position;
 
-            List<Node> TemppathFromMonsters = new List<Node>();
+            List<Node> newPath = new List<Node>();
             float closestDist = 11.0f;
-            Monster MonsterToFindIfIDidntFindAnItem = null;
+            Monster closestMonster = null;
             foreach (Monster m in main.staticMonsters.levelMonsters)
             {
                 float dst = Vector2.Distance(m.position, Position);
@@ -707,18 +707,18 @@ namespace rogue
                     if (dst < closestDist)
                     {
                         closestDist = dst;
-                        MonsterToFindIfIDidntFindAnItem = m;
+                        closestMonster = m;
                     }
                 }
             }
-            if (MonsterToFindIfIDidntFindAnItem != null)
-                TemppathFromMonsters = CalcPath(Position, MonsterToFindIfIDidntFindAnItem.position);
+            if (closestMonster != null)
+                newPath = CalcPath(Position, closestMonster.position);
 
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {
                 //no monster within sight, go find an item
                 float closestDst = 11.0f;
-                Item WhateverIsClosest = null;
+                Item closestItem = null;
                 foreach (Item i in main.staticItems.levelItems)
                 {
                     if (i.position != Position)
@@ -729,33 +729,33 @@ namespace rogue
                             if (dst < closestDst)
                             {
                                 closestDst = dst;
-                                WhateverIsClosest = i;
+                                closestItem = i;
                             }
                         }
                     }
                 }
-                if (WhateverIsClosest != null)
-                    TemppathFromMonsters = CalcPath(Position, WhateverIsClosest.position);
+                if (closestItem != null)
+                    newPath = CalcPath(Position, closestItem.position);
             }
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {
                 //no items are within reach either.  Go down stairway
                 if (main.level.staircases.Count > 0)
                 {
                     if (AI_HaveCalcedStairwayPath == false)
                     {
-                        TemppathFromMonsters = CalcPath(Position, main.level.staircases[0].position);
-                        AI_StairwayPath = TemppathFromMonsters;
+                        newPath = CalcPath(Position, main.level.staircases[0].position);
+                        AI_StairwayPath = newPath;
                         AI_HaveCalcedStairwayPath = true;
                     }
                     else
-                        TemppathFromMonsters = AI_StairwayPath;
+                        newPath = AI_StairwayPath;
                 }
 
             }
             // If nothing is reachable, the player is placed on the first staircase and flagged to
             // descend on the next move.
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {//if im still not finding anything
 
                 Position = main.level.staircases[0].position;
@@ -764,7 +764,7 @@ namespace rogue
 
             lock (AI_currentPath)
             {
-                AI_currentPath = TemppathFromMonsters;
+                AI_currentPath = newPath;
             }
             return originalPosition;
 
@@ -777,7 +777,7 @@ namespace rogue
             {
                 //find a monster
                 float closestDist = 11.0f;
-                Monster MonsterToFindIfIDidntFindAnItem = null;
+                Monster closestMonster = null;
                 foreach (Monster m in main.staticMonsters.levelMonsters)
                 {
                     float dst = AI_AStarDist(Position, m.position);
@@ -786,18 +786,18 @@ namespace rogue
                         if (dst < closestDist)
                         {
                             closestDist = dst;
-                            MonsterToFindIfIDidntFindAnItem = m;
+                            closestMonster = m;
                         }
                     }
                 }
-                if (MonsterToFindIfIDidntFindAnItem != null)
-                    AI_currentPath = CalcPath(Position, MonsterToFindIfIDidntFindAnItem.position);
+                if (closestMonster != null)
+                    AI_currentPath = CalcPath(Position, closestMonster.position);
 
                 if (AI_currentPath.Count == 0)
                 {
                     //no monster within sight, go find an item
                     float closestDst = 11.0f;
-                    Item WhateverIsClosest = null;
+                    Item closestItem = null;
                     foreach (Item i in main.staticItems.levelItems)
                     {
                         if (i.position != Position)
@@ -808,13 +808,13 @@ namespace rogue
                                 if (dst < closestDst)
                                 {
                                     closestDst = dst;
-                                    WhateverIsClosest = i;
+                                    closestItem = i;
                                 }
                             }
                         }
                     }
-                    if (WhateverIsClosest != null)
-                        AI_currentPath = CalcPath(Position, WhateverIsClosest.position);
+                    if (closestItem != null)
+                        AI_currentPath = CalcPath(Position, closestItem.position);
 
                 }
                 if (AI_currentPath.Count == 0)
