@@ -350,18 +350,18 @@ namespace rogue
             // At most MaxRings rings are worn, and the same ring ID cannot be worn twice.
             if (CurrentRings.Count < MaxRings)
             {
-                bool onetoLARGE = true;
+                bool notWornYet = true;
                 foreach (Item r in CurrentRings)
                 {
                     if(r.ID == ring.ID)
                         {
                         messageDisplay.ShowMessage("you are already wearing it");
-                        onetoLARGE = false;
+                        notWornYet = false;
                         break;
                     }
 
                 }
-                if(onetoLARGE)
+                if(notWornYet)
                 { 
                 CurrentRings.Add(ring);
                 main.rings.EquipRing(ring);
@@ -933,8 +933,8 @@ namespace rogue
             {
                 // This records the offsets of door and passage tiles around the start tile, plus
                 // zero. A tile counts as a side branch only if its offset is not in this set.
-                List<Vector2> TilesALreadySeen = new List<Vector2>();
-                TilesALreadySeen.Add(Vector2.Zero);
+                List<Vector2> startOffsets = new List<Vector2>();
+                startOffsets.Add(Vector2.Zero);
                 foreach (Tile t in main.level.tiles)
                 {
                     if ((t.tileType == TileType.Door || t.tileType == TileType.Passage || t.tileType == TileType.PassageJunction) )
@@ -943,7 +943,7 @@ namespace rogue
                         // neighbours. Diagonal neighbours are about 1.41 away and are excluded.
                         if (Vector2.Distance(t.position, this.Position) <= 1.0f)
                         {
-                            TilesALreadySeen.Add(t.position - this.Position);
+                            startOffsets.Add(t.position - this.Position);
                         }
                     }
                 }
@@ -980,16 +980,16 @@ namespace rogue
                         {
                             if (t.tileType == TileType.Passage || t.tileType == TileType.Door)
                             {
-                                bool doOK = true;
-                                foreach (Vector2 s in TilesALreadySeen)
+                                bool isNewBranch = true;
+                                foreach (Vector2 s in startOffsets)
                                 {
 
                                     // The neighbour's offset is taken relative to the next tile
                                     // but compared with offsets recorded around the starting tile.
                                     if (s == t.position - (this.Position + thumbstickDir))
-                                        doOK = false;
+                                        isNewBranch = false;
                                 }
-                                if (doOK)
+                                if (isNewBranch)
                                     HasSideBranch = true;
                             }
                         }
@@ -2047,25 +2047,25 @@ namespace rogue
         }
         private string SpiceUp(Item i)
         {
-            string a = "";
-            string b = "";
+            string prefix = "";
+            string suffix = "";
             switch (i.itemType)
             {
                 case ItemType.Armor:
-                    a = "";
+                    prefix = "";
                     break;
                 case ItemType.Potion:
-                    a = GetArticle(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Ring:
-                    a = GetArticle(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Scroll:
-                    a = "a scroll entitled '";
-                    b = "'";
+                    prefix = "a scroll entitled '";
+                    suffix = "'";
                     break;
                 case ItemType.Weapon:
-                    a = GetArticle(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
             }
             string OurAdjective = "";
@@ -2077,39 +2077,38 @@ namespace rogue
             // GetArticle gives "a", and a blessed mace reads "a blessed mace".
             if (OurAdjective.Length > 0)
             {
-                a = GetArticle(OurAdjective);
-                a += OurAdjective;
+                prefix = GetArticle(OurAdjective);
+                prefix += OurAdjective;
             }
 
             if (IsCurrentArmor(i))
             {
                 NumArmorEquipped++;
-                b += " (equipped)";
+                suffix += " (equipped)";
             }
 
             if (IsCurrentWeapon(i))
             {
                 NumWeaponEquipped++;
-                b += " (equipped)";
+                suffix += " (equipped)";
 
             }
             // "(D)" marks an item waiting in ItemsToDrop.
             if (i.MarkedToDrop)
             {
-                b += " (D)";
+                suffix += " (D)";
             }
             if (IsCurrentRing(i))
             {
-                b += " (equipped)";
+                suffix += " (equipped)";
             }
             // Enchanted overrides every other prefix, including blessed, cursed and the scroll
             // wording.
             if (i.Enchanted)
             {
-                a = "";
-                a = "an enchanted ";
+                prefix = "an enchanted ";
             }
-            return a + i.Name + b;
+            return prefix + i.Name + suffix;
         }
         public static string GetArticle(string name)
         {
@@ -2251,10 +2250,10 @@ namespace rogue
         private void DrawHealthBar(SpriteBatch spriteBatch)
         {
             Rectangle sr = this.main.gameplayScreen.SafeRect;
-            Rectangle HealthRect2 = new Rectangle(sr.Left, this.main.gameplayScreen.SafeRect.Bottom - this.hudFont.LineSpacing, 220, this.hudFont.LineSpacing);
+            Rectangle healthRect = new Rectangle(sr.Left, this.main.gameplayScreen.SafeRect.Bottom - this.hudFont.LineSpacing, 220, this.hudFont.LineSpacing);
             // The bar fades out as the inventory menu fades in.
-            this.main.gameplayScreen.DrawOutlinedBox(spriteBatch, this.blank, HealthRect2, 2, 3, new Color(Color.Black, (1.0f - this.MenuAlpha)), new Color(Color.Yellow, (1.0f - this.MenuAlpha)));
-            HealthRect2.Inflate(-2, -2);
+            this.main.gameplayScreen.DrawOutlinedBox(spriteBatch, this.blank, healthRect, 2, 3, new Color(Color.Black, (1.0f - this.MenuAlpha)), new Color(Color.Yellow, (1.0f - this.MenuAlpha)));
+            healthRect.Inflate(-2, -2);
             Color HealthBarColor = Color.White;
             // The bar uses the raw CurHealth and MaxHealth, while the text beside it includes
             // equipment modifiers.
@@ -2266,8 +2265,8 @@ namespace rogue
 
             // The inner bar is 216 pixels wide after the 2-pixel inset. At half health it is drawn
             // 108 pixels wide.
-            HealthRect2.Width = (int)(HealthRect2.Width * HealthValue);
-            spriteBatch.Draw(this.blank, HealthRect2, HealthBarColor);
+            healthRect.Width = (int)(healthRect.Width * HealthValue);
+            spriteBatch.Draw(this.blank, healthRect, HealthBarColor);
         }
         private string GetHungerStatus()
         {
