@@ -852,7 +852,7 @@ namespace rogue
             PathFinder astar = new PathFinder(GetNodes());
             List<Node> path = astar.SearchPath((int)start.X, (int)start.Y, (int)end.X, (int)end.Y);
             if (path.Count > 0)
-                return (float)path.Count;
+                return path.Count;
             return -1;
         }
         /// <summary>
@@ -1295,10 +1295,9 @@ namespace rogue
                 }
                 // The render target has to be unset before it can be read as a texture.
                 screenManager.GraphicsDevice.SetRenderTarget(null);
-                Texture2D text = tex;
                 //load death screen
                 main.EScreen();
-                screenManager.AddScreen(new DeathScreen(text), (PlayerIndex)this.main.ControllingPlayer);
+                screenManager.AddScreen(new DeathScreen(tex), (PlayerIndex)this.main.ControllingPlayer);
             }
 
         }
@@ -1474,8 +1473,7 @@ namespace rogue
         }
         private Monster GetMonsterFromPosition(Vector2 position, Vector2 velocity)
         {
-            // Vector2 is a value type, so this changes only the local copy of the argument.
-            Vector2 pos = position += velocity;
+            Vector2 pos = position + velocity;
             foreach (Monster m in main.staticMonsters.levelMonsters)
             {
                 if (m.position == pos)
