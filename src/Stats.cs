@@ -44,11 +44,11 @@ namespace rogue
                     damage += main.random.Next(-monster.Level * 2, monster.Level * 2);
                     // Monster damage is capped at a sixth of the player's max health; with 60 max
                     // health the cap is 10.
-                    int levelbonusdamage = player.MaxHealth / 6;
+                    int damageCap = player.MaxHealth / 6;
 
-                    if (damage > levelbonusdamage)
+                    if (damage > damageCap)
                     {
-                        damage = levelbonusdamage;
+                        damage = damageCap;
                     }
                     // The floor of 1 is applied after the cap, so a cap below 1 still lets 1
                     // damage through.
@@ -92,15 +92,15 @@ namespace rogue
                 {
                     int damage = monster.Strength - player.Defense;
                     damage += main.random.Next(-monster.Level * 2, monster.Level * 2);
-                    int levelbonusdamage = player.MaxHealth / 6;
+                    int damageCap = player.MaxHealth / 6;
 
                     if (damage < 1)
                     {
                         damage = 1;
                     }
-                    if (damage > levelbonusdamage)
+                    if (damage > damageCap)
                     {
-                        damage = levelbonusdamage;
+                        damage = damageCap;
                     }
 
                     // The monster's damage is reported in p1Damage here, unlike Fight, which uses
