@@ -292,12 +292,12 @@ namespace rogue
                 // Only monsters with CurHealth above 0 attack.
                 if (m.CurHealth > 0)
                 {
-                    Combat_Player tmpc1 = main.player.combat;
+                    Combat_Player playerCombat = main.player.combat;
 
                     // Attack takes the combat values by ref, so the local copy is stored back to
                     // the player afterwards.
-                    FightResults results = Stats.Attack(ref tmpc1, ref m.combat);
-                    main.player.combat = tmpc1;
+                    FightResults results = Stats.Attack(ref playerCombat, ref m.combat);
+                    main.player.combat = playerCombat;
                     if (results.p1Hit)
                     {
                         main.messageDisplay.ShowMessage("the " + m.Name.ToLower() + " hit for " + results.p1Damage.ToString() + " dmg");
