@@ -5,16 +5,16 @@ namespace rogue
     {
         /// <summary>
         /// Removes from the highest index down so that indexes still pending are not shifted.
-        /// ranges is reordered in place.
+        /// indexes is reordered in place.
         /// </summary>
-        public static void RemoveIndexes<T>(this List<T> l, List<int> ranges)
+        public static void RemoveIndexes<T>(this List<T> l, List<int> indexes)
         {
-            ranges.Sort();
-            ranges.Reverse();
+            indexes.Sort();
+            indexes.Reverse();
 
-            for (int i = 0; i < ranges.Count; i++)
+            for (int i = 0; i < indexes.Count; i++)
             {
-                l.RemoveAt(ranges[i]);
+                l.RemoveAt(indexes[i]);
             }
         }
     }
