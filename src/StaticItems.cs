@@ -137,11 +137,10 @@ namespace rogue
         {
             // Casts 0..4 to ItemType, so this relies on the first five enum values being item
             // kinds.
-            var n = random.Next(0, 5);
-            var index = (ItemType)n;
+            var kind = (ItemType)random.Next(0, 5);
 
             // this makes it harder to see armor or rings. kinda hacky but whatevs
-            if (index == ItemType.Armor || index ==  ItemType.Weapon || index == ItemType.Ring)
+            if (kind == ItemType.Armor || kind ==  ItemType.Weapon || kind == ItemType.Ring)
             {
                 // Armor, weapons and rings survive only when r is 0 to 30, i.e. 31 draws in 100.
                 // Otherwise the whole pick restarts.
@@ -154,7 +153,7 @@ namespace rogue
 
             foreach (Item item in staticItems)
             {
-                if (item.itemType == index)
+                if (item.itemType == kind)
                     if (CanCreateItemOnFloor(level, item))
                         pl.Add(item);
             }
