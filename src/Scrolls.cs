@@ -138,10 +138,10 @@ namespace rogue
 		{
 			bool frozen = false;
 			Vector2 playerPos = main.player.Position;
-			int monsterSizeRect = 10;
-			int rectSizeX = (int)(playerPos.X - (monsterSizeRect / 2));
-			int rectSizeY = (int)(playerPos.Y - (monsterSizeRect / 2));
-			Rectangle scrollrectangle = new Rectangle(rectSizeX, rectSizeY, monsterSizeRect, monsterSizeRect);
+			int freezeSquareSize = 10;
+			int rectLeft = (int)(playerPos.X - (freezeSquareSize / 2));
+			int rectTop = (int)(playerPos.Y - (freezeSquareSize / 2));
+			Rectangle scrollrectangle = new Rectangle(rectLeft, rectTop, freezeSquareSize, freezeSquareSize);
 
 			foreach (Monster m in main.staticMonsters.levelMonsters)
 			{
@@ -166,7 +166,7 @@ namespace rogue
 		{
 			if (main.player.CurrentArmor != null)
 			{
-				int randomAmountEnchanted = (int)main.random.Next(1, 3); 
+				int randomAmountEnchanted = main.random.Next(1, 3); 
 				AwardManager.NumItemsEnhanced++;
 				main.player.CurrentArmor.Enchanted = true;
 				// Current and maximum defense rise by the same amount so they stay in step.
@@ -362,10 +362,10 @@ namespace rogue
 			foreach(Staircase s in main.level.staircases) { 
 				PathFinder pf = new PathFinder(nodes);
 
-				List<Node> emptch = pf.SearchPath((int)newPos.X, (int)newPos.Y, (int)s.position.X, (int)s.position.Y);
+				List<Node> path = pf.SearchPath((int)newPos.X, (int)newPos.Y, (int)s.position.X, (int)s.position.Y);
 
 				// One unreachable staircase is enough to reject the position.
-				if (emptch.Count <= 0)
+				if (path.Count <= 0)
 				{
 					return false;
 				}
