@@ -350,18 +350,18 @@ namespace rogue
             // At most MaxRings rings are worn, and the same ring ID cannot be worn twice.
             if (CurrentRings.Count < MaxRings)
             {
-                bool onetoLARGE = true;
+                bool notWornYet = true;
                 foreach (Item r in CurrentRings)
                 {
                     if(r.ID == ring.ID)
                         {
                         messageDisplay.ShowMessage("you are already wearing it");
-                        onetoLARGE = false;
+                        notWornYet = false;
                         break;
                     }
 
                 }
-                if(onetoLARGE)
+                if(notWornYet)
                 { 
                 CurrentRings.Add(ring);
                 main.rings.EquipRing(ring);
@@ -696,9 +696,9 @@ namespace rogue
         {
             Vector2 originalPosition = Position;
 
-            List<Node> TemppathFromMonsters = new List<Node>();
+            List<Node> newPath = new List<Node>();
             float closestDist = 11.0f;
-            Monster MonsterToFindIfIDidntFindAnItem = null;
+            Monster closestMonster = null;
             foreach (Monster m in main.staticMonsters.levelMonsters)
             {
                 float dst = Vector2.Distance(m.position, Position);
@@ -707,18 +707,18 @@ namespace rogue
                     if (dst < closestDist)
                     {
                         closestDist = dst;
-                        MonsterToFindIfIDidntFindAnItem = m;
+                        closestMonster = m;
                     }
                 }
             }
-            if (MonsterToFindIfIDidntFindAnItem != null)
-                TemppathFromMonsters = CalcPath(Position, MonsterToFindIfIDidntFindAnItem.position);
+            if (closestMonster != null)
+                newPath = CalcPath(Position, closestMonster.position);
 
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {
                 //no monster within sight, go find an item
                 float closestDst = 11.0f;
-                Item WhateverIsClosest = null;
+                Item closestItem = null;
                 foreach (Item i in main.staticItems.levelItems)
                 {
                     if (i.position != Position)
@@ -729,33 +729,33 @@ namespace rogue
                             if (dst < closestDst)
                             {
                                 closestDst = dst;
-                                WhateverIsClosest = i;
+                                closestItem = i;
                             }
                         }
                     }
                 }
-                if (WhateverIsClosest != null)
-                    TemppathFromMonsters = CalcPath(Position, WhateverIsClosest.position);
+                if (closestItem != null)
+                    newPath = CalcPath(Position, closestItem.position);
             }
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {
                 //no items are within reach either.  Go down stairway
                 if (main.level.staircases.Count > 0)
                 {
                     if (AI_HaveCalcedStairwayPath == false)
                     {
-                        TemppathFromMonsters = CalcPath(Position, main.level.staircases[0].position);
-                        AI_StairwayPath = TemppathFromMonsters;
+                        newPath = CalcPath(Position, main.level.staircases[0].position);
+                        AI_StairwayPath = newPath;
                         AI_HaveCalcedStairwayPath = true;
                     }
                     else
-                        TemppathFromMonsters = AI_StairwayPath;
+                        newPath = AI_StairwayPath;
                 }
 
             }
             // If nothing is reachable, the player is placed on the first staircase and flagged to
             // descend on the next move.
-            if (TemppathFromMonsters.Count <= 0)
+            if (newPath.Count <= 0)
             {//if im still not finding anything
 
                 Position = main.level.staircases[0].position;
@@ -764,7 +764,7 @@ namespace rogue
 
             lock (AI_currentPath)
             {
-                AI_currentPath = TemppathFromMonsters;
+                AI_currentPath = newPath;
             }
             return originalPosition;
 
@@ -777,7 +777,7 @@ namespace rogue
             {
                 //find a monster
                 float closestDist = 11.0f;
-                Monster MonsterToFindIfIDidntFindAnItem = null;
+                Monster closestMonster = null;
                 foreach (Monster m in main.staticMonsters.levelMonsters)
                 {
                     float dst = AI_AStarDist(Position, m.position);
@@ -786,18 +786,18 @@ namespace rogue
                         if (dst < closestDist)
                         {
                             closestDist = dst;
-                            MonsterToFindIfIDidntFindAnItem = m;
+                            closestMonster = m;
                         }
                     }
                 }
-                if (MonsterToFindIfIDidntFindAnItem != null)
-                    AI_currentPath = CalcPath(Position, MonsterToFindIfIDidntFindAnItem.position);
+                if (closestMonster != null)
+                    AI_currentPath = CalcPath(Position, closestMonster.position);
 
                 if (AI_currentPath.Count == 0)
                 {
                     //no monster within sight, go find an item
                     float closestDst = 11.0f;
-                    Item WhateverIsClosest = null;
+                    Item closestItem = null;
                     foreach (Item i in main.staticItems.levelItems)
                     {
                         if (i.position != Position)
@@ -808,13 +808,13 @@ namespace rogue
                                 if (dst < closestDst)
                                 {
                                     closestDst = dst;
-                                    WhateverIsClosest = i;
+                                    closestItem = i;
                                 }
                             }
                         }
                     }
-                    if (WhateverIsClosest != null)
-                        AI_currentPath = CalcPath(Position, WhateverIsClosest.position);
+                    if (closestItem != null)
+                        AI_currentPath = CalcPath(Position, closestItem.position);
 
                 }
                 if (AI_currentPath.Count == 0)
@@ -852,7 +852,7 @@ namespace rogue
             PathFinder astar = new PathFinder(GetNodes());
             List<Node> path = astar.SearchPath((int)start.X, (int)start.Y, (int)end.X, (int)end.Y);
             if (path.Count > 0)
-                return (float)path.Count;
+                return path.Count;
             return -1;
         }
         /// <summary>
@@ -933,8 +933,8 @@ namespace rogue
             {
                 // This records the offsets of door and passage tiles around the start tile, plus
                 // zero. A tile counts as a side branch only if its offset is not in this set.
-                List<Vector2> TilesALreadySeen = new List<Vector2>();
-                TilesALreadySeen.Add(Vector2.Zero);
+                List<Vector2> startOffsets = new List<Vector2>();
+                startOffsets.Add(Vector2.Zero);
                 foreach (Tile t in main.level.tiles)
                 {
                     if ((t.tileType == TileType.Door || t.tileType == TileType.Passage || t.tileType == TileType.PassageJunction) )
@@ -943,7 +943,7 @@ namespace rogue
                         // neighbours. Diagonal neighbours are about 1.41 away and are excluded.
                         if (Vector2.Distance(t.position, this.Position) <= 1.0f)
                         {
-                            TilesALreadySeen.Add(t.position - this.Position);
+                            startOffsets.Add(t.position - this.Position);
                         }
                     }
                 }
@@ -980,16 +980,16 @@ namespace rogue
                         {
                             if (t.tileType == TileType.Passage || t.tileType == TileType.Door)
                             {
-                                bool doOK = true;
-                                foreach (Vector2 s in TilesALreadySeen)
+                                bool isNewBranch = true;
+                                foreach (Vector2 s in startOffsets)
                                 {
 
                                     // The neighbour's offset is taken relative to the next tile
                                     // but compared with offsets recorded around the starting tile.
                                     if (s == t.position - (this.Position + thumbstickDir))
-                                        doOK = false;
+                                        isNewBranch = false;
                                 }
-                                if (doOK)
+                                if (isNewBranch)
                                     HasSideBranch = true;
                             }
                         }
@@ -1295,10 +1295,9 @@ namespace rogue
                 }
                 // The render target has to be unset before it can be read as a texture.
                 screenManager.GraphicsDevice.SetRenderTarget(null);
-                Texture2D text = tex;
                 //load death screen
                 main.EScreen();
-                screenManager.AddScreen(new DeathScreen(text), (PlayerIndex)this.main.ControllingPlayer);
+                screenManager.AddScreen(new DeathScreen(tex), (PlayerIndex)this.main.ControllingPlayer);
             }
 
         }
@@ -1454,7 +1453,7 @@ namespace rogue
                 {
                     PlayerDeathAttributes.Level = main.player.Level;
                     PlayerDeathAttributes.Floor = main.level.CURRENT_LEVEL;
-                    PlayerDeathAttributes.killedByWhat = "killed by " + GetPronoun(m.Name) + " " + m.Name;
+                    PlayerDeathAttributes.killedByWhat = "killed by " + GetArticle(m.Name) + " " + m.Name;
                     PlayerDeathAttributes.description = description;
                     PlayerDeathAttributes.Gold = Gold;
                     SoundComponent.PlaySound(GameSound.Die);
@@ -1474,8 +1473,7 @@ namespace rogue
         }
         private Monster GetMonsterFromPosition(Vector2 position, Vector2 velocity)
         {
-            // Vector2 is a value type, so this changes only the local copy of the argument.
-            Vector2 pos = position += velocity;
+            Vector2 pos = position + velocity;
             foreach (Monster m in main.staticMonsters.levelMonsters)
             {
                 if (m.position == pos)
@@ -1676,7 +1674,7 @@ namespace rogue
             if (ItemsToDrop.Count > 0 && !main.level.ItemThere(this.Position))
             {
                 Item i = ItemsToDrop[0];
-                messageDisplay.ShowMessage("dropped " + GetPronoun(i.Name) + " " + i.Name);
+                messageDisplay.ShowMessage("dropped " + GetArticle(i.Name) + " " + i.Name);
                 i.position = Position;
                 this.staticItems.levelItems.Add(i);
                 i.MarkedToDrop = false;
@@ -1887,10 +1885,10 @@ namespace rogue
             int smallXBorder = sr.Left;//on left.
             int smallYBorder = sr.Top; ;//on top.
             int smallItemXPos = 100;
-            // Despite its name, this is a horizontal coordinate: the left edge of the right-hand
-            // panels, 350 pixels in from the safe area's right edge.
-            int smallItemYPos = sr.Right - 350;//on right.
-            int smallItemYPos2 = sr.Top + 65;
+            // The left edge of the right-hand panels, 350 pixels in from the safe area's right
+            // edge.
+            int smallPanelXPos = sr.Right - 350;//on right.
+            int smallPanelYPos = sr.Top + 65;
             int smallDescriptionWidth = 350;
             int smallDescriptionHeight = 320;
 
@@ -1929,13 +1927,13 @@ namespace rogue
             spriteBatch.DrawString(Player.InventoryFont, ">",
                     new Vector2(smallXBorder + smallItemXPos - 20, smallYBorder + selectionY * 30), new Color(Color.White, MenuAlpha));
 
-            int selectedx = smallItemYPos + 10;
-            int selectedy = smallItemYPos2 + 10;
+            int selectedx = smallPanelXPos + 10;
+            int selectedy = smallPanelYPos + 10;
 
-            DrawOutlinedBox(spriteBatch, new Rectangle(smallItemYPos, smallItemYPos2 - 80, smallDescriptionWidth, 70), 1, 1, BGColor, ObColor, MenuAlpha);
+            DrawOutlinedBox(spriteBatch, new Rectangle(smallPanelXPos, smallPanelYPos - 80, smallDescriptionWidth, 70), 1, 1, BGColor, ObColor, MenuAlpha);
             spriteBatch.DrawString(Player.InventoryFont, PlayerIndexExtensions.NameFromPlayer(Control.ControllingPlayer) + "\nthe " + description.GetRaceIsh() + " " + description.occupation,
-                new Vector2(smallItemYPos + 10, smallItemYPos2 - 70),
-                new Color(Color.White, (float)MenuAlpha));
+                new Vector2(smallPanelXPos + 10, smallPanelYPos - 70),
+                new Color(Color.White, MenuAlpha));
 
             int bX = sr.Right - 120;
             int bY = sr.Bottom - 160;
@@ -1943,23 +1941,23 @@ namespace rogue
             spriteBatch.DrawString(screenManager.Font, "Back", new Vector2(bX + 40, bY + 5), new Color(Color.White, MenuAlpha));
             if (item == null)
                 return;
-            DrawOutlinedBox(spriteBatch, new Rectangle(smallItemYPos, smallItemYPos2, smallDescriptionWidth, smallDescriptionHeight), 1, 1, BGColor, ObColor, MenuAlpha);
-            bool do_items = true;
+            DrawOutlinedBox(spriteBatch, new Rectangle(smallPanelXPos, smallPanelYPos, smallDescriptionWidth, smallDescriptionHeight), 1, 1, BGColor, ObColor, MenuAlpha);
+            bool chopUpByWidth = true;
             string itemDescription = "????";
             if (!item.DescriptionLocked)
             {
                 itemDescription = item.Description;
-                // Unlocked armor descriptions go through ChopUp2, which breaks lines at 'X'.
+                // Unlocked armor descriptions go through ChopUpAtX, which breaks lines at 'X'.
                 // Everything else, including the locked "????", goes through ChopUp.
-                do_items = item.itemType != ItemType.Armor;
+                chopUpByWidth = item.itemType != ItemType.Armor;
             }
 
-            if (do_items)
+            if (chopUpByWidth)
                 spriteBatch.DrawString(Player.InventoryFont, ChopUp(itemDescription),
                             new Vector2(selectedx, selectedy),
                             new Color(Color.White, MenuAlpha));
             else
-                spriteBatch.DrawString(Player.InventoryFont, ChopUp2(itemDescription),
+                spriteBatch.DrawString(Player.InventoryFont, ChopUpAtX(itemDescription),
                             new Vector2(selectedx, selectedy),
                             new Color(Color.White, MenuAlpha));
             
@@ -1980,7 +1978,7 @@ namespace rogue
             }
         }
 
-        private string ChopUp2(string s)
+        private string ChopUpAtX(string s)
         {
             // Every 'X' becomes a line break. For example, "AXBXC" becomes three lines: A, B and
             // C.
@@ -2047,25 +2045,25 @@ namespace rogue
         }
         private string SpiceUp(Item i)
         {
-            string a = "";
-            string b = "";
+            string prefix = "";
+            string suffix = "";
             switch (i.itemType)
             {
                 case ItemType.Armor:
-                    a = "";
+                    prefix = "";
                     break;
                 case ItemType.Potion:
-                    a = GetPronoun(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Ring:
-                    a = GetPronoun(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
                 case ItemType.Scroll:
-                    a = "a scroll entitled '";
-                    b = "'";
+                    prefix = "a scroll entitled '";
+                    suffix = "'";
                     break;
                 case ItemType.Weapon:
-                    a = GetPronoun(i.Name) + " ";
+                    prefix = GetArticle(i.Name) + " ";
                     break;
             }
             string OurAdjective = "";
@@ -2074,44 +2072,43 @@ namespace rogue
             if (i.Cursed && i.DescriptionLocked == false)
                 OurAdjective = " cursed ";
             // An adjective replaces the type's article. " blessed " starts with a space, so
-            // GetPronoun gives "a", and a blessed mace reads "a blessed mace".
+            // GetArticle gives "a", and a blessed mace reads "a blessed mace".
             if (OurAdjective.Length > 0)
             {
-                a = GetPronoun(OurAdjective);
-                a += OurAdjective;
+                prefix = GetArticle(OurAdjective);
+                prefix += OurAdjective;
             }
 
             if (IsCurrentArmor(i))
             {
                 NumArmorEquipped++;
-                b += " (equipped)";
+                suffix += " (equipped)";
             }
 
             if (IsCurrentWeapon(i))
             {
                 NumWeaponEquipped++;
-                b += " (equipped)";
+                suffix += " (equipped)";
 
             }
             // "(D)" marks an item waiting in ItemsToDrop.
             if (i.MarkedToDrop)
             {
-                b += " (D)";
+                suffix += " (D)";
             }
             if (IsCurrentRing(i))
             {
-                b += " (equipped)";
+                suffix += " (equipped)";
             }
             // Enchanted overrides every other prefix, including blessed, cursed and the scroll
             // wording.
             if (i.Enchanted)
             {
-                a = "";
-                a = "an enchanted ";
+                prefix = "an enchanted ";
             }
-            return a + i.Name + b;
+            return prefix + i.Name + suffix;
         }
-        public static string GetPronoun(string name)
+        public static string GetArticle(string name)
         {
             // Only the first letter is looked at. A vowel gives "an" and anything else gives "a".
             if (name[0].ToString().ToLower() == "a")
@@ -2136,7 +2133,7 @@ namespace rogue
             }
             return false;
         }
-        public bool IsMarkedToDrop(Item i)
+        public bool IsCarried(Item i)
         {
             foreach (Item ii in ItemsCarried)
             {
@@ -2251,10 +2248,10 @@ namespace rogue
         private void DrawHealthBar(SpriteBatch spriteBatch)
         {
             Rectangle sr = this.main.gameplayScreen.SafeRect;
-            Rectangle HealthRect2 = new Rectangle(sr.Left, this.main.gameplayScreen.SafeRect.Bottom - this.hudFont.LineSpacing, 220, this.hudFont.LineSpacing);
+            Rectangle healthRect = new Rectangle(sr.Left, this.main.gameplayScreen.SafeRect.Bottom - this.hudFont.LineSpacing, 220, this.hudFont.LineSpacing);
             // The bar fades out as the inventory menu fades in.
-            this.main.gameplayScreen.DrawOutlinedBox(spriteBatch, this.blank, HealthRect2, 2, 3, new Color(Color.Black, (1.0f - this.MenuAlpha)), new Color(Color.Yellow, (1.0f - this.MenuAlpha)));
-            HealthRect2.Inflate(-2, -2);
+            this.main.gameplayScreen.DrawOutlinedBox(spriteBatch, this.blank, healthRect, 2, 3, new Color(Color.Black, (1.0f - this.MenuAlpha)), new Color(Color.Yellow, (1.0f - this.MenuAlpha)));
+            healthRect.Inflate(-2, -2);
             Color HealthBarColor = Color.White;
             // The bar uses the raw CurHealth and MaxHealth, while the text beside it includes
             // equipment modifiers.
@@ -2266,8 +2263,8 @@ namespace rogue
 
             // The inner bar is 216 pixels wide after the 2-pixel inset. At half health it is drawn
             // 108 pixels wide.
-            HealthRect2.Width = (int)(HealthRect2.Width * HealthValue);
-            spriteBatch.Draw(this.blank, HealthRect2, HealthBarColor);
+            healthRect.Width = (int)(healthRect.Width * HealthValue);
+            spriteBatch.Draw(this.blank, healthRect, HealthBarColor);
         }
         private string GetHungerStatus()
         {

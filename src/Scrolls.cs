@@ -1,358 +1,377 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
+
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
 
 namespace rogue
 {
-    public class Scrolls
-    {
-        private Main main;
-        private IMessageDisplay messageDisplay;
-        /// <summary>
-        /// Base damage for one fireball. Affect_Fireball scales it to 30–70% per monster.
-        /// </summary>
-        private readonly int[] FireballDamages = {10, 20, 40, 60};
+	/// <summary>
+	/// Applies scroll effects and reveals scroll descriptions once a scroll has been used.
+	/// </summary>
+	public class Scrolls
+	{
+		Main main; 
+		IMessageDisplay messageDisplay;
+		public Scrolls(Main m)
+		{
+			main = m;
+			messageDisplay = (IMessageDisplay)m.screenManager.Game.Services.GetService(typeof(IMessageDisplay));
+		}
 
-        private bool[] scroll_name_used = new bool[8];
-        private string[] scroll_name = new string[8];
+		/// <summary>
+		/// Only scrolls are renamed, and each one draws its own random name.
+		/// </summary>
+		public void RandomizeScrolls(List<Item> scrolls)
+		{
+			foreach (Item i in scrolls)
+			{
+				if (i.itemType == ItemType.Scroll)
+				{
+					i.Name = RandomScrollName();
+				}
+			}
+		}
 
-        private bool[] scroll_description_known = new bool[8];
+		/// <summary>
+		/// An unknown CodeTag applies no effect. Descriptions of every scroll with the same tag are
+		/// still unlocked in static items, level items and the player's pack.
+		/// </summary>
+		public void UseScroll(Item scroll)
+		{
+			switch (scroll.CodeTag)
+			{
+				case "S001": FreezeMonster(); break;
+				case "S002": EnchantArmor(); break;
+				case "S003": MagicMapping(); break;
+				case "S004": Sleep(); break;
+				case "S005": Teleport(); break;
+				case "S006": Identify(); break;
+				case "S007": RemoveCurse(); break;
+			}
 
-        public Scrolls(Main m)
-        {
-            main = m;
-            messageDisplay = (IMessageDisplay) m.screenManager.Game.Services.GetService(typeof(IMessageDisplay));
-            InitScrollNames();
-        }
-        #region Scrolls
-        public void RandomizeScrolls(List<Item> scrolls)
-        {
-            foreach (var item in scrolls)
-            {
-                if (item.itemType == ItemType.Scroll)
-                {
-                    item.Name = GetScrollName();
-                }
-            }
-        }
+			foreach (Item i in main.staticItems.staticItems)
+			{
+				if (i.itemType == ItemType.Scroll && i.CodeTag == scroll.CodeTag)
+				{
+					i.DescriptionLocked = false;
+				}
+			}
 
-        /// <summary>
-        /// Same draw-and-retry as for potions. Each scroll name is used once, and the recursion
-        /// never returns once the drawable names run out.
-        /// </summary>
-        string GetScrollName()
-        {
-            var i = main.random.Next(0, scroll_name.Length);
+			foreach (Item i in main.staticItems.levelItems)
+			{
+				if (i.itemType == ItemType.Scroll && i.CodeTag == scroll.CodeTag)
+				{
+					i.DescriptionLocked = false;
+				}
+			}
 
-            if (scroll_name_used[i])
-            {
-                return GetScrollName();
-            }
-            else
-            {
-                scroll_name_used[i] = true;
-                return scroll_name[i];
-            }
-        }
+			foreach (Item i in main.player.ItemsCarried)
+			{
+				if (i.itemType == ItemType.Scroll && i.CodeTag == scroll.CodeTag)
+				{
+					i.DescriptionLocked = false;
+				}
+			}
+		}
 
-        void InitScrollNames()
-        {
+		/// <summary>
+		/// Adds words, each followed by a space, until the letters alone reach 15. Take wagga,
+		/// gwrjka, ugg, boom: that is 18 letters, so the result is cut to 15 characters, "wagga
+		/// gwrjka ug".
+		/// </summary>
+		private string RandomScrollName()
+		{
+			string returnString = "";
 
-            scroll_name[0] = "Scroll of Enchant Weapon";
-            scroll_description_known[0] = false;
-            scroll_name_used[0] = false;
+			int length = 0;
 
-            scroll_name[1] = "Scroll of Enchant Armor";
-            scroll_description_known[1] = false;
-            scroll_name_used[1] = false;
+			while (length < 15)
+			{
+				int rnd = main.random.Next(0, 16);
+				string word = "";
 
-            scroll_name[2] = "Scroll of Identify";
-            scroll_description_known[2] = false;
-            scroll_name_used[2] = false;
+				switch (rnd)
+				{
+					case 0: word = "foo"; break;
+					case 1: word = "bar"; break;
+					case 2: word = "blogga"; break;
+					case 3: word = "snrk"; break;
+					case 4: word = "gag"; break;
+					case 5: word = "retch"; break;
+					case 6: word = "fubar"; break;
+					case 7: word = "boom"; break;
+					case 8: word = "wagga"; break;
+					case 9: word = "tera"; break;
+					case 10: word = "pata"; break;
+					case 11: word = "ofla"; break;
+					case 12: word = "gwrjka"; break;
+					case 13: word = "ugg"; break;
+					case 14: word = "upta"; break;
+					case 15: word = "fwoosh"; break;
+				}
 
-            scroll_name[3] = "Scroll of Remove Curse";
-            scroll_description_known[3] = false;
-            scroll_name_used[3] = false;
+				length += word.Length;
 
-            scroll_name[4] = "Scroll of Fireball";
-            scroll_description_known[4] = false;
-            scroll_name_used[4] = false;
+				returnString += (word + " ");
+			}
 
-            scroll_name[5] = "Scroll of Summon Monster";
-            scroll_description_known[5] = false;
-            scroll_name_used[5] = false;
+			// This compares letter count, not string length. When the letters total exactly 15,
+			// the string keeps its spaces and is longer than 15.
+			if (length > 15)
+			{
+				returnString = returnString.Substring(0, 15);
+			}
 
-            scroll_name[6] = "Scroll of Call Genocide";
-            scroll_description_known[6] = false;
-            scroll_name_used[6] = false;
+			return returnString;
+		}
 
-            scroll_name[7] = "Scroll of Teleport";
-            scroll_description_known[7] = false;
-            scroll_name_used[7] = false;
-        }
+		/// <summary>
+		/// Freezes monsters inside a 10x10 square around the player. A player at (40,20) covers x
+		/// 35 to 44 and y 15 to 24. Right and bottom edges are excluded, so a monster at (45,20) is
+		/// not frozen.
+		/// </summary>
+		private void FreezeMonster()
+		{
+			bool frozen = false;
+			Vector2 playerPos = main.player.Position;
+			int freezeSquareSize = 10;
+			int rectLeft = (int)(playerPos.X - (freezeSquareSize / 2));
+			int rectTop = (int)(playerPos.Y - (freezeSquareSize / 2));
+			Rectangle scrollrectangle = new Rectangle(rectLeft, rectTop, freezeSquareSize, freezeSquareSize);
 
-        /// <summary>
-        /// Effects are chosen by CodeTag, not by the randomized Name. After the effect, the scroll
-        /// read is consumed, even if the effect found no target.
-        /// </summary>
-        public void ReadScroll(Item i)
-        {
-            switch (i.CodeTag)
-            {
-                #region Enchant Weapon
-                case "senchweapon":
-                {
-                    // Needs a wielded weapon; a null weaponWielded throws here. A clean scroll
-                    // adds 1 to both strength modifiers and blesses the weapon.
-                    if (!i.Cursed)
-                    {
-                        main.log.Add("you bathe in a wave of white light." +
-                                     " instantly your weapon is improved.");
-                        main.player.weaponWielded.Modifier_CurStrength++;
-                        main.player.weaponWielded.Modifier_MaxStrength++;
-                        main.player.weaponWielded.Blessed = true;
-                        main.player.weaponWielded.Cursed = false;
-                        main.player.weaponWielded.Enchanted = true;
-                    }
-                    else
-                    {
-                        main.log.Add("you read a scroll. But, the scroll was cursed." +
-                                     " your weapon is weakened.");
-                        main.player.weaponWielded.Modifier_CurStrength--;
-                        main.player.weaponWielded.Modifier_MaxStrength--;
+			foreach (Monster m in main.staticMonsters.levelMonsters)
+			{
+				if (scrollrectangle.Contains((int)m.position.X, (int)m.position.Y))
+				{
+					frozen = true;
+					m.Frozen = true;
+				}					
+			}
 
-                        // At a strength modifier of 0 or less the weapon breaks, and every carried
-                        // item sharing its CodeTag is marked to drop.
-                        if (main.player.weaponWielded.Modifier_MaxStrength <= 0)
-                        {
-                            main.log.Add("your weapon breaks!");
-                            foreach (var item in main.player.ItemsCarried)
-                            {
-                                if (item.CodeTag == main.player.weaponWielded.CodeTag)
-                                {
-                                    item.MarkedToDrop = true;
-                                }
-                            }
-                        }
-                        main.player.weaponWielded.Blessed = false;
-                        main.player.weaponWielded.Cursed = true;
-                        main.player.weaponWielded.Enchanted = true;
-                    }
-                    // Reading either kind of weapon scroll clears Cursed on every other carried
-                    // weapon; the wielded one keeps what the scroll just set.
-                    foreach (var item in main.player.ItemsCarried)
-                    {
-                        if (item.itemType == ItemType.Weapon && item != main.player.weaponWielded)
-                            item.Cursed = false;
-                    }
-                }
-                    break;
-                #endregion
-                #region Enchant Armor
-                case "senchamor":
-                {
-                    // Same shape as weapon enchanting, applied to defence. A null ArmorWorn
-                    // throws.
-                    if (!i.Cursed)
-                    {
-                        main.log.Add("you bathe in a wave of white light." +
-                                     " instantly your armor is improved.");
-                        main.player.ArmorWorn.Modifier_CurDefense++;
-                        main.player.ArmorWorn.Modifier_MaxDefense++;
-                        main.player.ArmorWorn.Blessed = true;
-                        main.player.ArmorWorn.Cursed = false;
-                        main.player.ArmorWorn.Enchanted = true;
-                    }
-                    else
-                    {
-                        main.log.Add("you read a scroll. But, the scroll was cursed." +
-                                     " your Armor is weakened.");
-                        main.player.ArmorWorn.Modifier_CurDefense--;
-                        main.player.ArmorWorn.Modifier_MaxDefense--;
+			if (frozen)
+			{
+				messageDisplay.ShowMessage("the monsters around you freeze");
+			}
+			else
+			{
+				messageDisplay.ShowMessage("you feel a strange sense of loss");
+			}
+		}
 
-                        if (main.player.ArmorWorn.Modifier_MaxDefense <= 0)
-                        {
-                            main.log.Add("your Armor breaks!");
-                            foreach (var item in main.player.ItemsCarried)
-                            {
-                                if (item.CodeTag == main.player.ArmorWorn.CodeTag)
-                                {
-                                    item.MarkedToDrop = true;
-                                }
-                            }
-                        }
+		private void EnchantArmor()
+		{
+			if (main.player.CurrentArmor != null)
+			{
+				int randomAmountEnchanted = main.random.Next(1, 3); 
+				AwardManager.NumItemsEnhanced++;
+				main.player.CurrentArmor.Enchanted = true;
+				// Current and maximum defense rise by the same amount so they stay in step.
+				main.player.CurrentArmor.Modifier_CurDefense += randomAmountEnchanted;
+				main.player.CurrentArmor.Modifier_MaxDefense += randomAmountEnchanted;
 
-                        main.player.ArmorWorn.Blessed = false;
-                        main.player.ArmorWorn.Cursed = true;
-                        main.player.ArmorWorn.Enchanted = true;
-                    }
-                    // Likewise clears Cursed on every other carried armor.
-                    foreach (var item in main.player.ItemsCarried)
-                    {
-                        if (item.itemType == ItemType.Armor && item != main.player.ArmorWorn)
-                            item.Cursed = false;
-                    }
-                }
-                    break;
-                #endregion
-                #region Identify
-                case "sidentify":
-                    // Unlocks the description of everything carried, not just items of the
-                    // scroll's own kind.
-                    foreach (var item in main.player.ItemsCarried)
-                    {
-                        item.DescriptionLocked = false;
-                    }
-                    messageDisplay.ShowMessage("you suddenly know things");
-                    break;
-                #endregion
-                #region Remove Curse
-                case "sremovecurse":
-                    main.log.Add("you are suprounded by a blue light. You hear faint chants in another tounge.");
-                    // Cursed items, carried or on the floor, lose the curse and every stat
-                    // modifier except Modifier_Level, and are flagged NeedToBeRemoved.
-                    foreach (var item in main.player.ItemsCarried)
-                    {
-                        if (item.Cursed)
-                        {
-                            item.Cursed = false;
-                            item.NeedToBeRemoved = true;
+				messageDisplay.ShowMessage("your armor glows blue for a moment");
+			}
+			else
+			{
+				messageDisplay.ShowMessage("you feel a strange sense of loss");
+			} 
+		}
 
-                            item.Modifier_CurDefense = 0;
-                            item.Modifier_CurHealth = 0;
-                            item.Modifier_CurStrength = 0;
-                            item.Modifier_Dexterity = 0;
+		/// <summary>
+		/// Uses the array's own bounds, so every tile is revealed whatever the level size.
+		/// </summary>
+		private void MagicMapping()
+		{
+			Tile[,] theTiles = main.level.tiles;
+			int maxX = theTiles.GetUpperBound(0);
+			int maxY = theTiles.GetUpperBound(1);
 
-                            item.Modifier_MaxDefense = 0;
-                            item.Modifier_MaxHealth = 0;
-                            item.Modifier_MaxStrength = 0;
-                            item.Modifier_Luck = 0;
-                        }
-                    }
-                    foreach (var item in main.staticItems.levelItems)
-                    {
-                        if (item.Cursed)
-                        {
-                            item.Cursed = false;
-                            item.NeedToBeRemoved = true;
-                            item.Modifier_CurDefense = 0;
-                            item.Modifier_CurHealth = 0;
-                            item.Modifier_CurStrength = 0;
-                            item.Modifier_Dexterity = 0;
+			for (int x = theTiles.GetLowerBound(0); x <= maxX; x++)
+			{
+				for (int y = theTiles.GetLowerBound(1); y <= maxY; y++)
+				{
+					Tile t = theTiles[x, y];
+					t.Visible = true;
+				}
+			}
 
-                            item.Modifier_MaxDefense = 0;
-                            item.Modifier_MaxHealth = 0;
-                            item.Modifier_MaxStrength = 0;
-                            item.Modifier_Luck = 0;
-                        }
-                    }
-                    // Runs after the modifiers are zeroed so the player's stats reflect the
-                    // stripped items.
-                    main.player.CalculateModifiers();
-                    break;
-                #endregion
-                #region Fireball
-                case "sfireball":
-                    {
-                        var list = new List<Monster>();
-                        foreach (var mon in main.monsters)
-                        {
-                            // Strict radius of 4 in position units, so a monster at exactly 4 is
-                            // missed.
-                            if (Vector2.Distance(mon.position, main.player.position) < 4)
-                            {
-                                list.Add(mon);
-                            }
-                        }
-                        if (list.Count > 0)
-                        {
-                            // One base damage is drawn per reading; each monster in range then
-                            // rolls its own share of it.
-                            var damage = Main.chooseFromList(FireballDamages);
-                            Affect_Fireball(list, damage);
-                            main.log.Add("you release a blaze from the scroll!");
-                        }
-                        else
-                            main.log.Add("you release scorching flames into the void");
-                        break;
-                    }
-                #endregion
-                default:
-                    break;
-            }
-            //get rid off the scroll
-            foreach (var item in main.player.ItemsCarried)
-            {
-                // Only the scroll read is consumed before the method returns, so a stack of
-                // identical scrolls loses one. Every carried item needs a non-null CodeTag; empty
-                // ones are skipped.
-                if (item.CodeTag.Length == 0) continue;
-                if (item == i)
-                {
-                    item.MarkedToDrop = true;
-                    return;
-                }
-            }
+			messageDisplay.ShowMessage("this scroll has a map on it");
+		}
 
-            // Reached only when the scroll is not carried, i.e. it was read from the floor. That
-            // level item is removed.
-            foreach (var item in main.staticItems.levelItems)
-            {
-                if (item.CodeTag.Length == 0) continue;
-                if (item == i)
-                {
-                    item.NeedToBeRemoved = true;
-                    return;
-                }
-            }
+		private void Sleep()
+		{
+			AwardManager.NumSleeps++;
+			main.player.SleepTime = 10;
+			messageDisplay.ShowMessage("you fall asleep");
+		}
 
-        }
+		/// <summary>
+		/// Takes the first safe staircase that is not a vertical wall, then moves the player to a
+		/// random tile inside that staircase's room.
+		/// </summary>
+		private void Teleport()
+		{ 
+			AwardManager.NumTeleports++;
 
-        /// <summary>
-        /// damageRange is the base value drawn from FireballDamages.
-        /// </summary>
-        void Affect_Fireball(List<Monster> monsters, int damageRange)
-        {
-            foreach (Monster mon in monsters)
-            {
-                // Next(3, 8) gives 3 to 7, so the hit is 30–70% of the base, truncated. A base of
-                // 40 gives 12 to 28; a base of 10 gives 3 to 7.
-                int damage = (int)(damageRange * (main.random.Next( 3, 8) / 10f));
+			try
+			{
+				// clear the tile we were standing on
+				main.level.SetTileCovered(main.player.Position, CoveredBy.Nothing);
+				// save the current position
+				Vector2 oldPosition = main.player.Position;
 
-                mon.CurHealth -= damage;
+				// loop through stairs until we find one we can safelyn move to
+				foreach (Staircase s in main.level.staircases)
+				{
+					// is stairs tile standable
+					if (main.level.TileIsSafe(s.position.X, s.position.Y))
+					{
+						// get the tile
+						Tile t = main.level.tiles[(int)s.position.X, (int)s.position.Y];
+						// can we stand there (not a wall)
+						if (t.tileType != TileType.VerticalWall)
+						{
+							// now find the room the staircase is in
+							foreach (Room r in main.level.rooms)
+							{
+								// if the room contains our staircase
+								if (r.sizePosition.Contains(new Point((int)s.position.X, (int)s.position.Y)))
+								{
+									// move player to random tile in this room (its quaranteed to not be
+									// in a wall because the staircase is not in the wall)
+									int X = main.random.Next(r.sizePosition.Left + 1, r.sizePosition.Right - 1);
+									// The upper bound of Next is exclusive. A room with Left 10
+									// and Right 20 gives X from 11 to 18, keeping the player off
+									// the walls.
+									int Y = main.random.Next(r.sizePosition.Top + 1, r.sizePosition.Bottom - 1);
 
-                //add to player stats
-                main.player.MonsterDeely += damage;
-                main.player.CurDamageDelt += damage;
-                // The null fallback covers only this message. The death messages below use Name as
-                // is.
-                main.log.Add(string.Format("the monster {0} suffers {1} points from your fireball", (mon.Name ??"Unknown"), damage));
+									main.player.Position.X = X;
+									main.player.Position.Y = Y;
 
-                if (mon.CurHealth <= 0)    // die
-                {
-                    // Killing this monster by fireball clears both flags on Main.
-                    if (mon.Name == "Inigo")
-                    {
-                        main.InigoSpawned = false;
-                        main.ParkourFailed = false;
-                    }
+									// Leaves only the room loop; the staircase loop is left by the
+									// break below.
+									break;
+								}
+							}
 
-                    main.log.Add(mon.Name + " is DEAD");
-                    main.player.MonsterKillCount++;
+							// break out of stairs loop, we are finished
+							break;
+						}
+					}
+				}
 
-                    //if player is not at max level, give him some experience for the kill
-                    if (main.player.CharacterLevel != main.MaxPlayerLevel)
-                    {
-                        // No experience is granted once CharacterLevel equals MaxPlayerLevel, but
-                        // the kill still counts.
-                        int gain = mon.ExperienceGiven;
-                        main.player.CurExperience += gain;
-                        main.log.Add("you killed the " + mon.Name +
-                                     "and recieved " + gain + " experience points");
-                    }
-                }
-            }
-        }
+				// we are alive, and now standing at new position
+				// so update covered by tiles
+				main.level.SetTileCovered(main.player.Position, CoveredBy.Player);
+				// After the move, item tiles and visibility are refreshed around the new position.
+				main.level.UpdateItemTiles();
+				main.level.SetTilesVisible(main.player.Position);
 
-        #endregion
-    }
+				// if we didn't move, inform the player
+				if (main.player.Position == oldPosition)
+					messageDisplay.ShowMessage("Nothing happened...");
+			}
+			catch  
+			{
+				// Any failure is reported the same way as not moving.
+				messageDisplay.ShowMessage("Nothing happened...");
+			}
+		}
+
+		/// <summary>
+		/// Only sets player.Identify; no item is identified in this method.
+		/// </summary>
+		private void Identify()
+		{
+			AwardManager.NumIdentifies++;
+			messageDisplay.ShowMessage("this is a scroll of identify");
+			messageDisplay.ShowMessage("what would you like to identify?");
+			
+			// let the player know they can use their identch skillz
+			main.player.Identify = true;
+		}
+
+		/// <summary>
+		/// Clears the curse on every carried item, not only on equipped ones.
+		/// </summary>
+		private void RemoveCurse()
+		{
+			messageDisplay.ShowMessage("you feel as though someone is watching over you");
+
+			foreach (Item i in main.player.ItemsCarried)
+			{
+				i.Cursed = false;
+			}
+		}
+
+		/// <summary>
+		/// Tries 21 positions. If all fail, it returns the player's current position without
+		/// checking it.
+		/// </summary>
+		private Vector2 GetRandomPositionThatCanReachExit()
+		{
+			Vector2 newPos = main.player.RandomPlayerPosition();
+			int counter = 0;
+
+			while (!RoomCanReachExit(newPos))
+			{
+				newPos = main.player.RandomPlayerPosition();
+				counter++;
+				if (counter > 20)
+				{
+					return main.player.Position;
+				}
+			}
+
+			return newPos;
+
+		}
+
+		/// <summary>
+		/// A position passes only if it can reach every staircase. Door, PassageJunction, Passage
+		/// and Floor are walkable, and no staircases means true.
+		/// </summary>
+		private bool RoomCanReachExit(Vector2 newPos)
+		{
+			//Dealing with the tile types
+			Node[,] nodes = new Node[Map.LevelXsize, Map.LevelYsize];
+			for (int x = 0; x < Map.LevelXsize; x++)
+			{
+				for (int y = 0; y < Map.LevelYsize; y++)
+				{
+					TileType tt = main.level.GetTileFromPosition(new Vector2(x, y)).tileType;
+					bool isWalkable = false;
+
+					switch (tt)
+					{
+						case TileType.Door:
+						case TileType.PassageJunction:
+						case TileType.Passage:
+						case TileType.Floor: isWalkable = true; break;
+						default: break;
+					}
+					
+					nodes[x, y] = new Node(isWalkable, false);
+				}
+			}
+
+			foreach(Staircase s in main.level.staircases) { 
+				PathFinder pf = new PathFinder(nodes);
+
+				List<Node> path = pf.SearchPath((int)newPos.X, (int)newPos.Y, (int)s.position.X, (int)s.position.Y);
+
+				// One unreachable staircase is enough to reject the position.
+				if (path.Count <= 0)
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+	}
 }
