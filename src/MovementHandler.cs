@@ -218,7 +218,7 @@ namespace rogue
         TimeSpan firstDelay { get { return Control.Delay_FirstPressed; } }
         TimeSpan secondDelay { get { return Control.Delay_SecondPressed; } }
 
-        bool BothDownLastFrame;
+        bool pairInactiveLastFrame;
 
         /// <summary>
         /// ShowAnyActivity is copied before the sub-updates so their IsActive reflects the current
@@ -248,9 +248,9 @@ namespace rogue
                     firstTime = Environment.TickCount;
                     setFirstTime = true;
                 }
-                // BothDownLastFrame is true after any frame in which the pair was not both active.
+                // pairInactiveLastFrame is true after any frame in which the pair was not both active.
                 // That makes the first frame of the combination fire.
-                if (BothDownLastFrame)
+                if (pairInactiveLastFrame)
                 {
                     activeThisFrame = true;
                 }
@@ -262,13 +262,13 @@ namespace rogue
                         activeThisFrame = true;
                     }
                 }
-                BothDownLastFrame = false;
+                pairInactiveLastFrame = false;
             }
             else
             {
                 haveCanceled = false;
                 bothDown = false;
-                BothDownLastFrame = true;
+                pairInactiveLastFrame = true;
             }
 
             return bothDown;
