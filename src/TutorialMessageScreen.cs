@@ -65,9 +65,9 @@ namespace rogue
 
         string curMes = string.Empty;
         int chrSpeed = 50;
-        string cText = "continue";
+        string continueText = "continue";
         int state = 0;
-        int stT = 0;
+        int charsSinceSound = 0;
 
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
@@ -90,11 +90,11 @@ namespace rogue
                         }
                         else
                         {
-                            stT++;
-                            if (stT > 1)
+                            charsSinceSound++;
+                            if (charsSinceSound > 1)
                             {
                                 SoundComponent.PlaySound(GameSound.TextPrint);
-                                stT = 0;
+                                charsSinceSound = 0;
                             }
                         }
 
@@ -148,7 +148,7 @@ namespace rogue
             DrawOutlinedBox(SpriteBatch, Blank, rect, 2, 4, Color.Black, Color.White);
 
             SpriteBatch.DrawString(ScreenManager.Font, curMes, new Vector2(rect.Left + 10, rect.Top + 10), txtCol);
-            SpriteBatch.DrawString(ScreenManager.Font, cText, new Vector2(rect.Right - 10 - ScreenManager.Font.MeasureString(cText).X, rect.Bottom - 50 - ScreenManager.Font.LineSpacing), txtCol);
+            SpriteBatch.DrawString(ScreenManager.Font, continueText, new Vector2(rect.Right - 10 - ScreenManager.Font.MeasureString(continueText).X, rect.Bottom - 50 - ScreenManager.Font.LineSpacing), txtCol);
             SpriteBatch.Draw(buttonA, new Rectangle(rect.Right - 50, rect.Bottom - 50, 40, 40), txtCol);
 
             SpriteBatch.End();
