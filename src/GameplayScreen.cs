@@ -81,17 +81,17 @@ namespace rogue
         /// <summary>
         /// Constructor for when the game starts its own session.
         /// </summary>
-        public GameplayScreen(NetworkSession networkSession2)
+        public GameplayScreen(NetworkSession session)
         {
-            networkSession = networkSession2;
+            networkSession = session;
 
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
         }
 
-        public GameplayScreen(NetworkSession networkSession2, bool IsInAttractMode)
+        public GameplayScreen(NetworkSession session, bool IsInAttractMode)
         {
-            networkSession = networkSession2;
+            networkSession = session;
 
             // This overload sets attract mode. Transitions are zero and the screen starts Active,
             // so the demo shows at once.
@@ -103,9 +103,9 @@ namespace rogue
             this.ScreenState = ScreenState.Active;
         }
 
-        public GameplayScreen(NetworkSession networkSession2, bool IsInAttractMode, bool IsInTutorialMode)
+        public GameplayScreen(NetworkSession session, bool IsInAttractMode, bool IsInTutorialMode)
         {
-            networkSession = networkSession2;
+            networkSession = session;
 
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
@@ -116,9 +116,9 @@ namespace rogue
 
         }
 
-        public GameplayScreen(NetworkSession networkSession2, bool IsInAttractMode, bool IsInTutorialMode, bool launchGameAfterTutorial)
+        public GameplayScreen(NetworkSession session, bool IsInAttractMode, bool IsInTutorialMode, bool launchGameAfterTutorial)
         {
-            networkSession = networkSession2;  
+            networkSession = session;  
 
             TransitionOnTime = TimeSpan.FromSeconds(1.5);
             TransitionOffTime = TimeSpan.FromSeconds(0.5);
