@@ -679,9 +679,9 @@ namespace rogue
                 networkSession.SessionProperties[0] = (int)networkQuality;
                 // The host writes these properties on every frame it handles options, not only
                 // when a setting changes.
-                networkSession.SessionProperties[1] = (int)framesBetweenPackets;
-                networkSession.SessionProperties[2] = (int)(enablePrediction ? 1 : 0);
-                networkSession.SessionProperties[3] = (int)(enableSmoothing ? 1 : 0);
+                networkSession.SessionProperties[1] = framesBetweenPackets;
+                networkSession.SessionProperties[2] = enablePrediction ? 1 : 0;
+                networkSession.SessionProperties[3] = enableSmoothing ? 1 : 0;
 
                 // Each press counts once, on the first options check after it.
                 previousKeyboardState = currentKeyboardState;
