@@ -99,7 +99,7 @@ namespace rogue
 
         public IMessageDisplay messageDisplay;
 
-        DebugCounter dc;
+        DebugCounter debugCounter;
 
         /// <summary>
         /// Level is built before the item and monster registries, and level.Initialize runs only
@@ -289,8 +289,8 @@ namespace rogue
         }
 
         /// <summary>
-        /// messageDisplay and dc are only assigned here, and Update uses both, so this must run
-        /// before the first Update.
+        /// messageDisplay and debugCounter are only assigned here, and Update uses both, so this
+        /// must run before the first Update.
         /// </summary>
         public void LoadContent()
         {
@@ -306,7 +306,7 @@ namespace rogue
 
                 messageDisplay = (IMessageDisplay)screenManager.Game.Services.GetService(typeof(IMessageDisplay));
 
-                dc = new DebugCounter(screenManager.Font);
+                debugCounter = new DebugCounter(screenManager.Font);
             }
         }
 
@@ -637,8 +637,8 @@ namespace rogue
 
                 RumbleComponent.IsInAttractMode = false;
 
-                dc.ClearCounters();
-                dc.SetCounter("update");
+                debugCounter.ClearCounters();
+                debugCounter.SetCounter("update");
 
                 if (SaveGameComponent.RestartMe)
                 {
@@ -796,7 +796,7 @@ namespace rogue
                     prevGamePadState[i] = GamePad.GetState((PlayerIndex)i);
                 controllingPlayer_LastValue = GamePad.GetState(ControllingPlayer.Value);
 
-                dc.EndCounter("update");
+                debugCounter.EndCounter("update");
             }
             else
             {
