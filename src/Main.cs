@@ -823,7 +823,7 @@ namespace rogue
             }
         }
 
-        public void EScreen()
+        public void ExitScreen()
         {
             gameplayScreen.ExitScreen();
         }

@@ -1297,7 +1297,7 @@ namespace rogue
                 screenManager.GraphicsDevice.SetRenderTarget(null);
                 Texture2D text = tex;
                 //load death screen
-                main.EScreen();
+                main.ExitScreen();
                 screenManager.AddScreen(new DeathScreen(text), (PlayerIndex)this.main.ControllingPlayer);
             }
 
