@@ -46,8 +46,7 @@ namespace rogue
         /// </summary>
         private static int PlayerIndexToIndex(PlayerIndex index)
         {
-            PlayerIndex i = (PlayerIndex)index;
-            switch (i)
+            switch (index)
             {
                 case PlayerIndex.One:
                     return 0;
