@@ -131,8 +131,7 @@ namespace rogue
                         return; //work pointlessly the rest of the time
 
                     
-                    var safe = SafeArea;
-                    Vector2 position = new Vector2(safe.Left,SafeArea.Top);
+                    Vector2 position = new Vector2(SafeArea.Left,SafeArea.Top);
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
