@@ -33,12 +33,12 @@ namespace rogue
         /// The four arrays below are indexed by controller 0..3. The delays are in milliseconds and
         /// are compared against Millisecs.
         /// </summary>
-        private GamePadState[] prevGamePadState = new GamePadState[4];
-        private int[] TimeSinceThumbstickUsed = new int[4];
+        private GamePadState[] prevGamePadState = new GamePadState[InputState.MaxInputs];
+        private int[] TimeSinceThumbstickUsed = new int[InputState.MaxInputs];
         private int ThumbstickMoveDelay = 500;
-        private int[] TimeSinceDPadUsed = new int[4];
+        private int[] TimeSinceDPadUsed = new int[InputState.MaxInputs];
         private int DPadMoveDelay = 150;
-        private int[] TimeSinceButtonHit = new int[4];
+        private int[] TimeSinceButtonHit = new int[InputState.MaxInputs];
         private int ButtonHitDelay = 300;
 
         int allInputDelay = 200;
@@ -792,7 +792,7 @@ namespace rogue
                 level.Update();
 
                 // The hit tests below compare with these on the next frame.
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < InputState.MaxInputs; i++)
                     prevGamePadState[i] = GamePad.GetState((PlayerIndex)i);
                 controllingPlayer_LastValue = GamePad.GetState(ControllingPlayer.Value);
 

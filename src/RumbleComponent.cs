@@ -10,13 +10,13 @@ namespace rogue
         /// <summary>
         /// One slot per gamepad. Slots 0–3 match PlayerIndex One–Four.
         /// </summary>
-        static RumbleController[] controllers = new RumbleController[4];
+        static RumbleController[] controllers = new RumbleController[InputState.MaxInputs];
         public static bool IsInAttractMode = false;
 		static int LastHeartbeatTime = 0;
         public RumbleComponent(Game game)
             : base(game)
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < InputState.MaxInputs; i++)
             {
                 controllers[i] = new RumbleController();
                 controllers[i].controllerIndex = IndexToPlayerIndex(i);
