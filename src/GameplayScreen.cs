@@ -403,7 +403,7 @@ namespace rogue
                     {
                         // The demo forces its state to Active, so it keeps running even while
                         // another screen covers it.
-                        main.UpdateAtract(gameTime);
+                        main.UpdateAttract(gameTime);
                         this.ScreenState = ScreenState.Active;
                     }
                 }

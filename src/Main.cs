@@ -105,9 +105,9 @@ namespace rogue
         /// Level is built before the item and monster registries, and level.Initialize runs only
         /// after both exist.
         /// </summary>
-        public void Initialize(Game game, ContentManager cnt, ScreenManager sc, GameplayScreen gs, bool atractMode, bool tutorialMode)
+        public void Initialize(Game game, ContentManager cnt, ScreenManager sc, GameplayScreen gs, bool attractMode, bool tutorialMode)
         {
-            AttractMode = atractMode;
+            AttractMode = attractMode;
             TutorialMode = tutorialMode;
 
             AwardManager.Init();
@@ -321,7 +321,7 @@ namespace rogue
         /// Attract mode reads no input. The AI steps every 400 plus Next(-200,200) milliseconds,
         /// which is 200 to 599 ms.
         /// </summary>
-        public void UpdateAtract(GameTime gameTime)
+        public void UpdateAttract(GameTime gameTime)
         {
             RumbleComponent.IsInAttractMode = true;
             Millisecs += gameTime.ElapsedGameTime.Milliseconds;
@@ -832,7 +832,7 @@ namespace rogue
         /// Fires on a fresh press, or repeats while held once ThumbstickMoveDelay (500 ms) has
         /// passed since the last hit. idx must be 0..3.
         /// </summary>
-        public bool ThumstickHit(Buttons b, PlayerIndex index, int idx)
+        public bool ThumbstickHit(Buttons b, PlayerIndex index, int idx)
         {
             if (GamePad.GetState(index).IsButtonDown(b))
             {
