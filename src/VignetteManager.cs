@@ -20,7 +20,7 @@ namespace rogue
         static SpriteBatch spriteBatch;
         static float alpha = 0;
         
-        static int timeSinceActiveated = 0;
+        static int timeSinceActivated = 0;
         static TimeSpan Duration;
         static Rectangle screenRect = new Rectangle(0, 0, 1280, 720);
         #endregion
@@ -47,7 +47,7 @@ namespace rogue
             if (ColorPref.Vignette == Vignette.On)
             {
                 Duration = duration;
-                timeSinceActiveated = Environment.TickCount;
+                timeSinceActivated = Environment.TickCount;
             }
         }
         #endregion
@@ -57,7 +57,7 @@ namespace rogue
         {
             base.Update(gameTime);
 
-            if (Environment.TickCount >= timeSinceActiveated + Duration.TotalMilliseconds)
+            if (Environment.TickCount >= timeSinceActivated + Duration.TotalMilliseconds)
             {
                 // Alpha moves by 0.075 per update, so a fade from 0 to 1 takes 14 updates (14 ×
                 // 0.075 = 1.05, clamped to 1).

@@ -339,7 +339,7 @@ namespace rogue.Tests
             object pad = game.Do(() => ((Array)Static(typeof(RumbleComponent), "controllers")).GetValue(0));
             Assert.Equal(new object[] { 9, "Game", true, true },
                          game.Do(() => new object[] { main.player.CurHealth, ((Microsoft.Xna.Framework.Audio.Cue)Static(typeof(SoundComponent), "cue")).Name,
-                                                      (int)Static(typeof(VignetteManager), "timeSinceActiveated") >= before,
+                                                      (int)Static(typeof(VignetteManager), "timeSinceActivated") >= before,
                                                       (int)pad.GetType().GetField("timeSinceStart").GetValue(pad) >= before }));
         }
 
