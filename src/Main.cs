@@ -33,12 +33,12 @@ namespace rogue
         /// The four arrays below are indexed by controller 0..3. The delays are in milliseconds and
         /// are compared against Millisecs.
         /// </summary>
-        private GamePadState[] prevGamePadState = new GamePadState[4];
-        private int[] TimeSinceThumbstickUsed = new int[4];
+        private GamePadState[] prevGamePadState = new GamePadState[InputState.MaxInputs];
+        private int[] TimeSinceThumbstickUsed = new int[InputState.MaxInputs];
         private int ThumbstickMoveDelay = 500;
-        private int[] TimeSinceDPadUsed = new int[4];
+        private int[] TimeSinceDPadUsed = new int[InputState.MaxInputs];
         private int DPadMoveDelay = 150;
-        private int[] TimeSinceButtonHit = new int[4];
+        private int[] TimeSinceButtonHit = new int[InputState.MaxInputs];
         private int ButtonHitDelay = 300;
 
         int allInputDelay = 200;
@@ -99,15 +99,15 @@ namespace rogue
 
         public IMessageDisplay messageDisplay;
 
-        DebugCounter dc;
+        DebugCounter debugCounter;
 
         /// <summary>
         /// Level is built before the item and monster registries, and level.Initialize runs only
         /// after both exist.
         /// </summary>
-        public void Initialize(Game game, ContentManager cnt, ScreenManager sc, GameplayScreen gs, bool atractMode, bool tutorialMode)
+        public void Initialize(Game game, ContentManager cnt, ScreenManager sc, GameplayScreen gs, bool attractMode, bool tutorialMode)
         {
-            AttractMode = atractMode;
+            AttractMode = attractMode;
             TutorialMode = tutorialMode;
 
             AwardManager.Init();
@@ -289,8 +289,8 @@ namespace rogue
         }
 
         /// <summary>
-        /// messageDisplay and dc are only assigned here, and Update uses both, so this must run
-        /// before the first Update.
+        /// messageDisplay and debugCounter are only assigned here, and Update uses both, so this
+        /// must run before the first Update.
         /// </summary>
         public void LoadContent()
         {
@@ -306,7 +306,7 @@ namespace rogue
 
                 messageDisplay = (IMessageDisplay)screenManager.Game.Services.GetService(typeof(IMessageDisplay));
 
-                dc = new DebugCounter(screenManager.Font);
+                debugCounter = new DebugCounter(screenManager.Font);
             }
         }
 
@@ -321,7 +321,7 @@ namespace rogue
         /// Attract mode reads no input. The AI steps every 400 plus Next(-200,200) milliseconds,
         /// which is 200 to 599 ms.
         /// </summary>
-        public void UpdateAtract(GameTime gameTime)
+        public void UpdateAttract(GameTime gameTime)
         {
             RumbleComponent.IsInAttractMode = true;
             Millisecs += gameTime.ElapsedGameTime.Milliseconds;
@@ -637,8 +637,8 @@ namespace rogue
 
                 RumbleComponent.IsInAttractMode = false;
 
-                dc.ClearCounters();
-                dc.SetCounter("update");
+                debugCounter.ClearCounters();
+                debugCounter.SetCounter("update");
 
                 if (SaveGameComponent.RestartMe)
                 {
@@ -792,11 +792,11 @@ namespace rogue
                 level.Update();
 
                 // The hit tests below compare with these on the next frame.
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < InputState.MaxInputs; i++)
                     prevGamePadState[i] = GamePad.GetState((PlayerIndex)i);
                 controllingPlayer_LastValue = GamePad.GetState(ControllingPlayer.Value);
 
-                dc.EndCounter("update");
+                debugCounter.EndCounter("update");
             }
             else
             {
@@ -823,7 +823,7 @@ namespace rogue
             }
         }
 
-        public void EScreen()
+        public void ExitScreen()
         {
             gameplayScreen.ExitScreen();
         }
@@ -832,7 +832,7 @@ namespace rogue
         /// Fires on a fresh press, or repeats while held once ThumbstickMoveDelay (500 ms) has
         /// passed since the last hit. idx must be 0..3.
         /// </summary>
-        public bool ThumstickHit(Buttons b, PlayerIndex index, int idx)
+        public bool ThumbstickHit(Buttons b, PlayerIndex index, int idx)
         {
             if (GamePad.GetState(index).IsButtonDown(b))
             {

@@ -1296,7 +1296,7 @@ namespace rogue
                 // The render target has to be unset before it can be read as a texture.
                 screenManager.GraphicsDevice.SetRenderTarget(null);
                 //load death screen
-                main.EScreen();
+                main.ExitScreen();
                 screenManager.AddScreen(new DeathScreen(tex), (PlayerIndex)this.main.ControllingPlayer);
             }
 
