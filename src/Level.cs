@@ -417,7 +417,7 @@ namespace rogue
             return room;
         }
 
-        public void NewLevel_crudd_endl_lp()
+        public void NewLevel_recursive()
         {
             staticMonsters.levelMonsters.Clear();
             staticItems.levelItems.Clear();

@@ -158,7 +158,7 @@ namespace rogue.Tests
 
             for (int i = 0; i < 10; i++)
             {
-                game.Do(() => level.NewLevel_crudd_endl_lp());
+                game.Do(() => level.NewLevel_recursive());
                 Rectangle first = level.rooms[0].sizePosition;
                 Assert.False(first.Contains(level.passages[0].position) || first.Contains(level.passages[1].position), "passage into the room");
             }
