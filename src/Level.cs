@@ -229,33 +229,33 @@ namespace rogue
         /// </summary>
         private Vector2 ComputePassageDirection(Rectangle alignedRoom, Vector2 position)
         {
-            Vector2 diection = Vector2.Zero;
+            Vector2 direction = Vector2.Zero;
 
             if (position.X == alignedRoom.X)
             {
                 //on the left side
-                diection.X--;
+                direction.X--;
             }
 
             if (position.X == alignedRoom.X + alignedRoom.Width)
             {
                 //on the right side;
-                diection.X++;
+                direction.X++;
             }
 
             if (position.Y == alignedRoom.Y)
             {
                 //on the upper;
-                diection.Y--;
+                direction.Y--;
             }
 
             if (position.Y == alignedRoom.Y + alignedRoom.Height)
             {
                 //on the lower;
-                diection.Y++;
+                direction.Y++;
             }
 
-            return diection;
+            return direction;
         }
 
         private void CreatePassage(Vector2 position)
@@ -358,10 +358,10 @@ namespace rogue
                         CreatePassage(position);
                     }
 
-                    Vector2? Nexyvelocity = NewPassageVelocity(position);
-                    if (Nexyvelocity != null)
+                    Vector2? nextVelocity = NewPassageVelocity(position);
+                    if (nextVelocity != null)
                     {
-                        velocity = (Vector2)Nexyvelocity;
+                        velocity = (Vector2)nextVelocity;
                     }
                     else
                     {
