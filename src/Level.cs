@@ -2229,7 +2229,7 @@ namespace rogue
             if (offsetLerp > 1)
                 offsetLerp = 1;
 
-            if ((int)ColorPref.CameraMoveType == 0)
+            if (ColorPref.CameraMoveType == CameraMoveType.Moving)
                 offset = Vector2.Lerp(prevOffset, goalOffset, offsetLerp);
             else
                 offset = goalOffset;
@@ -2347,7 +2347,7 @@ namespace rogue
 
 
                                             str = GetMonsterName(mt);
-                                            if ((int)ColorPref.EnemyColorMode == 0)
+                                            if (ColorPref.EnemyColorMode == EnemyColorMode.On)
                                             {
                                                 color = GetMonsterColor(t.position);
                                             }
@@ -2493,7 +2493,7 @@ namespace rogue
                                                 if (t.coveredBy == CoveredBy.Staircase)
                                                     str = "stair";
 
-                                                if ((int)ColorPref.ColorMode == 0)
+                                                if (ColorPref.ColorMode == ColorMode.Color)
                                                 {
                                                     // FloorIndex and WallIndex are 0..3, so the sprite
                                                     // names run from floor1 to floor4 and from
@@ -2563,7 +2563,7 @@ namespace rogue
 
                                             str = back;
 
-                                            if ((int)ColorPref.ColorMode == 0)
+                                            if (ColorPref.ColorMode == ColorMode.Color)
                                             {
                                                 if (str == "floor")
                                                     str += (FloorIndex + 1).ToString();
