@@ -124,16 +124,16 @@ namespace rogue
             for (int x = 0; x < sheet.Texture.Width; x++)
                 for (int y = 0; y < sheet.Texture.Height; y++)
                 {
-                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
+                    Color c = pixels[y * sheet.Texture.Width + x];
 
 
-                    if (c[0].R == 0 && c[0].B == 0 && c[0].G == 0)
-                        c[0].A = 0;
+                    if (c.R == 0 && c.B == 0 && c.G == 0)
+                        c.A = 0;
 
-                    if (c[0].R == 71 && c[0].G == 108 && c[0].B == 108)
-                        c[0].A = 0;
+                    if (c.R == 71 && c.G == 108 && c.B == 108)
+                        c.A = 0;
 
-                    pixels[y * sheet.Texture.Width + x] = c[0];
+                    pixels[y * sheet.Texture.Width + x] = c;
                 }
             sheet.Texture.SetData<Color>(pixels);
         }
@@ -151,13 +151,13 @@ namespace rogue
                         isStair = true;
                     }
 
-                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
+                    Color c = pixels[y * sheet.Texture.Width + x];
 
-                    if (c[0].A > 0)
+                    if (c.A > 0)
                     {
                         // Each pixel becomes black or white depending on whether its brightest
                         // channel is above 128. Inside the "stair" area the result is inverted.
-                        byte b = Math.Max(Math.Max(c[0].R, c[0].G), c[0].B);
+                        byte b = Math.Max(Math.Max(c.R, c.G), c.B);
                         if (b > 128)
                             b = 1;
                         else
@@ -172,13 +172,13 @@ namespace rogue
                                 b = 1;
                         }
 
-                        c[0].R = (byte)(b * 255);
-                        c[0].G = (byte)(b * 255);
-                        c[0].B = (byte)(b * 255);
+                        c.R = (byte)(b * 255);
+                        c.G = (byte)(b * 255);
+                        c.B = (byte)(b * 255);
 
 
 
-                        pixels[y * sheet.Texture.Width + x] = c[0];
+                        pixels[y * sheet.Texture.Width + x] = c;
                     }
                 }
             sheet.Texture.SetData<Color>(pixels);
