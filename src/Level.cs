@@ -654,9 +654,9 @@ namespace rogue
             FileStream fs = File.OpenRead(filename);
             BinaryReader r = new BinaryReader(fs);
 
-            int count = r.ReadInt32();
+            int tileCount = r.ReadInt32();
             List<Tile> readTiles = new List<Tile>();
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < tileCount; i++)
             {
                 Tile newTile = new Tile();
                 newTile.position.X = r.ReadInt32();
@@ -671,8 +671,8 @@ namespace rogue
             readTiles = null;
 
 
-            int count2 = r.ReadInt32();
-            for (int i = 0; i < count2; i++)
+            int roomCount = r.ReadInt32();
+            for (int i = 0; i < roomCount; i++)
             {
                 Room newRoom = new Room();
                 newRoom.sizePosition.X = r.ReadInt32();
@@ -682,8 +682,8 @@ namespace rogue
                 rooms.Add(newRoom);
             }
 
-            int count3 = r.ReadInt32();
-            for (int i = 0; i < count3; i++)
+            int passageCount = r.ReadInt32();
+            for (int i = 0; i < passageCount; i++)
             {
                 Passage newPass = new Passage();
                 newPass.position.X = r.ReadInt32();
@@ -691,8 +691,8 @@ namespace rogue
                 passages.Add(newPass);
             }
 
-            int count4 = r.ReadInt32();
-            for (int i = 0; i < count4; i++)
+            int doorCount = r.ReadInt32();
+            for (int i = 0; i < doorCount; i++)
             {
                 Door newDoor = new Door();
                 newDoor.position.X = r.ReadInt32();
@@ -1583,7 +1583,7 @@ namespace rogue
         /// </summary>
         private Rectangle GetRoomSizePosition()
         {
-            Rectangle rand =
+            Rectangle sizePosition =
             new Rectangle(
                 random.Next(RoomPositionX_Min, RoomPositionX_Max),
                 random.Next(RoomPositionY_Min, RoomPositionY_Max),
@@ -1592,23 +1592,23 @@ namespace rogue
 
             foreach (Room r in rooms)
             {
-                if (r.sizePosition.Intersects(rand))
+                if (r.sizePosition.Intersects(sizePosition))
                 {
                     return GetRoomSizePosition();
                 }
             }
 
             Rectangle levelSize = new Rectangle(0, 0, LevelXsize, LevelYsize);
-            if (!levelSize.Contains(rand))
+            if (!levelSize.Contains(sizePosition))
             {
                 return GetRoomSizePosition();
             }
 
             Room r2 = new Room();
-            r2.sizePosition = rand;
+            r2.sizePosition = sizePosition;
             rooms.Add(r2);
 
-            return rand;
+            return sizePosition;
         }
 
         private void AddDoors(Rectangle sizePosition)
@@ -2045,19 +2045,19 @@ namespace rogue
         {
             Vector2 r = new Vector2(random.Next(0, LevelXsize), random.Next(0, LevelYsize));
 
-            bool cut = false;
+            bool allowed = false;
 
             foreach (Tile t in tiles)
             {
                 if (t.position == r)
                 {
-                    cut = false;
+                    allowed = false;
 
                     foreach (TileType tt in tilesAllowed)
                         if (t.tileType == tt)
-                            cut = true;
+                            allowed = true;
 
-                    if (cut)
+                    if (allowed)
                     {
                         int itemsOnTile = 0;
                         foreach (Item i in staticItems.levelItems)
@@ -2117,13 +2117,13 @@ namespace rogue
             // GetTileFromPosition returns the tile stored at r, so this position always matches.
             if (t.position == r)
             {
-                bool cut = false;
+                bool allowed = false;
 
                 foreach (TileType tt in TileAllowed)
                     if (t.tileType == tt)
-                        cut = true;
+                        allowed = true;
 
-                if (cut)
+                if (allowed)
                 {
                     int itemsOnTile = 0;
                     foreach (Item i in staticItems.levelItems)
@@ -2406,7 +2406,7 @@ namespace rogue
                                         }
 
                                         Color escolhir = Color.White;
-                                        bool b = false;
+                                        bool isSelected = false;
 
                                         if (main.InRadial && RadialMoveMenu.Direction != Vector2.Zero)
                                         {
@@ -2418,7 +2418,7 @@ namespace rogue
                                                 float opacid = (float)Math.Sin(Environment.TickCount * 0.0075f) + 1f;
 
                                                 escolhir = Color.Lerp(Color.LightGreen, Color.White, MathHelper.Clamp(opacid, 0, 0.8f));
-                                                b = true;
+                                                isSelected = true;
                                             }
                                         }
 
@@ -2426,7 +2426,7 @@ namespace rogue
                                         if (ColorPref.GraphicMode == GraphicMode.Ascii)
                                         {
 
-                                            if (b)
+                                            if (isSelected)
                                                 color = escolhir;
 
                                             screenManager.SpriteBatch.Draw(FontTextureGenerator.texture, drawRect,
@@ -2519,7 +2519,7 @@ namespace rogue
 
                                                 color = Color.White;
 
-                                                if (b)
+                                                if (isSelected)
                                                     color = escolhir;
 
 
@@ -2543,7 +2543,7 @@ namespace rogue
 
                                             color = Color.White;
 
-                                            if (b)
+                                            if (isSelected)
                                                 color = escolhir;
 
                                             // Skeleton decorations are drawn under a covering
