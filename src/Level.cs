@@ -2343,7 +2343,6 @@ namespace rogue
                                             NumTilesCoveredByMonsters++;
 
                                             MonsterType mt = GetMonsterTypeOnTile(t.position);
-                                            string name = mt.ToString().ToUpper();
 
 
                                             str = GetMonsterName(mt);
