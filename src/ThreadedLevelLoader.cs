@@ -133,7 +133,7 @@ namespace rogue
             {
                 for (int ny = 0; ny < Map.LevelYsize; ny++)
                 {
-                    TileType t = mappage.GetTileFromPosition(new Vector2((float)nx, (float)ny)).tileType;
+                    TileType t = mappage.GetTileFromPosition(new Vector2(nx, ny)).tileType;
                     bool passable = false;
                     switch (t)
                     {
@@ -214,7 +214,7 @@ namespace rogue
                         // found. For a door at (10,5) with doorDirection (0,1) and length 2, it
                         // writes (10,4) and (10,3). If doorDirection is still zero, the first cell
                         // is the door itself, which is not Empty, so nothing is dug.
-                        Vector2 passagePosition = d.position + -doorDirection * (float)(j + 1);
+                        Vector2 passagePosition = d.position + -doorDirection * (j + 1);
                         // The stub stops at the first non-Empty cell, so it never cuts into walls,
                         // floors or other passages.
                         if (mappage.GetTileFromPosition(passagePosition) != null && mappage.GetTileFromPosition(passagePosition).tileType != TileType.Empty)
@@ -304,7 +304,7 @@ namespace rogue
                     foreach (Node node in path)
                     {
                         Passage p = new Passage();
-                        p.position = new Vector2((float)node.Parent.X, (float)node.Parent.Y);
+                        p.position = new Vector2(node.Parent.X, node.Parent.Y);
                         double jchance = mappage.random.NextDouble();
 
                         bool junction = false;
@@ -359,7 +359,7 @@ namespace rogue
                         foreach (Node node in path)
                         {
                             Passage p = new Passage();
-                            p.position = new Vector2((float)node.Parent.X, (float)node.Parent.Y);
+                            p.position = new Vector2(node.Parent.X, node.Parent.Y);
                             double jchance = mappage.random.NextDouble();
 
                             bool junction = false;
@@ -405,7 +405,7 @@ namespace rogue
             {
                 for (int ny = 0; ny < Map.LevelYsize; ny++)
                 {
-                    TileType t = mappage.GetTileFromPosition(new Vector2((float)nx, (float)ny)).tileType;
+                    TileType t = mappage.GetTileFromPosition(new Vector2(nx, ny)).tileType;
                     bool passable = false;
                     switch (t)
                     {
