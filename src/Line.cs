@@ -30,7 +30,7 @@ namespace rogue
             // Stretches a 1×1 source pixel to the line length along x and rotates it by the angle
             // between the points, giving a line one pixel thick.
             float lineLength = Vector2.Distance(iniPos, endPos);
-            float angle = (float)Math.Atan2((double)(endPos.Y - iniPos.Y), (double)(endPos.X - iniPos.X));
+            float angle = (float)Math.Atan2(endPos.Y - iniPos.Y, endPos.X - iniPos.X);
             theSpriteBatch.Draw(mSquare, iniPos, new Rectangle(0, 0, 1, 1), LineColor, angle, Vector2.Zero, new Vector2(lineLength, 1), SpriteEffects.None, 0);
         }
     }
