@@ -175,13 +175,13 @@ namespace rogue
                 int tries = 0;
                 int numConnections;
                 Vector2 doorDirection;
-                GetNumberOfConnectsionFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
+                GetNumberOfConnectionsFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
                 // A door with at most one walkable or connectable neighbour gets up to four more
                 // passage attempts. The loop stops as soon as it has two.
                 while (numConnections <= 1)
                 {
                     AddPassageToDoor(ref mappage, ref n, d);
-                    GetNumberOfConnectsionFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
+                    GetNumberOfConnectionsFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
                     tries++;
                     if (tries > 3 || numConnections > 1)
                     {
@@ -243,7 +243,7 @@ namespace rogue
         }
 
 
-        private static void GetNumberOfConnectsionFromDoor(Map mappage, List<TileType> tts, Door d, out int numConnections, out Vector2 DoorDirection)
+        private static void GetNumberOfConnectionsFromDoor(Map mappage, List<TileType> tts, Door d, out int numConnections, out Vector2 DoorDirection)
         {
             //find how many passages going out from this door
             numConnections = 0;
