@@ -312,7 +312,7 @@ namespace rogue
                         // time.
                         if (jchance > 0.6)
                         {
-                            #region JJJJJJJJJJJJJ
+                            #region Junction
                             mappage.SetTile(node.Parent.X, node.Parent.Y, TileType.PassageJunction);
                             junction = true;
                             #endregion
@@ -365,7 +365,7 @@ namespace rogue
                             bool junction = false;
                             if (jchance > 0.6)
                             {
-                                #region JJJJJJJJ
+                                #region Junction
                                 mappage.SetTile(node.Parent.X, node.Parent.Y, TileType.PassageJunction);
                                 junction = true;
                                 #endregion
