@@ -1009,7 +1009,7 @@ namespace rogue
             }
 
 
-            foreach (RoomType r in map.roomz)
+            foreach (RoomType r in map.rooms)
             {
                 if (r.Type == 1)
                 {
@@ -1034,9 +1034,9 @@ namespace rogue
 
             AddPassages();
 
-            for (int i = 0; i < map.roomz.Count; i++)
+            for (int i = 0; i < map.rooms.Count; i++)
             {
-                RoomType r = map.roomz[i];
+                RoomType r = map.rooms[i];
                 Rectangle size = r.sizePosition;
                 size.Width++;
                 size.Height++;
@@ -1065,7 +1065,7 @@ namespace rogue
                             t2.tileType = TileType.Empty;
                         }
                     }
-                    map.roomz.RemoveAt(i);
+                    map.rooms.RemoveAt(i);
                     i--;
                 }
             }
@@ -1123,7 +1123,7 @@ namespace rogue
             }
 
             // Passage cells inside a room's rectangle, shifted by one tile, are turned into doors.
-            foreach (RoomType r in map.roomz)
+            foreach (RoomType r in map.rooms)
             {
                 if (r.Type == 1)
                 {
@@ -1499,7 +1499,7 @@ namespace rogue
 
             if (curMap != null)
             {
-                foreach (RoomType r in curMap.roomz)
+                foreach (RoomType r in curMap.rooms)
                 {
                     // Only rooms larger than 3 by 3 reveal themselves. The size is grown by one
                     // because these rooms' bounds are inclusive.

@@ -12,7 +12,7 @@ namespace rogue
     public class map2
     {
         public int[,] gameMap;
-        public List<RoomType> roomz = new List<RoomType>();
+        public List<RoomType> rooms = new List<RoomType>();
         public List<DoorType> doorTypes = new List<DoorType>();
 
         Random random = new Random();
@@ -27,16 +27,16 @@ namespace rogue
             int width = gameMap.GetLength(0);
             int height = gameMap.GetLength(1);
 
-            for (int tries = 0; tries < 200 && roomz.Count < 12; tries++)
+            for (int tries = 0; tries < 200 && rooms.Count < 12; tries++)
             {
                 Rectangle r = new Rectangle(random.Next(1, width - 12), random.Next(1, height - 10),
                                             random.Next(4, 11), random.Next(4, 9));
                 Rectangle spaced = r;
                 spaced.Inflate(3, 3);
-                if (roomz.Exists(o => o.sizePosition.Intersects(spaced)))
+                if (rooms.Exists(o => o.sizePosition.Intersects(spaced)))
                     continue;
 
-                roomz.Add(new RoomType() { sizePosition = r, Type = 1 });
+                rooms.Add(new RoomType() { sizePosition = r, Type = 1 });
                 for (int x = r.X + 1; x < r.Right; x++)
                     for (int y = r.Y + 1; y < r.Bottom; y++)
                         gameMap[x, y] = 1;
