@@ -108,13 +108,13 @@ namespace rogue{
                 {
                     if (TileIsSafe(x, y))
                     {
-                        var temp = tiles[x, y];
+                        var tile = tiles[x, y];
 
-                        if (temp.tileType == TileType.HorizontalWall 
-                            || temp.tileType == TileType.VerticalWall)
+                        if (tile.tileType == TileType.HorizontalWall 
+                            || tile.tileType == TileType.VerticalWall)
                         {
                             if (maxDoorAddition > 0 
-                                && !IsCorner(temp.position, sizePosition))
+                                && !IsCorner(tile.position, sizePosition))
                             {
                                 //how far is this door from other doors?
                                 var doorToDoorDistance = 100f;
@@ -131,23 +131,23 @@ namespace rogue{
                                     canBuild = true;
                                 if (doorToDoorDistance > 2 && random.NextDouble() > 0.9f)
                                 {
-                                    temp.tileType = TileType.Door;
+                                    tile.tileType = TileType.Door;
                                     maxDoorAddition--;
                                     didBuild++;
 
                                     //add to door list
                                     var d = new Door();
-                                    d.position = temp.position;
+                                    d.position = tile.position;
                                     d.room = sizePosition;
                                     // Corners are excluded, so only one of these four edges can
                                     // match.
-                                    if (temp.position.X == sizePosition.Left)
+                                    if (tile.position.X == sizePosition.Left)
                                         d.dir = new Vector2(-1, 0);
-                                    if (temp.position.X == sizePosition.Right - 1)
+                                    if (tile.position.X == sizePosition.Right - 1)
                                         d.dir = new Vector2(1, 0);
-                                    if (temp.position.Y == sizePosition.Top)
+                                    if (tile.position.Y == sizePosition.Top)
                                         d.dir = new Vector2(0, -1);
-                                    if (temp.position.Y == sizePosition.Bottom - 1)
+                                    if (tile.position.Y == sizePosition.Bottom - 1)
                                         d.dir = new Vector2(0, 1);
                                     doors.Add(d);
                                 }
