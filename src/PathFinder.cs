@@ -89,19 +89,19 @@ namespace rogue
 
                 for (int i = 0; i < neighbourTiles.Count; i++)  //Loops though all neighbour tiles
                 {
-                    int tmp = 10;   //Sets the G score to 10
+                    int moveCost = 10;   //Sets the G score to 10
                     if (lastTile.X != neighbourTiles[i].X && lastTile.Y != neighbourTiles[i].Y)    //If the tile isn't in the same column or row as the current tile...
                     {
-                        tmp = 14;   //Sets the G Score to 14 (diagnal)
+                        moveCost = 14;   //Sets the G Score to 14 (diagnal)
                         // The same corner rule as SetScore, so the step is judged at what it costs.
                         if (Nodes[lastTile.X, neighbourTiles[i].Y].CanCutCorners == false || Nodes[neighbourTiles[i].X, lastTile.Y].CanCutCorners == false)
-                            tmp = 10000;
+                            moveCost = 10000;
                     }
 
                     // Example: current G is 20 and a diagonal neighbour, with its corners free to
                     // cut, has G 50. Since 20+14=34 is less than 50, the neighbour is re-parented
                     // to the current cell.
-                    if (Nodes[neighbourTiles[i].X, neighbourTiles[i].Y].GScore > Nodes[lastTile.X, lastTile.Y].GScore + tmp)   //If the neighbour tile's G score is higher then the proposed G score then...
+                    if (Nodes[neighbourTiles[i].X, neighbourTiles[i].Y].GScore > Nodes[lastTile.X, lastTile.Y].GScore + moveCost)   //If the neighbour tile's G score is higher then the proposed G score then...
                     {
                         Nodes[neighbourTiles[i].X, neighbourTiles[i].Y].Parent = lastTile;  //Sets the neighbour tile's parent to current tile
                         SetScore(lastTile.X, lastTile.Y, neighbourTiles[i].X, neighbourTiles[i].Y, eX, eY);    //Sets the G, H, and F score for that tile
@@ -126,18 +126,18 @@ namespace rogue
             // This is only a capacity hint. For the end cell HScore is 0, so the list grows as
             // needed.
             List<Node> pathList = new List<Node>(lastNode.HScore / 10); //Creates the path list
-            int _X = 0; //Starts the forloop at 0
+            int steps = 0; //Starts the forloop at 0
             // The start cell (Parent -1) is not added, so the path holds every step after the
             // start, up to and including the end.
             while (lastNode.Parent.X != -1) //While the parent of the current node if not the start value
             {
-                _X++;   //Adds 1 to the for values(total)
+                steps++;   //Adds 1 to the for values(total)
                 pathList.Add(lastNode); //Adds the current node to the node list
                 lastNode = Nodes[lastNode.Parent.X, lastNode.Parent.Y];  //Sets the current node to the parent of the current node
 
                 // Caps the walk at 100000 steps. If parents form a loop, an empty list comes back
                 // instead of looping forever.
-                if (_X > 100000)     //If the walk back has gone on too long...
+                if (steps > 100000)     //If the walk back has gone on too long...
                     return new List<Node>();    //Returns an empty list
             }
 
