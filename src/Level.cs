@@ -1806,7 +1806,7 @@ namespace rogue
                 }
 
             Vector2 pos = Vector2.Zero;
-            bool sel = false;
+            bool reachable = false;
             foreach (Staircase s in staircases)
             {
                 PathFinder pathFinder = new PathFinder(nodes);
@@ -1816,13 +1816,13 @@ namespace rogue
                 // The last reachable staircase found is the one recorded.
                 if (path.Count > 0)
                 {
-                    sel = true;
+                    reachable = true;
                     pos = s.position;
                 }
             }
 
 
-            if (!sel)
+            if (!reachable)
             {
                 foreach (Staircase s in staircases)
                 {
@@ -2404,7 +2404,7 @@ namespace rogue
                                                 alpha = 0;
                                         }
 
-                                        Color escolhir = Color.White;
+                                        Color selectionColor = Color.White;
                                         bool isSelected = false;
 
                                         if (main.InRadial && RadialMoveMenu.Direction != Vector2.Zero)
@@ -2414,9 +2414,9 @@ namespace rogue
                                                 // Sin plus one runs from 0 to 2 and the clamp holds
                                                 // it to 0..0.8. The selected tile therefore pulses
                                                 // between light green and a mostly white tint.
-                                                float opacid = (float)Math.Sin(Environment.TickCount * 0.0075f) + 1f;
+                                                float pulse = (float)Math.Sin(Environment.TickCount * 0.0075f) + 1f;
 
-                                                escolhir = Color.Lerp(Color.LightGreen, Color.White, MathHelper.Clamp(opacid, 0, 0.8f));
+                                                selectionColor = Color.Lerp(Color.LightGreen, Color.White, MathHelper.Clamp(pulse, 0, 0.8f));
                                                 isSelected = true;
                                             }
                                         }
@@ -2426,7 +2426,7 @@ namespace rogue
                                         {
 
                                             if (isSelected)
-                                                color = escolhir;
+                                                color = selectionColor;
 
                                             screenManager.SpriteBatch.Draw(FontTextureGenerator.texture, drawRect,
                                                 FontTextureGenerator.FromName(str), new Color(color, alpha));
@@ -2519,7 +2519,7 @@ namespace rogue
                                                 color = Color.White;
 
                                                 if (isSelected)
-                                                    color = escolhir;
+                                                    color = selectionColor;
 
 
                                                 if (str != "empty")
@@ -2543,7 +2543,7 @@ namespace rogue
                                             color = Color.White;
 
                                             if (isSelected)
-                                                color = escolhir;
+                                                color = selectionColor;
 
                                             // Skeleton decorations are drawn under a covering
                                             // sprite when the tile is covered, and over the
