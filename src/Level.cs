@@ -124,16 +124,16 @@ namespace rogue
             for (int x = 0; x < sheet.Texture.Width; x++)
                 for (int y = 0; y < sheet.Texture.Height; y++)
                 {
-                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
+                    Color c = pixels[y * sheet.Texture.Width + x];
 
 
-                    if (c[0].R == 0 && c[0].B == 0 && c[0].G == 0)
-                        c[0].A = 0;
+                    if (c.R == 0 && c.B == 0 && c.G == 0)
+                        c.A = 0;
 
-                    if (c[0].R == 71 && c[0].G == 108 && c[0].B == 108)
-                        c[0].A = 0;
+                    if (c.R == 71 && c.G == 108 && c.B == 108)
+                        c.A = 0;
 
-                    pixels[y * sheet.Texture.Width + x] = c[0];
+                    pixels[y * sheet.Texture.Width + x] = c;
                 }
             sheet.Texture.SetData<Color>(pixels);
         }
@@ -151,13 +151,13 @@ namespace rogue
                         isStair = true;
                     }
 
-                    Color[] c = new Color[] { pixels[y * sheet.Texture.Width + x] };
+                    Color c = pixels[y * sheet.Texture.Width + x];
 
-                    if (c[0].A > 0)
+                    if (c.A > 0)
                     {
                         // Each pixel becomes black or white depending on whether its brightest
                         // channel is above 128. Inside the "stair" area the result is inverted.
-                        byte b = Math.Max(Math.Max(c[0].R, c[0].G), c[0].B);
+                        byte b = Math.Max(Math.Max(c.R, c.G), c.B);
                         if (b > 128)
                             b = 1;
                         else
@@ -172,13 +172,13 @@ namespace rogue
                                 b = 1;
                         }
 
-                        c[0].R = (byte)(b * 255);
-                        c[0].G = (byte)(b * 255);
-                        c[0].B = (byte)(b * 255);
+                        c.R = (byte)(b * 255);
+                        c.G = (byte)(b * 255);
+                        c.B = (byte)(b * 255);
 
 
 
-                        pixels[y * sheet.Texture.Width + x] = c[0];
+                        pixels[y * sheet.Texture.Width + x] = c;
                     }
                 }
             sheet.Texture.SetData<Color>(pixels);
@@ -229,33 +229,33 @@ namespace rogue
         /// </summary>
         private Vector2 ComputePassageDirection(Rectangle alignedRoom, Vector2 position)
         {
-            Vector2 diection = Vector2.Zero;
+            Vector2 direction = Vector2.Zero;
 
             if (position.X == alignedRoom.X)
             {
                 //on the left side
-                diection.X--;
+                direction.X--;
             }
 
             if (position.X == alignedRoom.X + alignedRoom.Width)
             {
                 //on the right side;
-                diection.X++;
+                direction.X++;
             }
 
             if (position.Y == alignedRoom.Y)
             {
                 //on the upper;
-                diection.Y--;
+                direction.Y--;
             }
 
             if (position.Y == alignedRoom.Y + alignedRoom.Height)
             {
                 //on the lower;
-                diection.Y++;
+                direction.Y++;
             }
 
-            return diection;
+            return direction;
         }
 
         private void CreatePassage(Vector2 position)
@@ -358,10 +358,10 @@ namespace rogue
                         CreatePassage(position);
                     }
 
-                    Vector2? Nexyvelocity = NewPassageVelocity(position);
-                    if (Nexyvelocity != null)
+                    Vector2? nextVelocity = NewPassageVelocity(position);
+                    if (nextVelocity != null)
                     {
-                        velocity = (Vector2)Nexyvelocity;
+                        velocity = (Vector2)nextVelocity;
                     }
                     else
                     {
@@ -417,7 +417,7 @@ namespace rogue
             return room;
         }
 
-        public void NewLevel_crudd_endl_lp()
+        public void NewLevel_recursive()
         {
             staticMonsters.levelMonsters.Clear();
             staticItems.levelItems.Clear();
@@ -654,9 +654,9 @@ namespace rogue
             FileStream fs = File.OpenRead(filename);
             BinaryReader r = new BinaryReader(fs);
 
-            int count = r.ReadInt32();
+            int tileCount = r.ReadInt32();
             List<Tile> readTiles = new List<Tile>();
-            for (int i = 0; i < count; i++)
+            for (int i = 0; i < tileCount; i++)
             {
                 Tile newTile = new Tile();
                 newTile.position.X = r.ReadInt32();
@@ -671,8 +671,8 @@ namespace rogue
             readTiles = null;
 
 
-            int count2 = r.ReadInt32();
-            for (int i = 0; i < count2; i++)
+            int roomCount = r.ReadInt32();
+            for (int i = 0; i < roomCount; i++)
             {
                 Room newRoom = new Room();
                 newRoom.sizePosition.X = r.ReadInt32();
@@ -682,8 +682,8 @@ namespace rogue
                 rooms.Add(newRoom);
             }
 
-            int count3 = r.ReadInt32();
-            for (int i = 0; i < count3; i++)
+            int passageCount = r.ReadInt32();
+            for (int i = 0; i < passageCount; i++)
             {
                 Passage newPass = new Passage();
                 newPass.position.X = r.ReadInt32();
@@ -691,8 +691,8 @@ namespace rogue
                 passages.Add(newPass);
             }
 
-            int count4 = r.ReadInt32();
-            for (int i = 0; i < count4; i++)
+            int doorCount = r.ReadInt32();
+            for (int i = 0; i < doorCount; i++)
             {
                 Door newDoor = new Door();
                 newDoor.position.X = r.ReadInt32();
@@ -1009,7 +1009,7 @@ namespace rogue
             }
 
 
-            foreach (RoomType r in map.roomz)
+            foreach (RoomType r in map.rooms)
             {
                 if (r.Type == 1)
                 {
@@ -1034,9 +1034,9 @@ namespace rogue
 
             AddPassages();
 
-            for (int i = 0; i < map.roomz.Count; i++)
+            for (int i = 0; i < map.rooms.Count; i++)
             {
-                RoomType r = map.roomz[i];
+                RoomType r = map.rooms[i];
                 Rectangle size = r.sizePosition;
                 size.Width++;
                 size.Height++;
@@ -1065,7 +1065,7 @@ namespace rogue
                             t2.tileType = TileType.Empty;
                         }
                     }
-                    map.roomz.RemoveAt(i);
+                    map.rooms.RemoveAt(i);
                     i--;
                 }
             }
@@ -1123,7 +1123,7 @@ namespace rogue
             }
 
             // Passage cells inside a room's rectangle, shifted by one tile, are turned into doors.
-            foreach (RoomType r in map.roomz)
+            foreach (RoomType r in map.rooms)
             {
                 if (r.Type == 1)
                 {
@@ -1499,7 +1499,7 @@ namespace rogue
 
             if (curMap != null)
             {
-                foreach (RoomType r in curMap.roomz)
+                foreach (RoomType r in curMap.rooms)
                 {
                     // Only rooms larger than 3 by 3 reveal themselves. The size is grown by one
                     // because these rooms' bounds are inclusive.
@@ -1583,7 +1583,7 @@ namespace rogue
         /// </summary>
         private Rectangle GetRoomSizePosition()
         {
-            Rectangle rand =
+            Rectangle sizePosition =
             new Rectangle(
                 random.Next(RoomPositionX_Min, RoomPositionX_Max),
                 random.Next(RoomPositionY_Min, RoomPositionY_Max),
@@ -1592,23 +1592,23 @@ namespace rogue
 
             foreach (Room r in rooms)
             {
-                if (r.sizePosition.Intersects(rand))
+                if (r.sizePosition.Intersects(sizePosition))
                 {
                     return GetRoomSizePosition();
                 }
             }
 
             Rectangle levelSize = new Rectangle(0, 0, LevelXsize, LevelYsize);
-            if (!levelSize.Contains(rand))
+            if (!levelSize.Contains(sizePosition))
             {
                 return GetRoomSizePosition();
             }
 
             Room r2 = new Room();
-            r2.sizePosition = rand;
+            r2.sizePosition = sizePosition;
             rooms.Add(r2);
 
-            return rand;
+            return sizePosition;
         }
 
         private void AddDoors(Rectangle sizePosition)
@@ -1806,7 +1806,7 @@ namespace rogue
                 }
 
             Vector2 pos = Vector2.Zero;
-            bool sel = false;
+            bool reachable = false;
             foreach (Staircase s in staircases)
             {
                 PathFinder pathFinder = new PathFinder(nodes);
@@ -1816,13 +1816,13 @@ namespace rogue
                 // The last reachable staircase found is the one recorded.
                 if (path.Count > 0)
                 {
-                    sel = true;
+                    reachable = true;
                     pos = s.position;
                 }
             }
 
 
-            if (!sel)
+            if (!reachable)
             {
                 foreach (Staircase s in staircases)
                 {
@@ -2045,19 +2045,19 @@ namespace rogue
         {
             Vector2 r = new Vector2(random.Next(0, LevelXsize), random.Next(0, LevelYsize));
 
-            bool cut = false;
+            bool allowed = false;
 
             foreach (Tile t in tiles)
             {
                 if (t.position == r)
                 {
-                    cut = false;
+                    allowed = false;
 
                     foreach (TileType tt in tilesAllowed)
                         if (t.tileType == tt)
-                            cut = true;
+                            allowed = true;
 
-                    if (cut)
+                    if (allowed)
                     {
                         int itemsOnTile = 0;
                         foreach (Item i in staticItems.levelItems)
@@ -2117,13 +2117,13 @@ namespace rogue
             // GetTileFromPosition returns the tile stored at r, so this position always matches.
             if (t.position == r)
             {
-                bool cut = false;
+                bool allowed = false;
 
                 foreach (TileType tt in TileAllowed)
                     if (t.tileType == tt)
-                        cut = true;
+                        allowed = true;
 
-                if (cut)
+                if (allowed)
                 {
                     int itemsOnTile = 0;
                     foreach (Item i in staticItems.levelItems)
@@ -2229,7 +2229,7 @@ namespace rogue
             if (offsetLerp > 1)
                 offsetLerp = 1;
 
-            if ((int)ColorPref.CameraMoveType == 0)
+            if (ColorPref.CameraMoveType == CameraMoveType.Moving)
                 offset = Vector2.Lerp(prevOffset, goalOffset, offsetLerp);
             else
                 offset = goalOffset;
@@ -2343,11 +2343,10 @@ namespace rogue
                                             NumTilesCoveredByMonsters++;
 
                                             MonsterType mt = GetMonsterTypeOnTile(t.position);
-                                            string name = mt.ToString().ToUpper();
 
 
                                             str = GetMonsterName(mt);
-                                            if ((int)ColorPref.EnemyColorMode == 0)
+                                            if (ColorPref.EnemyColorMode == EnemyColorMode.On)
                                             {
                                                 color = GetMonsterColor(t.position);
                                             }
@@ -2405,8 +2404,8 @@ namespace rogue
                                                 alpha = 0;
                                         }
 
-                                        Color escolhir = Color.White;
-                                        bool b = false;
+                                        Color selectionColor = Color.White;
+                                        bool isSelected = false;
 
                                         if (main.InRadial && RadialMoveMenu.Direction != Vector2.Zero)
                                         {
@@ -2415,10 +2414,10 @@ namespace rogue
                                                 // Sin plus one runs from 0 to 2 and the clamp holds
                                                 // it to 0..0.8. The selected tile therefore pulses
                                                 // between light green and a mostly white tint.
-                                                float opacid = (float)Math.Sin(Environment.TickCount * 0.0075f) + 1f;
+                                                float pulse = (float)Math.Sin(Environment.TickCount * 0.0075f) + 1f;
 
-                                                escolhir = Color.Lerp(Color.LightGreen, Color.White, MathHelper.Clamp(opacid, 0, 0.8f));
-                                                b = true;
+                                                selectionColor = Color.Lerp(Color.LightGreen, Color.White, MathHelper.Clamp(pulse, 0, 0.8f));
+                                                isSelected = true;
                                             }
                                         }
 
@@ -2426,8 +2425,8 @@ namespace rogue
                                         if (ColorPref.GraphicMode == GraphicMode.Ascii)
                                         {
 
-                                            if (b)
-                                                color = escolhir;
+                                            if (isSelected)
+                                                color = selectionColor;
 
                                             screenManager.SpriteBatch.Draw(FontTextureGenerator.texture, drawRect,
                                                 FontTextureGenerator.FromName(str), new Color(color, alpha));
@@ -2493,7 +2492,7 @@ namespace rogue
                                                 if (t.coveredBy == CoveredBy.Staircase)
                                                     str = "stair";
 
-                                                if ((int)ColorPref.ColorMode == 0)
+                                                if (ColorPref.ColorMode == ColorMode.Color)
                                                 {
                                                     // FloorIndex and WallIndex are 0..3, so the sprite
                                                     // names run from floor1 to floor4 and from
@@ -2519,8 +2518,8 @@ namespace rogue
 
                                                 color = Color.White;
 
-                                                if (b)
-                                                    color = escolhir;
+                                                if (isSelected)
+                                                    color = selectionColor;
 
 
                                                 if (str != "empty")
@@ -2543,8 +2542,8 @@ namespace rogue
 
                                             color = Color.White;
 
-                                            if (b)
-                                                color = escolhir;
+                                            if (isSelected)
+                                                color = selectionColor;
 
                                             // Skeleton decorations are drawn under a covering
                                             // sprite when the tile is covered, and over the
@@ -2563,7 +2562,7 @@ namespace rogue
 
                                             str = back;
 
-                                            if ((int)ColorPref.ColorMode == 0)
+                                            if (ColorPref.ColorMode == ColorMode.Color)
                                             {
                                                 if (str == "floor")
                                                     str += (FloorIndex + 1).ToString();

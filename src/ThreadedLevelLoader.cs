@@ -133,7 +133,7 @@ namespace rogue
             {
                 for (int ny = 0; ny < Map.LevelYsize; ny++)
                 {
-                    TileType t = mappage.GetTileFromPosition(new Vector2((float)nx, (float)ny)).tileType;
+                    TileType t = mappage.GetTileFromPosition(new Vector2(nx, ny)).tileType;
                     bool passable = false;
                     switch (t)
                     {
@@ -175,13 +175,13 @@ namespace rogue
                 int tries = 0;
                 int numConnections;
                 Vector2 doorDirection;
-                GetNumberOfConnectsionFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
+                GetNumberOfConnectionsFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
                 // A door with at most one walkable or connectable neighbour gets up to four more
                 // passage attempts. The loop stops as soon as it has two.
                 while (numConnections <= 1)
                 {
                     AddPassageToDoor(ref mappage, ref n, d);
-                    GetNumberOfConnectsionFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
+                    GetNumberOfConnectionsFromDoor(mappage, connectable, d, out numConnections, out doorDirection);
                     tries++;
                     if (tries > 3 || numConnections > 1)
                     {
@@ -214,7 +214,7 @@ namespace rogue
                         // found. For a door at (10,5) with doorDirection (0,1) and length 2, it
                         // writes (10,4) and (10,3). If doorDirection is still zero, the first cell
                         // is the door itself, which is not Empty, so nothing is dug.
-                        Vector2 passagePosition = d.position + -doorDirection * (float)(j + 1);
+                        Vector2 passagePosition = d.position + -doorDirection * (j + 1);
                         // The stub stops at the first non-Empty cell, so it never cuts into walls,
                         // floors or other passages.
                         if (mappage.GetTileFromPosition(passagePosition) != null && mappage.GetTileFromPosition(passagePosition).tileType != TileType.Empty)
@@ -243,7 +243,7 @@ namespace rogue
         }
 
 
-        private static void GetNumberOfConnectsionFromDoor(Map mappage, List<TileType> tts, Door d, out int numConnections, out Vector2 DoorDirection)
+        private static void GetNumberOfConnectionsFromDoor(Map mappage, List<TileType> tts, Door d, out int numConnections, out Vector2 DoorDirection)
         {
             //find how many passages going out from this door
             numConnections = 0;
@@ -304,7 +304,7 @@ namespace rogue
                     foreach (Node node in path)
                     {
                         Passage p = new Passage();
-                        p.position = new Vector2((float)node.Parent.X, (float)node.Parent.Y);
+                        p.position = new Vector2(node.Parent.X, node.Parent.Y);
                         double jchance = mappage.random.NextDouble();
 
                         bool junction = false;
@@ -312,7 +312,7 @@ namespace rogue
                         // time.
                         if (jchance > 0.6)
                         {
-                            #region JJJJJJJJJJJJJ
+                            #region Junction
                             mappage.SetTile(node.Parent.X, node.Parent.Y, TileType.PassageJunction);
                             junction = true;
                             #endregion
@@ -359,13 +359,13 @@ namespace rogue
                         foreach (Node node in path)
                         {
                             Passage p = new Passage();
-                            p.position = new Vector2((float)node.Parent.X, (float)node.Parent.Y);
+                            p.position = new Vector2(node.Parent.X, node.Parent.Y);
                             double jchance = mappage.random.NextDouble();
 
                             bool junction = false;
                             if (jchance > 0.6)
                             {
-                                #region JJJJJJJJ
+                                #region Junction
                                 mappage.SetTile(node.Parent.X, node.Parent.Y, TileType.PassageJunction);
                                 junction = true;
                                 #endregion
@@ -405,7 +405,7 @@ namespace rogue
             {
                 for (int ny = 0; ny < Map.LevelYsize; ny++)
                 {
-                    TileType t = mappage.GetTileFromPosition(new Vector2((float)nx, (float)ny)).tileType;
+                    TileType t = mappage.GetTileFromPosition(new Vector2(nx, ny)).tileType;
                     bool passable = false;
                     switch (t)
                     {
